@@ -1,0 +1,7 @@
+using System;
+
+namespace DataSql
+{
+    [Serializable]
+    public enum eEventAction { ON_CLICK, ON_START, TIMER }
+}

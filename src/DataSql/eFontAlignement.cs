@@ -1,0 +1,7 @@
+using System;
+
+namespace DataSql
+{
+    [Serializable]
+    public enum eFontAlignement { CENTER, LEFT, RIGHT }
+}

@@ -1,0 +1,4 @@
+namespace DataSql
+{
+    public enum eUserEventAction { LOGGED, IN_PROJECT, IN_SPACE, LOGOUT}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace DentedPixel{
+	public class LeanDummy{
+	}
+}

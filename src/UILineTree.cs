@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Behaviour with no members of its own.
+/// </summary>
+public class UILineTree : MonoBehaviour
+{
+
+}
