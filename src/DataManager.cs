@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Linq;
 using UnityEngine.Networking;
 using DataSql;
+using Space = DataSql.Space;
 using MySql;
 using UnityEngine.Events;
 

@@ -14,10 +14,6 @@ using DataSql;
 using Debug = UnityEngine.Debug;
 using File = System.IO.File;
 using Path = System.IO.Path;
-#if UNITY_EDITOR
-using UnityEditor;
-
-#endif
 
 public class DownloadManager : MonoBehaviour
 {

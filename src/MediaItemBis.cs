@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using static Crosstales.FB.FileBrowser;
 
 /// <summary>
 /// Row for a file picked for import; mp4 files are checked asynchronously and may be marked

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Localization;
 using UnityEngine.Events;
-using DataManager;
+using static DataManager;
 using TMPro;
 
 public class PopupSpe : MonoBehaviour

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Localization;
 using UnityEngine.Events;
-using DataManager;
+using static DataManager;
 
 public class PopupYesNo : PopupSpe
 {
@@ -21,7 +21,7 @@ public class PopupYesNo : PopupSpe
         NoTxt.text = LocalizationManager.Get.GetValue(noKey);
     }
 
-    public void SetYesNoAction(UnityAction yesAction, UnityAction noAction)
+    public void SetYesNoAction(UnityAction yesAction, UnityAction noAction = null)
     {
         if (yesAction != null)
             YesBtn.onClick.AddListener(yesAction);

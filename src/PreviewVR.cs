@@ -56,7 +56,7 @@ public class PreviewVR : MonoBehaviour
         }
     }
 
-    public void DisplayVRMode(int idSpace, bool refresh)
+    public void DisplayVRMode(int idSpace, bool refresh = false)
     {
         if (refresh)
             SpaceSphere.Display(idSpace, true);

@@ -75,7 +75,7 @@ public class SpaceSphere : MonoBehaviour
     /// Editor variant: draws the given hotspot list instead of loading it by space id, and does not
     /// touch audio.
     /// </summary>
-    public void Display(Space space, List<DataSql.Hotspot> hotspots, bool resetView)
+    public void Display(Space space, List<DataSql.Hotspot> hotspots, bool resetView = false)
     {
         Sphere.gameObject.SetActive(true);
 

@@ -555,7 +555,7 @@ public class UIActionPanel : MonoBehaviour
         {
             if (mListIdHotspot.Contains(id))
             {
-                var index = mListIdHotspot.GetIndexOf(id);
+                var index = mListIdHotspot.IndexOf(id);
                 Hotspots.value = index;
                 return true;
             }
@@ -566,7 +566,7 @@ public class UIActionPanel : MonoBehaviour
         {
             if (mListIdSpace.Contains(id))
             {
-                var index = mListIdSpace.GetIndexOf(id);
+                var index = mListIdSpace.IndexOf(id);
                 Spaces.value = index;
                 return true;
             }
@@ -577,7 +577,7 @@ public class UIActionPanel : MonoBehaviour
         {
             if (mListIdAudio.Contains(id))
             {
-                var index = mListIdAudio.GetIndexOf(id);
+                var index = mListIdAudio.IndexOf(id);
                 Audios.value = index;
                 return true;
             }

@@ -1,7 +1,6 @@
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityEngine;
-using SAPparse;
 
 /// <summary>
 /// Switches between the editor panels and keeps the top bar in step with the shown panel.

@@ -273,7 +273,7 @@ public class UINodeTree : MonoBehaviour
             media = DataManager.Get.GetMedia(idMedia);
             if (media != null)
             {
-                DataManager.MediaType mediatype = DataManager.Get.GetMediaType(media.IdMediaType);
+                DataSql.MediaType mediatype = DataManager.Get.GetMediaType(media.IdMediaType);
                 DownloadManager.Get.GetSprite(media, media.Url, Img, SpriteReady);
             }
         }

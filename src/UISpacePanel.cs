@@ -187,7 +187,7 @@ public class UISpacePanel:UIPanel
         RTGManager.Refresh();
     }
 
-    public void Refresh(DataSql.Hotspot hotspot, bool needSave)
+    public void Refresh(DataSql.Hotspot hotspot, bool needSave = true)
     {
         Sphere.HotspotManager.UpdateHotspot(hotspot);
         if (needSave)

@@ -1,4 +1,3 @@
-using Crosstales.FB;
 using DataSql;
 using UnityEngine;
 using UnityEngine.EventSystems;

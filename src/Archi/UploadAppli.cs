@@ -2,12 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System.IO;
-using SimpleFileBrowser;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using DataSql;
+using Space = DataSql.Space;
 
 namespace Archi
 {

@@ -119,7 +119,7 @@ namespace DataSql
             request.Columns = GetColumns();
             // Restricts the selection to categories of the current user; this needs a current user
             // to be loaded before the call.
-            request.Condition = Category.ID_USER + "=" + Managers.DataManager.Get.CurrentUser.Data.Id;
+            request.Condition = Category.ID_USER + "=" + DataManager.Get.CurrentUser.Data.Id;
 
             return request;
         }

@@ -43,10 +43,10 @@ namespace DataSql
         /// One action bound to a hotspot event; Id is kept as a string and read as a number through
         /// getId.
         /// </summary>
-        public Utils.eEventAction Event;
+        public eEventAction Event;
         public int TimerBegin;
         public int TimerAfer;
-        public Utils.eActionHotspot Type;
+        public eActionHotspot Type;
         public string Id;
         public int getId
         {
@@ -84,7 +84,7 @@ namespace DataSql
         public int FontSize;
         public string FontColor;
         public string FontName;
-        public Utils.eFontAlignement FontAlignement;
+        public eFontAlignement FontAlignement;
         public int Layer;
         public bool Autoplay = true;
         public bool Loop = true;
@@ -160,7 +160,7 @@ namespace DataSql
             Id = -1;
             Layer = 0;
             FontName = "default";
-            FontAlignement = Utils.eFontAlignement.CENTER;
+            FontAlignement = eFontAlignement.CENTER;
             Visible = true;
             Autoplay = true;
             Loop = true;
@@ -226,7 +226,7 @@ namespace DataSql
             Fill(listArg);
         }
 
-        public Hotspot(string name, float posX, float posY, float posZ, int rotX, int rotY, int rotZ, float scaleX, float scaleY, float scaleZ, int width, int height, string text, int fontSize, string fontColor, string fontName, Utils.eFontAlignement fontAlignement, int layer, bool autoplay, bool loop, int idSpace, int idMedia, int idMediaAr, string actions, Actions listActions, bool visible, DateTime lastChanged, bool isText)
+        public Hotspot(string name, float posX, float posY, float posZ, int rotX, int rotY, int rotZ, float scaleX, float scaleY, float scaleZ, int width, int height, string text, int fontSize, string fontColor, string fontName, eFontAlignement fontAlignement, int layer, bool autoplay, bool loop, int idSpace, int idMedia, int idMediaAr, string actions, Actions listActions, bool visible, DateTime lastChanged, bool isText)
         {
             Id = -1;
             Name = name;
@@ -292,11 +292,11 @@ namespace DataSql
             Convert.StringToInt(listArg[11], out FontSize);
             FontColor = listArg[12];
             FontName = listArg[13];
-            Utils.eFontAlignement fontAlignement = Utils.eFontAlignement.CENTER;
+            eFontAlignement fontAlignement = eFontAlignement.CENTER;
 
             // The alignment text is upper-cased before the enum is parsed; the local variable
             // starts at CENTER.
-            Convert.StringToEnum<Utils.eFontAlignement>(listArg[14].ToUpper(), out fontAlignement);
+            Convert.StringToEnum<eFontAlignement>(listArg[14].ToUpper(), out fontAlignement);
             FontAlignement = fontAlignement;
             Convert.StringToInt(listArg[15], out Layer);
             Convert.StringToBool(listArg[16], out Autoplay);

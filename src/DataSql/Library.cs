@@ -119,7 +119,7 @@ namespace DataSql
             request.Columns = GetColumns();
             // Restricts the selection to the libraries of the current user; this needs a current
             // user to be loaded before the call.
-            request.Condition = Library.ID_USER + "=" + Managers.DataManager.Get.CurrentUser.Data.Id;
+            request.Condition = Library.ID_USER + "=" + DataManager.Get.CurrentUser.Data.Id;
 
             return request;
         }

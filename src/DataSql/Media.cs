@@ -150,7 +150,7 @@ namespace DataSql
             request.Columns = GetColumns();            
             // Restricts the selection to media in the current user's library; this needs that
             // library to be loaded before the call.
-            request.Condition = Media.ID_LIBRARY+"="+ Managers.DataManager.Get.CurrentUser.Library.Id;
+            request.Condition = Media.ID_LIBRARY+"="+ DataManager.Get.CurrentUser.Library.Id;
 
             return request;
         }

@@ -12,7 +12,7 @@ namespace DataSql
     [Serializable]
     public class MediaType : MotherSqlClass
     {
-        public Utils.eMediaType Name;
+        public eMediaType Name;
 
         //parameters of Request constant
         public const string TABLE_NAME = "typemedia";
@@ -54,7 +54,7 @@ namespace DataSql
             Convert.StringToInt(listArg[0], out mId);
             // The text is upper-cased before parsing, so a stored name in any case maps to the
             // enum.
-            Convert.StringToEnum<Utils.eMediaType>(listArg[1].ToUpper(), out Name);
+            Convert.StringToEnum<eMediaType>(listArg[1].ToUpper(), out Name);
         }
 
         public void SetIdMediaType(int newId)
@@ -64,7 +64,7 @@ namespace DataSql
                 Id = newId;
         }
 
-        public MediaType(Utils.eMediaType name)
+        public MediaType(eMediaType name)
         {
             Id = -1;
             Name = name;
@@ -77,7 +77,7 @@ namespace DataSql
                 throw new ArgumentException("number of args is incorrect");
             }
             Convert.StringToInt(listArg[0], out mId);
-            Convert.StringToEnum<Utils.eMediaType>(listArg[1].ToUpper(), out Name);
+            Convert.StringToEnum<eMediaType>(listArg[1].ToUpper(), out Name);
         }
 
 

@@ -13,6 +13,9 @@ namespace DataSql
     [Serializable]
     public abstract class MotherSqlClass
     {
+        public const string ID = "id";
+        public const string TIME_FORMAT = "yyyy-MM-dd HH:mm:ss";
+
         public MotherSqlClass()
         {
 
