@@ -18,6 +18,7 @@ public class DataManager : MonoBehaviour
     public bool AutoRefresh = true;
 
     public float DebugTimer = 1f;
+    public string RolesServer = "https://roles.example/user_list_role/";
 
     //-------------------- Events --------------------------
 
@@ -2427,7 +2428,7 @@ public class DataManager : MonoBehaviour
 
         //--- Temporary non connexted mode ---
 
-        url = "https://roles.example/user_list_role/";
+        url = RolesServer;
         // The same form is reused, so each later request also carries the earlier fields. The role
         // request sends Login, Pwd and userId. The settings request adds role on top of those.
         form.AddField("userId", CurrentUser.Data.Id);

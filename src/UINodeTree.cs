@@ -75,7 +75,7 @@ public class UINodeTree : MonoBehaviour
 
         if (DataManager.Get.CurrentUser.CurrentProject.IdSpace == IdSpace)
         {
-            Popup.ShowInfo("[CANT_DELETE_DEFAULT_SPACE");
+            Popup.ShowInfo("[CANT_DELETE_DEFAULT_SPACE]");
             return;
         }
 

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The project list with its row prefab and settings dialog, and the new-project form.
+/// </summary>
+public static class SceneProjects
+{
+    public static void Build(Scene scene)
+    {
+        Transform canvas = scene.Canvas;
+
+        UIListProject list = Ui.Panel<UIListProject>(canvas, "ListProject");
+        list.NoProject = Ui.Node(list.transform, "NoProject");
+        Ui.Label(list.NoProject.transform, "Text", "Aucun projet");
+        list.ProjectsPanel = Ui.Node(list.transform, "ProjectsPanel");
+        list.MyProjectBtn = Ui.Button(list.ProjectsPanel.transform, "MyProjectBtn", "Mes projets", list.ShowMyProject);
+        list.TemplateBtn = Ui.Button(list.ProjectsPanel.transform, "TemplateBtn", "Modèles", list.ShowTemplate);
+        list.ListMyProject = Ui.Node(list.ProjectsPanel.transform, "ListMyProject");
+        list.Content = Ui.Node(list.ListMyProject.transform, "Content");
+        list.ListTemplate = Ui.Node(list.ProjectsPanel.transform, "ListTemplate");
+        list.ContentTemplate = Ui.Node(list.ListTemplate.transform, "ContentTemplate");
+        list.NbPublishProject = Ui.Label(list.transform, "NbPublishProject");
+
+        Button addBtn = Ui.Button(list.transform, "AddBtn", "Nouveau");
+        list.DisplayBtn = addBtn.gameObject.AddComponent<DisplayOnSelect>();
+        list.DisplayBtn.AddBtn = addBtn;
+        list.DisplayBtn.Obj = Ui.Node(addBtn.transform, "AddMenu");
+        Ui.Button(list.DisplayBtn.Obj.transform, "NewProjectBtn", "Nouveau projet", list.NewProject);
+        list.VraySyncBtn = Ui.Button(list.DisplayBtn.Obj.transform, "VraySyncBtn", "Synchronisation de dossier", list.NewProjectGalery);
+
+        list.PrefabProject = ProjectPrefab(scene.Prefabs);
+        list.ProjectPanel = Settings(list.transform, scene);
+        scene.ListProject = list;
+
+        UINewProject newProject = Ui.Panel<UINewProject>(canvas, "NewProject");
+        newProject.Name = Ui.Input(newProject.transform, "Name", "Nom du projet");
+        newProject.NameMedia = Ui.Label(newProject.transform, "NameMedia");
+        newProject.Preview = Preview(newProject.transform);
+        newProject.ImageBtn = Ui.Button(newProject.transform, "ImageBtn", "Choisir une image 360", newProject.SelectImage);
+        newProject.DefaultImageBtn = Ui.Button(newProject.transform, "DefaultImageBtn", "Fond par défaut", newProject.SelectDefaultImage);
+        newProject.SaveBtn = Ui.Button(newProject.transform, "SaveBtn", "Créer", newProject.Save_Click);
+        Ui.Button(newProject.transform, "CancelBtn", "Annuler", newProject.Cancel_Click);
+        newProject.MediaPanel = scene.MediaPicker;
+        scene.NewProject = newProject;
+    }
+
+    /// <summary>
+    /// A media preview as the forms hold it: icon, name, spinner.
+    /// </summary>
+    public static UIPreviewMedia Preview(Transform parent)
+    {
+        UIPreviewMedia preview = Ui.Add<UIPreviewMedia>(parent, "Preview");
+        preview.Icon = Ui.RawImage(preview.transform, "Icon");
+        preview.Name = Ui.Label(preview.transform, "PreviewName");
+        preview.Loading = Ui.Image(preview.transform, "Loading").gameObject;
+        return preview;
+    }
+
+    private static ProjectItem ProjectPrefab(Transform prefabs)
+    {
+        GameObject go = Ui.Node(prefabs, "ProjectItem");
+        go.AddComponent<Image>();
+        Button row = go.AddComponent<Button>();
+        ProjectItem item = go.AddComponent<ProjectItem>();
+        Ui.Wire(row, item.SelectProject);
+        item.Img = Ui.RawImage(go.transform, "Img");
+        item.Loading = Ui.Image(go.transform, "Loading").gameObject;
+        item.IconAr = Ui.Label(go.transform, "IconAr", "AR").gameObject;
+        item.Title = Ui.Label(go.transform, "Title");
+        item.StateGroup = Ui.Node(go.transform, "StateGroup");
+        item.Publish = Ui.Label(item.StateGroup.transform, "Publish");
+        item.PrivateIcon = Ui.Label(item.StateGroup.transform, "PrivateIcon", "Privé").gameObject;
+        item.NbUser = Ui.Node(go.transform, "NbUser");
+        item.NbUserTxt = Ui.Label(item.NbUser.transform, "NbUserTxt");
+        item.DupplicateBtn = Ui.Button(go.transform, "DupplicateBtn", "Dupliquer", item.DupplicateProject);
+        item.SettingBtn = Ui.Button(go.transform, "SettingBtn", "Paramètres", item.ShowSetting);
+        item.DeleteBtn = Ui.Button(go.transform, "DeleteBtn", "Supprimer", item.DeleteProject);
+        return item;
+    }
+
+    private static UIProjectSetting Settings(Transform parent, Scene scene)
+    {
+        UIProjectSetting setting = Ui.Panel<UIProjectSetting>(parent, "ProjectSetting");
+        Transform t = setting.transform;
+        setting.Overlay = Ui.Image(t, "Overlay").gameObject;
+        setting.GeneralBtn = Ui.Button(t, "GeneralBtn", "Général", setting.ShowGeneralPanel);
+        setting.ArBtn = Ui.Button(t, "ArBtn", "RA", setting.ShowArPanel);
+
+        setting.GeneralPanel = Ui.Node(t, "GeneralPanel");
+        Transform general = setting.GeneralPanel.transform;
+        setting.Name = Ui.Input(general, "Name", "Nom du projet");
+        setting.IsPublish = Ui.Toggle(general, "IsPublish", "Publié", null, setting.IsPublish_OnValueChanged);
+        ToggleGroup access = general.gameObject.AddComponent<ToggleGroup>();
+        setting.IsPublic = Ui.Toggle(general, "IsPublic", "Public", access, setting.IsPublic_OnValueChanged);
+        setting.IsPrivate = Ui.Toggle(general, "IsPrivate", "Privé", access, setting.IsPrivate_OnValueChanged);
+        setting.ProtectWithPwd = Ui.Toggle(general, "ProtectWithPwd", "Protégé par mot de passe", null, setting.ProtectWithPwd_OnValueChanged);
+        setting.Password = Ui.Input(general, "Password", "Mot de passe");
+
+        setting.ArPanel = Ui.Node(t, "ArPanel", false);
+        Transform ar = setting.ArPanel.transform;
+        setting.IsRa = Ui.Toggle(ar, "IsRa", "Réalité augmentée", null, setting.IsRa_OnValueChanged);
+        setting.RaDropdown = Ui.Dropdown(ar, "RaDropdown");
+        setting.PreviewRa = Preview(ar);
+
+        setting.ValidateBtn = new List<Button>
+        {
+            Ui.Button(general, "ValidateBtn", "Valider", setting.Save),
+            Ui.Button(ar, "ValidateArBtn", "Valider", setting.Save),
+        };
+        Ui.Button(t, "CloseBtn", "Fermer", setting.Hide);
+        return setting;
+    }
+}

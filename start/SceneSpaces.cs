@@ -1,0 +1,210 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The spaces part of the scene: the space list of the open project (UIListSpacePanel) with its
+/// row prefab (UINodeTree), its new-space form (UINewSpace) and several-spaces form
+/// (UINewMultipleSpace); and the folder-sync panel (VraySync: UIPanel + Archi.UploadAppli).
+/// </summary>
+public static class SceneSpaces
+{
+    /// <summary>
+    /// Builds both panels under scene.Canvas (the row prefab under scene.Prefabs); sets
+    /// scene.ListSpacesPanel, scene.VraySync and scene.UploadAppli. Needs scene.MediaPicker
+    /// (SceneMedia, built before) and moves scene.QuizzPanel into the space list.
+    ///
+    /// What SceneManagers.Link must set, once the UIManager exists:
+    /// - UIManager.ListSpacesPanel = scene.ListSpacesPanel; UIManager.VraySync = scene.VraySync
+    ///   (UIManager.SetupLink then gives both their UIManager; UIListSpacePanel.Awake passes it on
+    ///   to its NewSpace form, GeneratePanel to each row).
+    /// - scene.UploadAppli.Manager = scene.UIManager: scene.UploadAppli is the VraySync panel's
+    ///   Archi.UploadAppli, whose "show project" button (FinishBtn) calls Manager.ShowListSpace().
+    /// - Nothing else: UINewSpace.MediaPanel = scene.MediaPicker is set here; the
+    ///   several-spaces form gets its SpacePanel from UIListSpacePanel.Awake.
+    /// - The scene needs an EventSystem: NewSpaceBtn's menu (DisplayOnSelect) opens on select/hover.
+    /// </summary>
+    public static void Build(Scene scene)
+    {
+        scene.ListSpacesPanel = BuildListSpaces(scene);
+        scene.VraySync = BuildVraySync(scene);
+        scene.UploadAppli = scene.VraySync.GetComponent<Archi.UploadAppli>();
+    }
+
+    #region Space list (UIListSpacePanel)
+    private static UIListSpacePanel BuildListSpaces(Scene scene)
+    {
+        UIListSpacePanel panel = Ui.Panel<UIListSpacePanel>(scene.Canvas, "ListSpacesPanel");
+        Transform root = panel.transform;
+        Ui.Label(root, "Title", "Espaces du projet");
+        panel.NbSpace = Ui.Label(root, "NbSpace");
+
+        // The add menu: DisplayOnSelect sits on a group holding the add button and its menu; the
+        // pointer entering the group selects it and opens the menu (when NewSpaceBtn is on), and
+        // it stays open while the pointer is over the group, so a menu entry can be clicked. The
+        // add button's own click also opens the menu (GameObject.SetActive(true)), so a click
+        // without hovering works too.
+        Image group = Ui.Image(root, "NewSpaceGroup");
+        panel.NewSpaceBtn = Ui.Button(group.transform, "NewSpaceBtn", "Ajouter");
+        GameObject menu = Ui.Node(group.transform, "NewSpaceMenu", false);
+        Ui.Button(menu.transform, "OneSpaceBtn", "Nouvel espace", panel.ShowNewSpace);
+        Ui.Button(menu.transform, "MultipleSpaceBtn", "Plusieurs espaces", panel.ShowTemplateMultipleSpace);
+        Ui.Wire<bool>(panel.NewSpaceBtn, menu.SetActive, true);
+        panel.DisplayBtn = group.gameObject.AddComponent<DisplayOnSelect>();
+        panel.DisplayBtn.Obj = menu;
+        panel.DisplayBtn.AddBtn = panel.NewSpaceBtn;
+
+        Ui.Button(root, "DisplayPreviewBtn", "Prévisualiser le projet", panel.DisplayPreviewBtn_Click);
+        Ui.Button(root, "LaunchWebVrBtn", "Voir le projet dans le navigateur", panel.LaunchWebVr);
+
+        panel.Content = Ui.Node(root, "Content");
+        panel.PrefabSpace = BuildNodeTree(scene);
+
+        panel.NewSpacePanel = BuildNewSpace(scene, root);
+        panel.MultipleSpacePanel = BuildNewMultipleSpace(root);
+
+        // The quizzes listed are the open project's, so their panel hangs in the project's view,
+        // opened by a button and closed by its own CloseBtn.
+        if (scene.QuizzPanel != null)
+        {
+            Ui.Button(root, "QuizzBtn", "Quiz", scene.QuizzPanel.Show);
+            scene.QuizzPanel.transform.SetParent(root, false);
+        }
+        return panel;
+    }
+
+    /// <summary>
+    /// A space row. Only LabelTMP is set: UINodeTree.Init writes the legacy Label when there is
+    /// one and LabelTMP otherwise, and the web preview reads LabelTMP, so Label stays empty.
+    /// NodeSpriteBg is the row's background (blue for the default space).
+    /// </summary>
+    private static UINodeTree BuildNodeTree(Scene scene)
+    {
+        GameObject go = Ui.Node(scene.Prefabs, "UINodeTree");
+        UINodeTree node = go.AddComponent<UINodeTree>();
+        Transform row = go.transform;
+        node.NodeSpriteBg = go.AddComponent<Image>();
+        node.NodeSpriteBg.sprite = Ui.BlankSprite("NodeSpriteBg");
+        node.Img = Ui.RawImage(row, "Img");
+        node.Loading = Ui.Node(row, "Loading", false);
+        node.LabelTMP = Ui.Label(row, "LabelTMP");
+        node.IconAr = Ui.Node(row, "IconAr", false);
+        Ui.Image(node.IconAr.transform, "Icon").sprite = Ui.BlankSprite("IconAr");
+        node.NbUser = Ui.Node(row, "NbUser", false);
+        Ui.Image(node.NbUser.transform, "Icon").sprite = Ui.BlankSprite("NbUser");
+        node.NbUserTxt = Ui.Label(node.NbUser.transform, "NbUserTxt");
+        Ui.Button(row, "UpdateBtn", "Modifier", node.UpdateBtn_Click);
+        Ui.Button(row, "PreviewBtn", "Prévisualiser", node.DisplayPreviewBtn_Click);
+        Ui.Button(row, "WebVrBtn", "Voir dans le navigateur", node.DisplayPreviewWebVrBtn_Click);
+        node.DefaultSpaceBtn = Ui.Button(row, "DefaultSpaceBtn", "Espace de départ", node.DefaultSpaceBtn_Click);
+        node.DeleteBtn = Ui.Button(row, "DeleteBtn", "Supprimer", node.DeleteBtn_Click);
+        return node;
+    }
+
+    /// <summary>
+    /// The new-space form. The Spaces dropdown (space to open when the video ends) is kept only
+    /// for a video, so it sits in VideoPanel.
+    /// </summary>
+    private static UINewSpace BuildNewSpace(Scene scene, Transform parent)
+    {
+        GameObject overlay = Ui.Node(parent, "Overlay", false);
+        UINewSpace form = Ui.Panel<UINewSpace>(parent, "NewSpace");
+        Transform root = form.transform;
+        form.Overlay = overlay;
+        Ui.Label(root, "Title", "Nouvel espace");
+        form.Name = Ui.Input(root, "Name", "Nom de l'espace");
+
+        form.ImageBtn = Ui.Button(root, "ImageBtn", "Image 360", form.SelectImage);
+        form.VideoBtn = Ui.Button(root, "VideoBtn", "Vidéo 360", form.SelectVideo);
+
+        form.ImagePanel = Ui.Node(root, "ImagePanel", false);
+        form.NameMediaImage = Ui.Label(form.ImagePanel.transform, "NameMediaImage");
+
+        form.VideoPanel = Ui.Node(root, "VideoPanel", false);
+        form.NameMediaVideo = Ui.Label(form.VideoPanel.transform, "NameMediaVideo");
+        Ui.Label(form.VideoPanel.transform, "SpacesLabel", "À la fin de la vidéo");
+        form.Spaces = Ui.Dropdown(form.VideoPanel.transform, "Spaces");
+
+        Ui.Label(root, "ListAudioNameLabel", "Son d'ambiance");
+        form.ListAudioName = Ui.Dropdown(root, "ListAudioName");
+
+        form.Preview = BuildPreview(root);
+        form.MediaPanel = scene.MediaPicker;
+
+        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", form.Save_Click);
+        Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
+        return form;
+    }
+
+    /// <summary>
+    /// Several spaces from one 360 image. ListImageName's listener is added by its Start.
+    /// </summary>
+    private static UINewMultipleSpace BuildNewMultipleSpace(Transform parent)
+    {
+        GameObject overlay = Ui.Node(parent, "Overlay", false);
+        UINewMultipleSpace form = Ui.Panel<UINewMultipleSpace>(parent, "NewMultipleSpace");
+        Transform root = form.transform;
+        form.Overlay = overlay;
+        Ui.Label(root, "Title", "Plusieurs espaces");
+        form.Name = Ui.Input(root, "Name", "Nom des espaces");
+        form.Number = Ui.Input(root, "Number", "Nombre");
+        form.Number.contentType = TMP_InputField.ContentType.IntegerNumber;
+        form.ListImageName = Ui.Dropdown(root, "ListImageName");
+        form.Preview = BuildPreview(root);
+        form.WithHotspot = Ui.Toggle(root, "WithHotspot", "Relier les espaces par des hotspots");
+        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", form.Save_Click);
+        Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
+        return form;
+    }
+
+    /// <summary>
+    /// UIPreviewMedia: the media's thumbnail, its name and a spinner.
+    /// </summary>
+    private static UIPreviewMedia BuildPreview(Transform parent)
+    {
+        UIPreviewMedia preview = Ui.Add<UIPreviewMedia>(parent, "Preview");
+        preview.Icon = Ui.RawImage(preview.transform, "Icon");
+        preview.Icon.enabled = false;
+        preview.Name = Ui.Label(preview.transform, "Name");
+        preview.Loading = Ui.Node(preview.transform, "Loading", false);
+        return preview;
+    }
+    #endregion
+
+    #region Folder sync (VraySync)
+    /// <summary>
+    /// UIManager.VraySync: a UIPanel with Archi.UploadAppli. The editor's user is already signed
+    /// in, so the sync's own login step is left out: LoadingPanel stays null (UploadAppli checks it
+    /// and then starts on FirstPanel), and with it the fields only that step uses (Login, Pwd,
+    /// LoginBtn, LoadingPanelText; the last is null-checked too). Manager is set by
+    /// SceneManagers.Link.
+    /// </summary>
+    private static UIPanel BuildVraySync(Scene scene)
+    {
+        UIPanel panel = Ui.Panel<UIPanel>(scene.Canvas, "VraySync");
+        Archi.UploadAppli sync = panel.gameObject.AddComponent<Archi.UploadAppli>();
+        Transform root = panel.transform;
+        sync.TimerRefresh = 60;
+        Ui.Label(root, "Title", "Synchronisation d'un dossier");
+
+        // Step 1: the folder and the project's name.
+        sync.FirstPanel = Ui.Node(root, "FirstPanel", false);
+        Transform first = sync.FirstPanel.transform;
+        sync.FolderBtn = Ui.Button(first, "FolderBtn", "Choisir un dossier", sync.GetFolderBtn);
+        sync.FolderName = Ui.Label(first, "FolderName");
+        sync.ProjectNameInput = Ui.Input(first, "ProjectNameInput", "Nom du projet");
+        sync.StartBtn = Ui.Button(first, "StartBtn", "Démarrer", sync.StartSynchroBtn);
+
+        // Step 2: the sync running, refreshed every TimerRefresh seconds.
+        sync.SecondPanel = Ui.Node(root, "SecondPanel", false);
+        Transform second = sync.SecondPanel.transform;
+        sync.Text = Ui.Label(second, "Text");
+        sync.TimerText = Ui.Label(second, "TimerText");
+        sync.RefreshBtn = Ui.Button(second, "RefreshBtn", "Rafraîchir", sync.RefreshBtnAction);
+        sync.PreviewBtn = Ui.Button(second, "PreviewBtn", "Prévisualiser", sync.PreviewWebVR);
+        sync.FinishBtn = Ui.Button(second, "FinishBtn", "Voir le projet", sync.ShowProject);
+        sync.BackBtn = Ui.Button(second, "BackBtn", "Retour", sync.BackBtnAction);
+        return panel;
+    }
+    #endregion
+}

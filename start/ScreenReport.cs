@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// What the screen shows, as text: the visible panels and rows (the editor's own components) with
+/// their texts, fields, buttons, toggles and dropdowns; the sphere with its background and
+/// markers; the URLs opened and the sounds playing.
+/// </summary>
+public static class ScreenReport
+{
+    public static string Text()
+    {
+        StringBuilder sb = new StringBuilder();
+        foreach (GameObject root in Widgets.Roots())
+        {
+            if (root.GetComponent<Canvas>() != null)
+            {
+                Write(root, 0, sb);
+            }
+        }
+        WriteSphere(sb);
+        if (Application.OpenedUrls.Count > 0)
+        {
+            sb.AppendLine("URLs opened: " + string.Join(" ", Application.OpenedUrls));
+        }
+        List<string> sounds = AudioSource.Playing.Select(p => p.ToString()).ToList();
+        if (sounds.Count > 0)
+        {
+            sb.AppendLine("Sounds playing: " + string.Join(", ", sounds));
+        }
+        return sb.ToString().TrimEnd();
+    }
+
+    /// <summary>
+    /// Writes what the object and its children show; a script's header only when something under
+    /// it shows.
+    /// </summary>
+    private static void Write(GameObject go, int depth, StringBuilder sb)
+    {
+        if (!go.activeInHierarchy)
+        {
+            return;
+        }
+        string line = Describe(go);
+        bool header = line != null && line.StartsWith("[");
+        StringBuilder inner = new StringBuilder();
+        if (!IsWidget(go))
+        {
+            foreach (Transform child in go.transform)
+            {
+                Write(child.gameObject, line != null ? depth + 1 : depth, inner);
+            }
+        }
+        if (line != null && (!header || inner.Length > 0))
+        {
+            sb.Append(new string(' ', depth * 2)).AppendLine(line);
+        }
+        sb.Append(inner);
+    }
+
+    private static bool IsWidget(GameObject go)
+    {
+        return go.GetComponent<Selectable>() != null;
+    }
+
+    private static string Describe(GameObject go)
+    {
+        string address = Widgets.Address(go);
+        TMP_InputField input = go.GetComponent<TMP_InputField>();
+        if (input != null)
+        {
+            string shown = input.contentType == TMP_InputField.ContentType.Password ? new string('*', input.text.Length) : input.text;
+            return address + ": field \"" + shown + "\"" + (input.interactable ? "" : " (locked)");
+        }
+        Button button = go.GetComponent<Button>();
+        if (button != null)
+        {
+            string label = string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)));
+            return address + ": button" + (button.IsInteractable() ? "" : " (off)") + (label.Length > 0 ? " \"" + label + "\"" : "");
+        }
+        Toggle toggle = go.GetComponent<Toggle>();
+        if (toggle != null)
+        {
+            string label = string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)));
+            return address + ": toggle " + (toggle.isOn ? "on" : "off") + (toggle.IsInteractable() ? "" : " (off)") + (label.Length > 0 ? " \"" + label + "\"" : "");
+        }
+        TMP_Dropdown dropdown = go.GetComponent<TMP_Dropdown>();
+        if (dropdown != null)
+        {
+            string options = string.Join(" | ", dropdown.options.Select((o, i) => (i == dropdown.value ? ">" : "") + o.text));
+            return address + ": dropdown [" + options + "]" + (dropdown.interactable ? "" : " (off)");
+        }
+        TMP_Text text = go.GetComponent<TMP_Text>();
+        if (text != null)
+        {
+            return string.IsNullOrEmpty(text.text) ? null : address + ": \"" + text.text + "\"";
+        }
+        Text legacy = go.GetComponent<Text>();
+        if (legacy != null)
+        {
+            return string.IsNullOrEmpty(legacy.text) ? null : address + ": \"" + legacy.text + "\"";
+        }
+        RawImage raw = go.GetComponent<RawImage>();
+        if (raw != null && raw.texture != null && !string.IsNullOrEmpty(raw.texture.name))
+        {
+            return address + ": image " + raw.texture.name;
+        }
+        if (go.GetComponents<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(UIPanel).Assembly))
+        {
+            return "[" + address + "]";
+        }
+        return null;
+    }
+
+    private static void WriteSphere(StringBuilder sb)
+    {
+        SpaceSphere sphere = Object.FindObjectOfType<SpaceSphere>();
+        if (sphere == null)
+        {
+            return;
+        }
+        string background = "none";
+        MeshRenderer renderer = sphere.ImageManager != null ? sphere.ImageManager.GetComponent<MeshRenderer>() : null;
+        if (sphere.VideoManager != null && sphere.VideoManager.gameObject.activeInHierarchy && sphere.VideoManager.Player != null && !string.IsNullOrEmpty(sphere.VideoManager.Player.url))
+        {
+            background = "video " + sphere.VideoManager.Player.url;
+        }
+        else if (sphere.ImageManager != null && sphere.ImageManager.gameObject.activeInHierarchy && renderer != null && renderer.material.mainTexture != null)
+        {
+            background = "image " + renderer.material.mainTexture.name;
+        }
+        sb.AppendLine("Sphere: " + background);
+        foreach (UIDefaultSlot slot in Object.FindObjectsOfType<UIDefaultSlot>())
+        {
+            DataSql.Hotspot h = slot.Hotspot;
+            if (h == null)
+            {
+                continue;
+            }
+            DataSql.Media media = DataManager.Get.GetMedia(h.IdMedia);
+            string content = h.IsText ? "text \"" + h.Text + "\"" : "media " + (media != null ? media.Name : "none");
+            Vector3 p = slot.GetPosition();
+            sb.AppendLine("  marker " + Widgets.Address(slot.gameObject) + ": \"" + h.Name + "\" " + content +
+                " at (" + string.Join(", ", new[] { p.x, p.y, p.z }.Select(f => f.ToString("0.##", CultureInfo.InvariantCulture))) + ")" +
+                (slot.Visible ? "" : " hidden"));
+        }
+    }
+}

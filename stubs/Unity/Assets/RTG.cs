@@ -1,0 +1,352 @@
+// Stand-in for the Runtime Transform Gizmos asset (namespace RTG): the gizmos RTGManager creates, their drag events and a simulated drag.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace RTG
+{
+    public enum GizmoSpace { Local, World }
+
+    /// <summary>What a drag acts on (Position, Rotation, Scale) and the input that drives it (Mouse, Vr), as the code names them.</summary>
+    public enum GizmoDragChannel { None, Position, Rotation, Scale, Mouse, Vr }
+
+    /// <summary>Ids of the gizmo handles the code tests.</summary>
+    public static class GizmoHandleId
+    {
+        public static int None { get { return 0; } }
+        public static int PXSlider { get { return 1; } }
+        public static int NXSlider { get { return 2; } }
+        public static int PYSlider { get { return 3; } }
+        public static int NYSlider { get { return 4; } }
+        public static int PZSlider { get { return 5; } }
+        public static int NZSlider { get { return 6; } }
+        public static int PXCap { get { return 7; } }
+        public static int NXCap { get { return 8; } }
+        public static int PYCap { get { return 9; } }
+        public static int NYCap { get { return 10; } }
+        public static int PZCap { get { return 11; } }
+        public static int NZCap { get { return 12; } }
+        public static int XYDblSlider { get { return 13; } }
+        public static int YZDblSlider { get { return 14; } }
+        public static int ZXDblSlider { get { return 15; } }
+        public static int XRotationSlider { get { return 16; } }
+        public static int YRotationSlider { get { return 17; } }
+        public static int ZRotationSlider { get { return 18; } }
+        public static int CamXYRotationDsc { get { return 19; } }
+        public static int CamZRotationCircle { get { return 20; } }
+        public static int MidScaleCap { get { return 21; } }
+    }
+
+    public delegate void GizmoPreDragBeginHandler(Gizmo gizmo, int handleId);
+    public delegate void GizmoPostDragBeginHandler(Gizmo gizmo, int handleId);
+    public delegate void GizmoPostDragUpdateHandler(Gizmo gizmo, int handleId);
+    public delegate void GizmoPostDragEndHandler(Gizmo gizmo, int handleId);
+
+    /// <summary>
+    /// A component on the target object that RTG asks before transforming it: the gizmo moves the
+    /// object only when every listener allows it.
+    /// </summary>
+    public interface IRTTransformGizmoListener
+    {
+        bool OnCanBeTransformed(Gizmo transformGizmo);
+        void OnTransformed(Gizmo transformGizmo);
+    }
+
+    /// <summary>A gizmo: enabled state, the drag in progress (channel and offsets) and its drag events.</summary>
+    public class Gizmo
+    {
+        #region Fields
+        private bool mIsEnabled = true;
+        #endregion
+
+        public event GizmoPreDragBeginHandler PreDragBegin;
+        public event GizmoPostDragBeginHandler PostDragBegin;
+        public event GizmoPostDragUpdateHandler PostDragUpdate;
+        public event GizmoPostDragEndHandler PostDragEnd;
+
+        public bool IsEnabled { get { return mIsEnabled; } }
+        public bool IsDragged { get; private set; }
+        public int DragHandleId { get; private set; }
+        public int HoverHandleId { get; internal set; }
+        public bool IsHovered { get { return RTGizmosEngine.Get.HoveredGizmo == this; } }
+        public GizmoDragChannel ActiveDragChannel { get; private set; }
+
+        /// <summary>Offset, rotation and scale of the current drag step.</summary>
+        public Vector3 RelativeDragOffset { get; private set; }
+        public Quaternion RelativeDragRotation { get; private set; } = Quaternion.identity;
+        public Vector3 RelativeDragScale { get; private set; } = Vector3.one;
+
+        /// <summary>Offset, rotation and scale since the drag began.</summary>
+        public Vector3 TotalDragOffset { get; private set; }
+        public Quaternion TotalDragRotation { get; private set; } = Quaternion.identity;
+        public Vector3 TotalDragScale { get; private set; } = Vector3.one;
+
+        public ObjectTransformGizmo ObjectTransformGizmo { get; internal set; }
+
+        public void SetEnabled(bool isEnabled)
+        {
+            if (!isEnabled && IsDragged)
+            {
+                EndDrag();
+            }
+            mIsEnabled = isEnabled;
+        }
+
+        internal void BeginDrag(GizmoDragChannel channel, int handleId)
+        {
+            IsDragged = true;
+            DragHandleId = handleId;
+            ActiveDragChannel = channel;
+            TotalDragOffset = Vector3.zero;
+            TotalDragRotation = Quaternion.identity;
+            TotalDragScale = Vector3.one;
+            PreDragBegin?.Invoke(this, handleId);
+            PostDragBegin?.Invoke(this, handleId);
+        }
+
+        internal void UpdateDrag(Vector3 offset, Quaternion rotation, Vector3 scale)
+        {
+            RelativeDragOffset = offset;
+            RelativeDragRotation = rotation;
+            RelativeDragScale = scale;
+            TotalDragOffset += offset;
+            TotalDragRotation = rotation * TotalDragRotation;
+            TotalDragScale = Vector3.Scale(TotalDragScale, scale);
+            PostDragUpdate?.Invoke(this, DragHandleId);
+        }
+
+        internal void EndDrag()
+        {
+            PostDragEnd?.Invoke(this, DragHandleId);
+            IsDragged = false;
+            ActiveDragChannel = GizmoDragChannel.None;
+            RelativeDragOffset = Vector3.zero;
+            RelativeDragRotation = Quaternion.identity;
+            RelativeDragScale = Vector3.one;
+        }
+    }
+
+    /// <summary>
+    /// A move, rotation or scale gizmo bound to a target object. The start drags it with
+    /// SimulateMove/SimulateRotate/SimulateScale.
+    /// </summary>
+    public class ObjectTransformGizmo
+    {
+        public enum Kind { Move, Rotation, Scale }
+
+        #region Fields
+        private readonly Gizmo mGizmo;
+        private readonly Kind mKind;
+        private bool mIsEnabled = true;
+        #endregion
+
+        internal ObjectTransformGizmo(Kind kind)
+        {
+            mKind = kind;
+            mGizmo = new Gizmo();
+            mGizmo.ObjectTransformGizmo = this;
+        }
+
+        public Gizmo Gizmo { get { return mGizmo; } }
+        public Kind GizmoKind { get { return mKind; } }
+        public GameObject TargetObject { get; private set; }
+        public GameObject TargetPivotObject { get; private set; }
+        public GizmoSpace TransformSpace { get; private set; } = GizmoSpace.World;
+
+        /// <summary>Where the gizmo is drawn (its target's position and rotation after a refresh).</summary>
+        public Vector3 Position { get; private set; }
+        public Quaternion Rotation { get; private set; } = Quaternion.identity;
+
+        public bool IsEnabled { get { return mIsEnabled; } }
+
+        public void SetEnabled(bool isEnabled)
+        {
+            mIsEnabled = isEnabled;
+        }
+
+        public void SetTargetObject(GameObject targetObject)
+        {
+            TargetObject = targetObject;
+            RefreshPositionAndRotation();
+        }
+
+        public void SetTargetPivotObject(GameObject pivotObject)
+        {
+            TargetPivotObject = pivotObject;
+        }
+
+        public void SetTransformSpace(GizmoSpace transformSpace)
+        {
+            TransformSpace = transformSpace;
+            RefreshPositionAndRotation();
+        }
+
+        public void RefreshPositionAndRotation()
+        {
+            if (TargetObject == null)
+            {
+                return;
+            }
+            Position = TargetObject.transform.position;
+            Rotation = TransformSpace == GizmoSpace.World ? Quaternion.identity : TargetObject.transform.rotation;
+        }
+
+        #region Simulated drags
+        private bool CanDrag()
+        {
+            return mIsEnabled && mGizmo.IsEnabled && TargetObject != null && TargetObject.activeInHierarchy;
+        }
+
+        private bool TargetAllows()
+        {
+            foreach (IRTTransformGizmoListener listener in TargetObject.GetComponents<IRTTransformGizmoListener>())
+            {
+                if (!listener.OnCanBeTransformed(mGizmo))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private void NotifyTransformed()
+        {
+            foreach (IRTTransformGizmoListener listener in TargetObject.GetComponents<IRTTransformGizmoListener>())
+            {
+                listener.OnTransformed(mGizmo);
+            }
+        }
+
+        /// <summary>
+        /// The user drags the move gizmo's handle by offset (world units) in one step: the target
+        /// moves unless a listener on it refuses, then PostDragUpdate and PostDragEnd are raised.
+        /// False when the gizmo is not a move gizmo, is disabled or has no active target.
+        /// </summary>
+        public bool SimulateMove(Vector3 offset, int handleId)
+        {
+            if (mKind != Kind.Move || !CanDrag())
+            {
+                return false;
+            }
+            mGizmo.BeginDrag(GizmoDragChannel.Position, handleId);
+            if (TargetAllows())
+            {
+                Transform t = TargetObject.transform;
+                t.position = t.position + (TransformSpace == GizmoSpace.World ? offset : t.rotation * offset);
+                NotifyTransformed();
+            }
+            RefreshPositionAndRotation();
+            mGizmo.UpdateDrag(offset, Quaternion.identity, Vector3.one);
+            mGizmo.EndDrag();
+            return true;
+        }
+
+        /// <summary>The user turns the rotation gizmo by rotation in one step (see SimulateMove).</summary>
+        public bool SimulateRotate(Quaternion rotation, int handleId)
+        {
+            if (mKind != Kind.Rotation || !CanDrag())
+            {
+                return false;
+            }
+            mGizmo.BeginDrag(GizmoDragChannel.Rotation, handleId);
+            if (TargetAllows())
+            {
+                Transform t = TargetObject.transform;
+                t.rotation = TransformSpace == GizmoSpace.World ? rotation * t.rotation : t.rotation * rotation;
+                NotifyTransformed();
+            }
+            RefreshPositionAndRotation();
+            mGizmo.UpdateDrag(Vector3.zero, rotation, Vector3.one);
+            mGizmo.EndDrag();
+            return true;
+        }
+
+        /// <summary>The user scales with the scale gizmo by factors scale in one step (see SimulateMove).</summary>
+        public bool SimulateScale(Vector3 scale, int handleId)
+        {
+            if (mKind != Kind.Scale || !CanDrag())
+            {
+                return false;
+            }
+            mGizmo.BeginDrag(GizmoDragChannel.Scale, handleId);
+            if (TargetAllows())
+            {
+                Transform t = TargetObject.transform;
+                t.localScale = Vector3.Scale(t.localScale, scale);
+                NotifyTransformed();
+            }
+            RefreshPositionAndRotation();
+            mGizmo.UpdateDrag(Vector3.zero, Quaternion.identity, scale);
+            mGizmo.EndDrag();
+            return true;
+        }
+        #endregion
+    }
+
+    /// <summary>The gizmo engine: creates the gizmos and knows which one the pointer hovers.</summary>
+    public class RTGizmosEngine
+    {
+        private static RTGizmosEngine sInstance;
+        private readonly List<ObjectTransformGizmo> mGizmos = new List<ObjectTransformGizmo>();
+
+        public static RTGizmosEngine Get
+        {
+            get
+            {
+                if (sInstance == null)
+                {
+                    sInstance = new RTGizmosEngine();
+                }
+                return sInstance;
+            }
+        }
+
+        /// <summary>The gizmo under the pointer, or null; the start sets it to simulate hovering a gizmo.</summary>
+        public Gizmo HoveredGizmo { get; set; }
+
+        public IReadOnlyList<ObjectTransformGizmo> ObjectTransformGizmos { get { return mGizmos; } }
+
+        /// <summary>The enabled gizmos that have an active target (what the screen shows).</summary>
+        public IEnumerable<ObjectTransformGizmo> VisibleGizmos
+        {
+            get
+            {
+                foreach (ObjectTransformGizmo g in mGizmos)
+                {
+                    if (g.IsEnabled && g.Gizmo.IsEnabled && g.TargetObject != null && g.TargetObject.activeInHierarchy)
+                    {
+                        yield return g;
+                    }
+                }
+            }
+        }
+
+        private ObjectTransformGizmo Create(ObjectTransformGizmo.Kind kind)
+        {
+            ObjectTransformGizmo gizmo = new ObjectTransformGizmo(kind);
+            mGizmos.Add(gizmo);
+            return gizmo;
+        }
+
+        public ObjectTransformGizmo CreateObjectMoveGizmo()
+        {
+            return Create(ObjectTransformGizmo.Kind.Move);
+        }
+
+        public ObjectTransformGizmo CreateObjectRotationGizmo()
+        {
+            return Create(ObjectTransformGizmo.Kind.Rotation);
+        }
+
+        public ObjectTransformGizmo CreateObjectScaleGizmo()
+        {
+            return Create(ObjectTransformGizmo.Kind.Scale);
+        }
+
+        /// <summary>Forgets every gizmo (for a new scene).</summary>
+        public static void Reset()
+        {
+            sInstance = null;
+        }
+    }
+}

@@ -1,0 +1,670 @@
+// Stand-in for UnityEngine.EventSystems.EventSystem: selection, UI raycasts, and the pointer/keyboard simulation the start uses.
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>
+    /// Keeps the selected object and raycasts the UI. Unity's input module turns mouse and keyboard
+    /// into events; here the start calls the simulation methods instead (Click, PointerEnter,
+    /// PointerExit, Select, Deselect, Type, PressReturn, Pick), which send the same events in the
+    /// same order as the StandaloneInputModule would.
+    /// </summary>
+    public class EventSystem : UIBehaviour
+    {
+        #region Fields
+        private static readonly List<EventSystem> sEventSystems = new List<EventSystem>();
+
+        [SerializeField] private GameObject m_FirstSelected;
+        [SerializeField] private bool m_sendNavigationEvents = true;
+        [SerializeField] private int m_DragThreshold = 10;
+
+        [System.NonSerialized] private GameObject m_CurrentSelected;
+        [System.NonSerialized] private bool m_SelectionGuard;
+        [System.NonSerialized] private BaseEventData m_DummyData;
+        [System.NonSerialized] private PointerEventData m_PointerData;
+        #endregion
+
+        public static EventSystem current
+        {
+            get { return sEventSystems.Count > 0 ? sEventSystems[0] : null; }
+            set
+            {
+                int index = sEventSystems.IndexOf(value);
+                if (index >= 0)
+                {
+                    sEventSystems.RemoveAt(index);
+                    sEventSystems.Insert(0, value);
+                }
+            }
+        }
+
+        public bool sendNavigationEvents
+        {
+            get { return m_sendNavigationEvents; }
+            set { m_sendNavigationEvents = value; }
+        }
+
+        public int pixelDragThreshold
+        {
+            get { return m_DragThreshold; }
+            set { m_DragThreshold = value; }
+        }
+
+        public GameObject firstSelectedGameObject
+        {
+            get { return m_FirstSelected; }
+            set { m_FirstSelected = value; }
+        }
+
+        public GameObject currentSelectedGameObject
+        {
+            get { return m_CurrentSelected; }
+        }
+
+        public bool alreadySelecting
+        {
+            get { return m_SelectionGuard; }
+        }
+
+        public bool isFocused
+        {
+            get { return true; }
+        }
+
+        private BaseEventData baseEventDataCache
+        {
+            get
+            {
+                if (m_DummyData == null)
+                {
+                    m_DummyData = new BaseEventData(this);
+                }
+                return m_DummyData;
+            }
+        }
+
+        /// <summary>The mouse pointer's event data, kept between simulated actions (hover state).</summary>
+        public PointerEventData pointerData
+        {
+            get
+            {
+                if (m_PointerData == null)
+                {
+                    m_PointerData = new PointerEventData(this) { pointerId = -1 };
+                }
+                return m_PointerData;
+            }
+        }
+
+        #region Lifecycle
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (!sEventSystems.Contains(this))
+            {
+                sEventSystems.Add(this);
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            sEventSystems.Remove(this);
+            base.OnDisable();
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            if (m_FirstSelected != null && m_CurrentSelected == null)
+            {
+                SetSelectedGameObject(m_FirstSelected);
+            }
+        }
+        #endregion
+
+        #region Selection
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        {
+            if (m_SelectionGuard)
+            {
+                Debug.LogError("Attempting to select " + selected + "while already selecting an object.");
+                return;
+            }
+            m_SelectionGuard = true;
+            if (selected == m_CurrentSelected)
+            {
+                m_SelectionGuard = false;
+                return;
+            }
+            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.deselectHandler);
+            m_CurrentSelected = selected;
+            ExecuteEvents.Execute(m_CurrentSelected, pointer, ExecuteEvents.selectHandler);
+            m_SelectionGuard = false;
+        }
+
+        public void SetSelectedGameObject(GameObject selected)
+        {
+            SetSelectedGameObject(selected, baseEventDataCache);
+        }
+        #endregion
+
+        #region Raycasts
+        /// <summary>
+        /// The UI elements under the pointer's position, topmost first: each enabled raycaster (a
+        /// GraphicRaycaster on an enabled Canvas) reports its raycast-target Graphics whose screen
+        /// rectangle holds the point.
+        /// </summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (BaseRaycaster raycaster in BaseRaycaster.sRaycasters.ToList())
+            {
+                if (raycaster == null || !raycaster.IsActive())
+                {
+                    continue;
+                }
+                raycaster.Raycast(eventData, raycastResults);
+            }
+            raycastResults.Sort((a, b) =>
+            {
+                if (a.module != b.module)
+                {
+                    int byOrder = b.module.sortOrderPriority.CompareTo(a.module.sortOrderPriority);
+                    if (byOrder != 0)
+                    {
+                        return byOrder;
+                    }
+                    int byRender = b.module.renderOrderPriority.CompareTo(a.module.renderOrderPriority);
+                    if (byRender != 0)
+                    {
+                        return byRender;
+                    }
+                }
+                if (a.sortingOrder != b.sortingOrder)
+                {
+                    return b.sortingOrder.CompareTo(a.sortingOrder);
+                }
+                if (a.depth != b.depth)
+                {
+                    return b.depth.CompareTo(a.depth);
+                }
+                return a.index.CompareTo(b.index);
+            });
+        }
+
+        /// <summary>Whether the mouse (Input.mousePosition) is over a UI element.</summary>
+        public bool IsPointerOverGameObject()
+        {
+            return IsPointerOverGameObject(-1);
+        }
+
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            PointerEventData data = new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition };
+            List<RaycastResult> results = new List<RaycastResult>();
+            RaycastAll(data, results);
+            return results.Count > 0;
+        }
+
+        /// <summary>The topmost UI element at a screen point, or null (for the start).</summary>
+        public GameObject UIObjectAt(Vector2 screenPosition)
+        {
+            PointerEventData data = new PointerEventData(this) { position = screenPosition };
+            List<RaycastResult> results = new List<RaycastResult>();
+            RaycastAll(data, results);
+            return results.Count > 0 ? results[0].gameObject : null;
+        }
+        #endregion
+
+        #region Simulation (what the input module does for a user's action)
+        private static Vector2 ScreenCenter(GameObject go)
+        {
+            RectTransform rt = go.transform as RectTransform;
+            if (rt == null)
+            {
+                return go.transform.position;
+            }
+            Vector3 scale = rt.lossyScale;
+            Vector3 p = rt.position;
+            return new Vector2(p.x + (0.5f - rt.pivot.x) * rt.sizeDelta.x * scale.x, p.y + (0.5f - rt.pivot.y) * rt.sizeDelta.y * scale.y);
+        }
+
+        private static GameObject FindCommonRoot(GameObject a, GameObject b)
+        {
+            if (a == null || b == null)
+            {
+                return null;
+            }
+            for (Transform t1 = a.transform; t1 != null; t1 = t1.parent)
+            {
+                for (Transform t2 = b.transform; t2 != null; t2 = t2.parent)
+                {
+                    if (t1 == t2)
+                    {
+                        return t1.gameObject;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Moves the hover to newEnterTarget: pointer-exit to the objects left, pointer-enter to the
+        /// objects entered (the target and its parents up to the common root), as Unity's
+        /// BaseInputModule.HandlePointerExitAndEnter.
+        /// </summary>
+        private void HandlePointerExitAndEnter(PointerEventData data, GameObject newEnterTarget)
+        {
+            if (newEnterTarget == null || data.pointerEnter == null)
+            {
+                foreach (GameObject hovered in data.hovered.ToList())
+                {
+                    ExecuteEvents.Execute(hovered, data, ExecuteEvents.pointerExitHandler);
+                }
+                data.hovered.Clear();
+                if (newEnterTarget == null)
+                {
+                    data.pointerEnter = null;
+                    return;
+                }
+            }
+            if (data.pointerEnter == newEnterTarget && newEnterTarget != null)
+            {
+                return;
+            }
+            GameObject commonRoot = FindCommonRoot(data.pointerEnter, newEnterTarget);
+            if (data.pointerEnter != null)
+            {
+                for (Transform t = data.pointerEnter.transform; t != null; t = t.parent)
+                {
+                    if (commonRoot != null && commonRoot.transform == t)
+                    {
+                        break;
+                    }
+                    ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerExitHandler);
+                    data.hovered.Remove(t.gameObject);
+                }
+            }
+            data.pointerEnter = newEnterTarget;
+            for (Transform t = newEnterTarget.transform; t != null && t.gameObject != commonRoot; t = t.parent)
+            {
+                ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
+                data.hovered.Add(t.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// Whether the pointer can reach the object: it is active; if it is in a UI, every Canvas above
+        /// it is enabled, the nearest one with a GraphicRaycaster has it enabled, and no CanvasGroup
+        /// above it stops raycasts. An object outside any Canvas (a world object) is reachable when
+        /// active. why says what stops it.
+        /// </summary>
+        public static bool IsReachable(GameObject go, out string why)
+        {
+            why = null;
+            if (go == null)
+            {
+                why = "no object";
+                return false;
+            }
+            if (!go.activeInHierarchy)
+            {
+                why = "'" + go.name + "' is not active";
+                return false;
+            }
+            bool inCanvas = false;
+            GraphicRaycaster raycaster = null;
+            bool groupsDone = false;
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                Canvas canvas = t.GetComponent<Canvas>();
+                if (canvas != null)
+                {
+                    inCanvas = true;
+                    if (!canvas.enabled)
+                    {
+                        why = "its canvas '" + t.name + "' is disabled";
+                        return false;
+                    }
+                    if (raycaster == null)
+                    {
+                        raycaster = t.GetComponent<GraphicRaycaster>();
+                    }
+                }
+                if (!groupsDone)
+                {
+                    foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                    {
+                        if (group.enabled && !group.blocksRaycasts)
+                        {
+                            why = "the CanvasGroup on '" + t.name + "' does not block raycasts";
+                            return false;
+                        }
+                        if (group.enabled && group.ignoreParentGroups)
+                        {
+                            groupsDone = true;
+                        }
+                    }
+                }
+            }
+            if (inCanvas && raycaster == null)
+            {
+                why = "no GraphicRaycaster on its canvas";
+                return false;
+            }
+            if (raycaster != null && !raycaster.isActiveAndEnabled)
+            {
+                why = "the GraphicRaycaster of its canvas '" + raycaster.name + "' is disabled";
+                return false;
+            }
+            return true;
+        }
+
+        private bool CheckTarget(GameObject go, string action)
+        {
+            string why;
+            if (!IsReachable(go, out why))
+            {
+                Debug.LogWarning("EventSystem." + action + ": the user cannot reach it: " + why);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The mouse moves onto the object: pointer-enter on it and its parents (pointer-exit on what
+        /// the pointer leaves).
+        /// </summary>
+        public void PointerEnter(GameObject go)
+        {
+            if (!CheckTarget(go, "PointerEnter"))
+            {
+                return;
+            }
+            PointerEventData data = pointerData;
+            data.position = ScreenCenter(go);
+            HandlePointerExitAndEnter(data, go);
+        }
+
+        /// <summary>
+        /// The mouse leaves the object (onto its parent): pointer-exit on it and on what it holds
+        /// that was hovered.
+        /// </summary>
+        public void PointerExit(GameObject go)
+        {
+            PointerEventData data = pointerData;
+            if (go == null || data.pointerEnter == null || !data.pointerEnter.transform.IsChildOf(go.transform))
+            {
+                return;
+            }
+            Transform parent = go.transform.parent;
+            HandlePointerExitAndEnter(data, parent == null ? null : parent.gameObject);
+        }
+
+        /// <summary>The mouse leaves everything (out of the window).</summary>
+        public void PointerExit()
+        {
+            HandlePointerExitAndEnter(pointerData, null);
+        }
+
+        /// <summary>
+        /// A left click on the object: hover, pointer-down (which moves the selection as Unity does:
+        /// the previous selection is deselected, a Selectable selects itself), pointer-up, then
+        /// pointer-click on the handler found from the object up through its parents. A Button
+        /// ignores it unless active, enabled and interactable. Returns whether a click handler got it.
+        /// </summary>
+        public bool Click(GameObject go)
+        {
+            if (!CheckTarget(go, "Click"))
+            {
+                return false;
+            }
+            PointerEnter(go);
+            PointerEventData data = pointerData;
+            data.button = PointerEventData.InputButton.Left;
+            data.position = ScreenCenter(go);
+            data.eligibleForClick = true;
+            data.delta = Vector2.zero;
+            data.dragging = false;
+            data.useDragThreshold = true;
+            data.pressPosition = data.position;
+            data.pointerPressRaycast = new RaycastResult { gameObject = go, screenPosition = data.position };
+            data.pointerCurrentRaycast = data.pointerPressRaycast;
+
+            // Pointer down.
+            GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
+            if (selectHandler != m_CurrentSelected)
+            {
+                SetSelectedGameObject(null, data);
+            }
+            GameObject newPressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            if (newPressed == null)
+            {
+                newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            }
+            float time = Time.unscaledTime;
+            if (newPressed == data.lastPress && time - data.clickTime < 0.3f)
+            {
+                data.clickCount++;
+            }
+            else
+            {
+                data.clickCount = 1;
+            }
+            data.clickTime = time;
+            data.pointerPress = newPressed;
+            data.rawPointerPress = go;
+
+            // Pointer up and click.
+            bool clicked = false;
+            if (go.activeInHierarchy || data.pointerPress != null)
+            {
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                GameObject clickHandler = go.activeInHierarchy ? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) : null;
+                if (data.pointerPress == clickHandler && data.eligibleForClick && clickHandler != null)
+                {
+                    data.pointerClick = clickHandler;
+                    clicked = ExecuteEvents.Execute(clickHandler, data, ExecuteEvents.pointerClickHandler);
+                }
+            }
+            data.eligibleForClick = false;
+            data.pointerPress = null;
+            data.rawPointerPress = null;
+            return clicked;
+        }
+
+        /// <summary>Selects the object as keyboard navigation would (deselecting the previous one).</summary>
+        public void Select(GameObject go)
+        {
+            if (go == null || !go.activeInHierarchy)
+            {
+                Debug.LogWarning("EventSystem.Select: the object is missing or inactive");
+                return;
+            }
+            SetSelectedGameObject(go, pointerData);
+        }
+
+        /// <summary>Clears the selection (a click on empty space): a focused input field ends its edit.</summary>
+        public void Deselect()
+        {
+            SetSelectedGameObject(null, pointerData);
+        }
+
+        /// <summary>
+        /// Types into an input field (TMP_InputField or InputField on the object) as a user: a click
+        /// focuses it (selecting its text), then each character replaces the selection or is appended,
+        /// with the field's validation and character limit; an empty string erases the text. The
+        /// field stays focused: end with PressReturn() or Deselect(). False if the field cannot be
+        /// typed into (inactive or not interactable).
+        /// </summary>
+        public bool Type(GameObject go, string text)
+        {
+            if (!CheckTarget(go, "Type"))
+            {
+                return false;
+            }
+            TMP_InputField tmp = go.GetComponent<TMP_InputField>();
+            InputField legacy = go.GetComponent<InputField>();
+            if (tmp == null && legacy == null)
+            {
+                Debug.LogWarning("EventSystem.Type: '" + go.name + "' has no input field");
+                return false;
+            }
+            Selectable field = tmp != null ? (Selectable)tmp : legacy;
+            if (!field.IsActive() || !field.IsInteractable())
+            {
+                return false;
+            }
+            Click(go);
+            if (tmp != null)
+            {
+                if (!tmp.isFocused)
+                {
+                    return false;
+                }
+                tmp.SimulateTyping(text ?? "");
+            }
+            else
+            {
+                if (!legacy.isFocused)
+                {
+                    return false;
+                }
+                legacy.SimulateTyping(text ?? "");
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The Return key: a focused input field submits and ends its edit (a multi-line one gets a
+        /// new line); otherwise the selected object gets a submit event (a Button presses, a Toggle
+        /// toggles). The start also feeds Input with the key for the scripts that read it.
+        /// </summary>
+        public void PressReturn()
+        {
+            GameObject selected = m_CurrentSelected;
+            if (selected == null || !selected.activeInHierarchy)
+            {
+                return;
+            }
+            TMP_InputField tmp = selected.GetComponent<TMP_InputField>();
+            if (tmp != null && tmp.isFocused)
+            {
+                tmp.SimulateReturn();
+                return;
+            }
+            InputField legacy = selected.GetComponent<InputField>();
+            if (legacy != null && legacy.isFocused)
+            {
+                legacy.SimulateReturn();
+                return;
+            }
+            ExecuteEvents.Execute(selected, baseEventDataCache, ExecuteEvents.submitHandler);
+        }
+
+        /// <summary>
+        /// The Escape key on a focused input field: the edit is cancelled (the text it had when focused
+        /// comes back) and ended.
+        /// </summary>
+        public void PressEscape()
+        {
+            GameObject selected = m_CurrentSelected;
+            if (selected == null)
+            {
+                return;
+            }
+            TMP_InputField tmp = selected.GetComponent<TMP_InputField>();
+            if (tmp != null && tmp.isFocused)
+            {
+                tmp.SimulateEscape();
+                return;
+            }
+            InputField legacy = selected.GetComponent<InputField>();
+            if (legacy != null && legacy.isFocused)
+            {
+                legacy.SimulateEscape();
+                return;
+            }
+            ExecuteEvents.Execute(selected, baseEventDataCache, ExecuteEvents.cancelHandler);
+        }
+
+        /// <summary>
+        /// Opens a dropdown (TMP_Dropdown or Dropdown on the object) with a click and picks the option
+        /// at index, as a user clicking the item of the list. False if it does not open (inactive or
+        /// not interactable) or the index is out of range.
+        /// </summary>
+        public bool Pick(GameObject go, int index)
+        {
+            if (!CheckTarget(go, "Pick"))
+            {
+                return false;
+            }
+            TMP_Dropdown tmp = go.GetComponent<TMP_Dropdown>();
+            Dropdown legacy = go.GetComponent<Dropdown>();
+            if (tmp == null && legacy == null)
+            {
+                Debug.LogWarning("EventSystem.Pick: '" + go.name + "' has no dropdown");
+                return false;
+            }
+            int count = tmp != null ? tmp.options.Count : legacy.options.Count;
+            Click(go);
+            bool expanded = tmp != null ? tmp.IsExpanded : legacy.IsExpanded;
+            if (!expanded)
+            {
+                return false;
+            }
+            if (index < 0 || index >= count)
+            {
+                Debug.LogWarning("EventSystem.Pick: '" + go.name + "' has no option " + index);
+                if (tmp != null)
+                {
+                    tmp.Hide();
+                }
+                else
+                {
+                    legacy.Hide();
+                }
+                return false;
+            }
+            if (tmp != null)
+            {
+                tmp.OnSelectItem(index);
+            }
+            else
+            {
+                legacy.OnSelectItem(index);
+            }
+            return true;
+        }
+
+        /// <summary>Picks the first option whose text is optionText (see Pick(GameObject, int)).</summary>
+        public bool Pick(GameObject go, string optionText)
+        {
+            if (!CheckTarget(go, "Pick"))
+            {
+                return false;
+            }
+            TMP_Dropdown tmp = go.GetComponent<TMP_Dropdown>();
+            Dropdown legacy = go.GetComponent<Dropdown>();
+            int index = -1;
+            if (tmp != null)
+            {
+                index = tmp.options.FindIndex(o => o.text == optionText);
+            }
+            else if (legacy != null)
+            {
+                index = legacy.options.FindIndex(o => o.text == optionText);
+            }
+            if (index < 0)
+            {
+                Debug.LogWarning("EventSystem.Pick: '" + go.name + "' has no option '" + optionText + "'");
+                return false;
+            }
+            return Pick(go, index);
+        }
+        #endregion
+    }
+}

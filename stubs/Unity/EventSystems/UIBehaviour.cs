@@ -1,0 +1,80 @@
+// Stand-in for UnityEngine.EventSystems' UIBehaviour (base of the UI components) and BaseRaycaster.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void Start()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+
+        public bool IsDestroyed()
+        {
+            return this == null;
+        }
+    }
+
+    /// <summary>
+    /// A raycaster registers itself while enabled; EventSystem.RaycastAll asks each of them.
+    /// </summary>
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        internal static readonly List<BaseRaycaster> sRaycasters = new List<BaseRaycaster>();
+
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+
+        public abstract Camera eventCamera { get; }
+
+        public virtual int sortOrderPriority
+        {
+            get { return int.MinValue; }
+        }
+
+        public virtual int renderOrderPriority
+        {
+            get { return int.MinValue; }
+        }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (!sRaycasters.Contains(this))
+            {
+                sRaycasters.Add(this);
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            sRaycasters.Remove(this);
+            base.OnDisable();
+        }
+
+        public override string ToString()
+        {
+            return "Name: " + gameObject + "\neventCamera: " + eventCamera;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for Unity's UnityWebRequestMultimedia: a GET whose DownloadHandlerAudioClip turns the
+// body into an AudioClip.
+using System;
+
+namespace UnityEngine.Networking
+{
+    public static class UnityWebRequestMultimedia
+    {
+        public static UnityWebRequest GetAudioClip(string uri, AudioType audioType)
+        {
+            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAudioClip(uri, audioType), null);
+        }
+
+        public static UnityWebRequest GetAudioClip(Uri uri, AudioType audioType)
+        {
+            return new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAudioClip(uri, audioType), null);
+        }
+    }
+}

@@ -1,0 +1,908 @@
+// Stand-in for TextMesh Pro's TMP_InputField: text with validation and limit, focus, and its value/end-edit/submit/select/deselect events.
+using System;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    /// <summary>
+    /// An editable text field. Setting text fires onValueChanged when it changes. The user focuses it
+    /// with a click (selecting its text), types characters (each validated against the content type
+    /// and the character limit, firing onValueChanged), and ends the edit with Return (onSubmit then
+    /// onEndEdit) or by selecting something else (onEndEdit then onDeselect). See
+    /// EventSystem.Type/PressReturn/Deselect for the simulated user.
+    /// </summary>
+    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+
+        public enum InputType { Standard, AutoCorrect, Password }
+
+        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
+
+        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class SelectionEvent : UnityEvent<string>
+        {
+        }
+
+        [Serializable]
+        public class TextSelectionEvent : UnityEvent<string, int, int>
+        {
+        }
+
+        #region Fields
+        [SerializeField] protected RectTransform m_TextViewport;
+        [SerializeField] protected TMP_Text m_TextComponent;
+        [SerializeField] protected Graphic m_Placeholder;
+        [SerializeField] private ContentType m_ContentType = ContentType.Standard;
+        [SerializeField] private InputType m_InputType = InputType.Standard;
+        [SerializeField] private char m_AsteriskChar = '*';
+        [SerializeField] private LineType m_LineType = LineType.SingleLine;
+        [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
+        [SerializeField] private string m_RegexValue = string.Empty;
+        [SerializeField] private float m_GlobalPointSize = 14f;
+        [SerializeField] private int m_CharacterLimit;
+        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
+        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
+        [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
+        [SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
+        [SerializeField] private TextSelectionEvent m_OnTextSelection = new TextSelectionEvent();
+        [SerializeField] private TextSelectionEvent m_OnEndTextSelection = new TextSelectionEvent();
+        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private bool m_ReadOnly;
+        [SerializeField] private bool m_RichText = true;
+        [SerializeField] protected TMP_FontAsset m_GlobalFontAsset;
+        [SerializeField] protected bool m_OnFocusSelectAll = true;
+        [SerializeField] protected bool m_ResetOnDeActivation = true;
+        [SerializeField] private bool m_RestoreOriginalTextOnEscape = true;
+        [SerializeField] protected int m_LineLimit;
+
+        [NonSerialized] private OnValidateInput m_OnValidateInput;
+        [NonSerialized] private bool m_AllowInput;
+        [NonSerialized] private string m_OriginalText = "";
+        [NonSerialized] private bool m_WasCanceled;
+        // Selection inside the text: anchor and focus, as string indexes.
+        [NonSerialized] private int m_StringPosition;
+        [NonSerialized] private int m_StringSelectPosition;
+        #endregion
+
+        #region Properties
+        public string text
+        {
+            get { return m_Text; }
+            set { SetText(value); }
+        }
+
+        public bool isFocused
+        {
+            get { return m_AllowInput; }
+        }
+
+        public RectTransform textViewport
+        {
+            get { return m_TextViewport; }
+            set { m_TextViewport = value; }
+        }
+
+        public TMP_Text textComponent
+        {
+            get { return m_TextComponent; }
+            set
+            {
+                m_TextComponent = value;
+                UpdateLabel();
+            }
+        }
+
+        public Graphic placeholder
+        {
+            get { return m_Placeholder; }
+            set
+            {
+                m_Placeholder = value;
+                UpdateLabel();
+            }
+        }
+
+        public SubmitEvent onEndEdit
+        {
+            get { return m_OnEndEdit; }
+            set { m_OnEndEdit = value; }
+        }
+
+        public SubmitEvent onSubmit
+        {
+            get { return m_OnSubmit; }
+            set { m_OnSubmit = value; }
+        }
+
+        public SelectionEvent onSelect
+        {
+            get { return m_OnSelect; }
+            set { m_OnSelect = value; }
+        }
+
+        public SelectionEvent onDeselect
+        {
+            get { return m_OnDeselect; }
+            set { m_OnDeselect = value; }
+        }
+
+        public TextSelectionEvent onTextSelection
+        {
+            get { return m_OnTextSelection; }
+            set { m_OnTextSelection = value; }
+        }
+
+        public TextSelectionEvent onEndTextSelection
+        {
+            get { return m_OnEndTextSelection; }
+            set { m_OnEndTextSelection = value; }
+        }
+
+        public OnChangeEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public OnValidateInput onValidateInput
+        {
+            get { return m_OnValidateInput; }
+            set { m_OnValidateInput = value; }
+        }
+
+        /// <summary>Maximum number of characters the user can type (0: no limit).</summary>
+        public int characterLimit
+        {
+            get { return m_CharacterLimit; }
+            set
+            {
+                m_CharacterLimit = Math.Max(0, value);
+                UpdateLabel();
+            }
+        }
+
+        public float pointSize
+        {
+            get { return m_GlobalPointSize; }
+            set
+            {
+                m_GlobalPointSize = Math.Max(0f, value);
+                if (m_TextComponent != null)
+                {
+                    m_TextComponent.fontSize = m_GlobalPointSize;
+                }
+            }
+        }
+
+        public TMP_FontAsset fontAsset
+        {
+            get { return m_GlobalFontAsset; }
+            set
+            {
+                m_GlobalFontAsset = value;
+                if (m_TextComponent != null)
+                {
+                    m_TextComponent.font = value;
+                }
+            }
+        }
+
+        public bool onFocusSelectAll
+        {
+            get { return m_OnFocusSelectAll; }
+            set { m_OnFocusSelectAll = value; }
+        }
+
+        public bool resetOnDeActivation
+        {
+            get { return m_ResetOnDeActivation; }
+            set { m_ResetOnDeActivation = value; }
+        }
+
+        public bool restoreOriginalTextOnEscape
+        {
+            get { return m_RestoreOriginalTextOnEscape; }
+            set { m_RestoreOriginalTextOnEscape = value; }
+        }
+
+        public ContentType contentType
+        {
+            get { return m_ContentType; }
+            set
+            {
+                if (m_ContentType == value)
+                {
+                    return;
+                }
+                m_ContentType = value;
+                EnforceContentType();
+            }
+        }
+
+        public LineType lineType
+        {
+            get { return m_LineType; }
+            set
+            {
+                if (m_LineType == value)
+                {
+                    return;
+                }
+                m_LineType = value;
+                if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected)
+                {
+                    m_ContentType = ContentType.Custom;
+                }
+            }
+        }
+
+        public int lineLimit
+        {
+            get { return m_LineLimit; }
+            set { m_LineLimit = m_LineType == LineType.SingleLine ? 1 : value; }
+        }
+
+        public InputType inputType
+        {
+            get { return m_InputType; }
+            set
+            {
+                if (m_InputType == value)
+                {
+                    return;
+                }
+                m_InputType = value;
+                m_ContentType = ContentType.Custom;
+                UpdateLabel();
+            }
+        }
+
+        public CharacterValidation characterValidation
+        {
+            get { return m_CharacterValidation; }
+            set
+            {
+                if (m_CharacterValidation == value)
+                {
+                    return;
+                }
+                m_CharacterValidation = value;
+                m_ContentType = ContentType.Custom;
+            }
+        }
+
+        public bool readOnly
+        {
+            get { return m_ReadOnly; }
+            set { m_ReadOnly = value; }
+        }
+
+        public bool richText
+        {
+            get { return m_RichText; }
+            set
+            {
+                m_RichText = value;
+                if (m_TextComponent != null)
+                {
+                    m_TextComponent.richText = value;
+                }
+            }
+        }
+
+        public bool multiLine
+        {
+            get { return m_LineType == LineType.MultiLineNewline || m_LineType == LineType.MultiLineSubmit; }
+        }
+
+        public char asteriskChar
+        {
+            get { return m_AsteriskChar; }
+            set
+            {
+                m_AsteriskChar = value;
+                UpdateLabel();
+            }
+        }
+
+        public bool wasCanceled
+        {
+            get { return m_WasCanceled; }
+        }
+
+        public int caretPosition
+        {
+            get { return m_StringSelectPosition; }
+            set
+            {
+                m_StringPosition = ClampPos(value);
+                m_StringSelectPosition = m_StringPosition;
+            }
+        }
+
+        public int stringPosition
+        {
+            get { return caretPosition; }
+            set { caretPosition = value; }
+        }
+
+        public int selectionAnchorPosition
+        {
+            get { return m_StringPosition; }
+            set { m_StringPosition = ClampPos(value); }
+        }
+
+        public int selectionFocusPosition
+        {
+            get { return m_StringSelectPosition; }
+            set { m_StringSelectPosition = ClampPos(value); }
+        }
+
+        public int selectionStringAnchorPosition
+        {
+            get { return selectionAnchorPosition; }
+            set { selectionAnchorPosition = value; }
+        }
+
+        public int selectionStringFocusPosition
+        {
+            get { return selectionFocusPosition; }
+            set { selectionFocusPosition = value; }
+        }
+        #endregion
+
+        #region Text
+        public void SetTextWithoutNotify(string input)
+        {
+            SetText(input, false);
+        }
+
+        private void SetText(string value, bool sendCallback = true)
+        {
+            if (text == value)
+            {
+                return;
+            }
+            if (value == null)
+            {
+                value = "";
+            }
+            m_Text = value.Replace("\0", string.Empty);
+            if (m_StringPosition > m_Text.Length)
+            {
+                m_StringPosition = m_StringSelectPosition = m_Text.Length;
+            }
+            else if (m_StringSelectPosition > m_Text.Length)
+            {
+                m_StringSelectPosition = m_Text.Length;
+            }
+            UpdateLabel();
+            if (sendCallback)
+            {
+                SendOnValueChanged();
+            }
+        }
+
+        private int ClampPos(int pos)
+        {
+            return Math.Max(0, Math.Min(pos, m_Text == null ? 0 : m_Text.Length));
+        }
+
+        /// <summary>
+        /// Shows the text in the text component (asterisks for a password) and the placeholder while
+        /// the text is empty.
+        /// </summary>
+        protected void UpdateLabel()
+        {
+            string value = m_Text ?? "";
+            if (m_Placeholder != null)
+            {
+                m_Placeholder.enabled = value.Length == 0;
+            }
+            if (m_TextComponent != null)
+            {
+                m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, value.Length) : value;
+            }
+        }
+
+        public void ForceLabelUpdate()
+        {
+            UpdateLabel();
+        }
+
+        private void EnforceContentType()
+        {
+            switch (m_ContentType)
+            {
+                case ContentType.Standard:
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.None;
+                    break;
+                case ContentType.Autocorrected:
+                    m_InputType = InputType.AutoCorrect;
+                    m_CharacterValidation = CharacterValidation.None;
+                    break;
+                case ContentType.IntegerNumber:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.Integer;
+                    break;
+                case ContentType.DecimalNumber:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.Decimal;
+                    break;
+                case ContentType.Alphanumeric:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.Alphanumeric;
+                    break;
+                case ContentType.Name:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.Name;
+                    break;
+                case ContentType.EmailAddress:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Standard;
+                    m_CharacterValidation = CharacterValidation.EmailAddress;
+                    break;
+                case ContentType.Password:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Password;
+                    m_CharacterValidation = CharacterValidation.None;
+                    break;
+                case ContentType.Pin:
+                    m_LineType = LineType.SingleLine;
+                    m_InputType = InputType.Password;
+                    m_CharacterValidation = CharacterValidation.Digit;
+                    break;
+            }
+            UpdateLabel();
+        }
+        #endregion
+
+        #region Lifecycle and focus
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Text == null)
+            {
+                m_Text = string.Empty;
+            }
+            UpdateLabel();
+        }
+
+        protected override void OnDisable()
+        {
+            DeactivateInputField();
+            base.OnDisable();
+        }
+
+        /// <summary>Focuses the field (it becomes the EventSystem's selection); its text is selected.</summary>
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable())
+            {
+                return;
+            }
+            ActivateInputFieldInternal();
+        }
+
+        private void ActivateInputFieldInternal()
+        {
+            if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != gameObject && !EventSystem.current.alreadySelecting)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject);
+            }
+            if (m_AllowInput)
+            {
+                return;
+            }
+            if (m_OnFocusSelectAll)
+            {
+                m_StringPosition = m_Text.Length;
+                m_StringSelectPosition = 0;
+            }
+            else
+            {
+                m_StringPosition = m_StringSelectPosition = m_Text.Length;
+            }
+            m_AllowInput = true;
+            m_OriginalText = text;
+            m_WasCanceled = false;
+            UpdateLabel();
+        }
+
+        /// <summary>Ends the edit: the text of a cancelled edit comes back, then onEndEdit fires.</summary>
+        public void DeactivateInputField(bool clearSelection = false)
+        {
+            if (!m_AllowInput)
+            {
+                return;
+            }
+            m_AllowInput = false;
+            if (m_Placeholder != null)
+            {
+                m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
+            }
+            if (IsInteractable())
+            {
+                if (m_WasCanceled && m_RestoreOriginalTextOnEscape)
+                {
+                    text = m_OriginalText;
+                }
+                SendOnEndEdit();
+            }
+            m_StringPosition = m_StringSelectPosition = m_Text.Length;
+        }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            base.OnSelect(eventData);
+            SendOnFocus();
+            ActivateInputField();
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            DeactivateInputField();
+            base.OnDeselect(eventData);
+            SendOnFocusLost();
+        }
+
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            if (EventSystem.current != null)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+            }
+            base.OnPointerDown(eventData);
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                ActivateInputField();
+            }
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable())
+            {
+                return;
+            }
+            if (!isFocused)
+            {
+                ActivateInputField();
+            }
+            SendOnSubmit();
+        }
+        #endregion
+
+        #region Typing (what the keyboard does while the field is focused)
+        private bool hasTextSelection
+        {
+            get { return m_StringPosition != m_StringSelectPosition; }
+        }
+
+        private void DeleteSelection()
+        {
+            if (m_ReadOnly || !hasTextSelection)
+            {
+                return;
+            }
+            int start = Math.Min(m_StringPosition, m_StringSelectPosition);
+            int end = Math.Max(m_StringPosition, m_StringSelectPosition);
+            m_Text = m_Text.Remove(start, end - start);
+            m_StringPosition = m_StringSelectPosition = start;
+        }
+
+        /// <summary>The Backspace key.</summary>
+        public void Backspace()
+        {
+            if (m_ReadOnly || !m_AllowInput)
+            {
+                return;
+            }
+            if (hasTextSelection)
+            {
+                DeleteSelection();
+            }
+            else if (m_StringPosition > 0)
+            {
+                m_Text = m_Text.Remove(m_StringPosition - 1, 1);
+                m_StringPosition = m_StringSelectPosition = m_StringPosition - 1;
+            }
+            UpdateLabel();
+            SendOnValueChanged();
+        }
+
+        /// <summary>A typed character: validated, then it replaces the selection or is inserted at the caret.</summary>
+        public void Append(char input)
+        {
+            if (m_ReadOnly || !m_AllowInput)
+            {
+                return;
+            }
+            if (!multiLine && (input == '\t' || input == '\r' || input == '\n'))
+            {
+                return;
+            }
+            if (input == '\r')
+            {
+                input = '\n';
+            }
+            if (m_OnValidateInput != null)
+            {
+                input = m_OnValidateInput(text, m_StringPosition, input);
+            }
+            else if (m_CharacterValidation != CharacterValidation.None)
+            {
+                input = Validate(text, Math.Min(m_StringPosition, m_StringSelectPosition), input);
+            }
+            if (input == '\0')
+            {
+                return;
+            }
+            DeleteSelection();
+            if (m_CharacterLimit > 0 && m_Text.Length >= m_CharacterLimit)
+            {
+                UpdateLabel();
+                return;
+            }
+            m_Text = m_Text.Insert(m_StringPosition, input.ToString());
+            m_StringPosition = m_StringSelectPosition = m_StringPosition + 1;
+            UpdateLabel();
+            SendOnValueChanged();
+        }
+
+        public void Append(string input)
+        {
+            foreach (char c in input)
+            {
+                if (c >= ' ' || c == '\t' || c == '\r' || c == '\n')
+                {
+                    Append(c);
+                }
+            }
+        }
+
+        protected char Validate(string text, int pos, char ch)
+        {
+            if (!enabled)
+            {
+                return ch;
+            }
+            return ValidateChar(m_CharacterValidation, m_RegexValue, text, pos, ch, m_StringPosition, m_StringSelectPosition);
+        }
+
+        /// <summary>TextMesh Pro's character validation, shared with the legacy InputField.</summary>
+        internal static char ValidateChar(CharacterValidation validation, string regex, string text, int pos, char ch, int anchor, int focus)
+        {
+            if (validation == CharacterValidation.None)
+            {
+                return ch;
+            }
+            if (validation == CharacterValidation.Integer || validation == CharacterValidation.Decimal)
+            {
+                bool cursorBeforeDash = pos == 0 && text.Length > 0 && text[0] == '-';
+                bool selectionAtStart = anchor == 0 || focus == 0;
+                if (!cursorBeforeDash)
+                {
+                    if (ch >= '0' && ch <= '9')
+                    {
+                        return ch;
+                    }
+                    if (ch == '-' && (pos == 0 || selectionAtStart))
+                    {
+                        return ch;
+                    }
+                    if (ch == '.' && validation == CharacterValidation.Decimal && !text.Contains("."))
+                    {
+                        return ch;
+                    }
+                }
+            }
+            else if (validation == CharacterValidation.Digit)
+            {
+                if (ch >= '0' && ch <= '9')
+                {
+                    return ch;
+                }
+            }
+            else if (validation == CharacterValidation.Alphanumeric)
+            {
+                if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
+                {
+                    return ch;
+                }
+            }
+            else if (validation == CharacterValidation.Name)
+            {
+                char before = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
+                char after = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
+                if (char.IsLetter(ch))
+                {
+                    if (char.IsLower(ch) && before == ' ')
+                    {
+                        return char.ToUpper(ch);
+                    }
+                    if (char.IsUpper(ch) && before != ' ' && before != '\'')
+                    {
+                        return char.ToLower(ch);
+                    }
+                    return ch;
+                }
+                if (ch == '\'' && before != ' ' && before != '\'' && after != '\'' && !text.Contains("'"))
+                {
+                    return ch;
+                }
+                if (ch == ' ' && before != ' ' && before != '\'' && after != ' ' && after != '\'')
+                {
+                    return ch;
+                }
+            }
+            else if (validation == CharacterValidation.EmailAddress)
+            {
+                if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
+                {
+                    return ch;
+                }
+                if (ch == '@' && text.IndexOf('@') == -1)
+                {
+                    return ch;
+                }
+                if ("!#$%&'*+-/=?^_`{|}~".IndexOf(ch) != -1)
+                {
+                    return ch;
+                }
+                if (ch == '.')
+                {
+                    char before = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
+                    char after = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
+                    if (before != '.' && after != '.')
+                    {
+                        return ch;
+                    }
+                }
+            }
+            else if (validation == CharacterValidation.Regex)
+            {
+                if (Regex.IsMatch(ch.ToString(), regex))
+                {
+                    return ch;
+                }
+            }
+            return '\0';
+        }
+
+        /// <summary>
+        /// The user types text into the focused field: each character goes through Append (an empty
+        /// string is a Backspace over the selected text).
+        /// </summary>
+        public void SimulateTyping(string typed)
+        {
+            if (!m_AllowInput)
+            {
+                return;
+            }
+            if (typed.Length == 0)
+            {
+                if (hasTextSelection || m_Text.Length > 0)
+                {
+                    if (!hasTextSelection)
+                    {
+                        m_StringPosition = m_Text.Length;
+                        m_StringSelectPosition = 0;
+                    }
+                    Backspace();
+                }
+                return;
+            }
+            foreach (char c in typed)
+            {
+                Append(c);
+            }
+        }
+
+        /// <summary>
+        /// The Return key while focused: a single-line (or multi-line submit) field submits and ends the
+        /// edit; a multi-line newline field gets a new line.
+        /// </summary>
+        public void SimulateReturn()
+        {
+            if (!m_AllowInput)
+            {
+                return;
+            }
+            if (m_LineType == LineType.MultiLineNewline)
+            {
+                Append('\n');
+                return;
+            }
+            SendOnSubmit();
+            DeactivateInputField();
+        }
+
+        /// <summary>The Escape key while focused: the edit is cancelled (original text back) and ended.</summary>
+        public void SimulateEscape()
+        {
+            if (!m_AllowInput)
+            {
+                return;
+            }
+            m_WasCanceled = true;
+            DeactivateInputField();
+        }
+        #endregion
+
+        #region Events
+        private void SendOnValueChanged()
+        {
+            if (m_OnValueChanged != null)
+            {
+                m_OnValueChanged.Invoke(text);
+            }
+        }
+
+        protected void SendOnEndEdit()
+        {
+            if (m_OnEndEdit != null)
+            {
+                m_OnEndEdit.Invoke(m_Text);
+            }
+        }
+
+        protected void SendOnSubmit()
+        {
+            if (m_OnSubmit != null)
+            {
+                m_OnSubmit.Invoke(m_Text);
+            }
+        }
+
+        protected void SendOnFocus()
+        {
+            if (m_OnSelect != null)
+            {
+                m_OnSelect.Invoke(m_Text);
+            }
+        }
+
+        protected void SendOnFocusLost()
+        {
+            if (m_OnDeselect != null)
+            {
+                m_OnDeselect.Invoke(m_Text);
+            }
+        }
+        #endregion
+    }
+}

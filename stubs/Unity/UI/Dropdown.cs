@@ -1,0 +1,276 @@
+// Stand-in for UnityEngine.UI.Dropdown (the legacy dropdown): options, value with onValueChanged, caption, open/pick.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    /// <summary>
+    /// A list of options with one chosen (value). Setting value to a different index fires
+    /// onValueChanged and shows the option in the caption. A click opens the list (only when active,
+    /// enabled and interactable); picking an item sets value and closes it (EventSystem.Pick).
+    /// </summary>
+    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] private string m_Text;
+            [SerializeField] private Sprite m_Image;
+
+            public OptionData()
+            {
+            }
+
+            public OptionData(string text)
+            {
+                m_Text = text;
+            }
+
+            public OptionData(Sprite image)
+            {
+                m_Image = image;
+            }
+
+            public OptionData(string text, Sprite image)
+            {
+                m_Text = text;
+                m_Image = image;
+            }
+
+            public string text
+            {
+                get { return m_Text; }
+                set { m_Text = value; }
+            }
+
+            public Sprite image
+            {
+                get { return m_Image; }
+                set { m_Image = value; }
+            }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        #region Fields
+        [SerializeField] private RectTransform m_Template;
+        [SerializeField] private Text m_CaptionText;
+        [SerializeField] private Image m_CaptionImage;
+        [SerializeField] private Text m_ItemText;
+        [SerializeField] private Image m_ItemImage;
+        [SerializeField] private int m_Value;
+        [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
+        [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+        [SerializeField] private float m_AlphaFadeSpeed = 0.15f;
+
+        [NonSerialized] private bool m_Expanded;
+        #endregion
+
+        public RectTransform template
+        {
+            get { return m_Template; }
+            set { m_Template = value; }
+        }
+
+        public Text captionText
+        {
+            get { return m_CaptionText; }
+            set
+            {
+                m_CaptionText = value;
+                RefreshShownValue();
+            }
+        }
+
+        public Image captionImage
+        {
+            get { return m_CaptionImage; }
+            set
+            {
+                m_CaptionImage = value;
+                RefreshShownValue();
+            }
+        }
+
+        public Text itemText
+        {
+            get { return m_ItemText; }
+            set { m_ItemText = value; }
+        }
+
+        public Image itemImage
+        {
+            get { return m_ItemImage; }
+            set { m_ItemImage = value; }
+        }
+
+        public List<OptionData> options
+        {
+            get
+            {
+                if (m_Options == null)
+                {
+                    m_Options = new List<OptionData>();
+                }
+                return m_Options;
+            }
+            set
+            {
+                m_Options = value ?? new List<OptionData>();
+                RefreshShownValue();
+            }
+        }
+
+        public DropdownEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public float alphaFadeSpeed
+        {
+            get { return m_AlphaFadeSpeed; }
+            set { m_AlphaFadeSpeed = value; }
+        }
+
+        public int value
+        {
+            get { return m_Value; }
+            set { SetValue(value); }
+        }
+
+        /// <summary>Whether the list is open (after a click, until an item is picked or it is closed).</summary>
+        public bool IsExpanded
+        {
+            get { return m_Expanded; }
+        }
+
+        public void SetValueWithoutNotify(int input)
+        {
+            SetValue(input, false);
+        }
+
+        private void SetValue(int input, bool sendCallback = true)
+        {
+            if (input == m_Value || options.Count == 0)
+            {
+                return;
+            }
+            m_Value = Mathf.Clamp(input, 0, options.Count - 1);
+            RefreshShownValue();
+            if (sendCallback)
+            {
+                m_OnValueChanged.Invoke(m_Value);
+            }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            RefreshShownValue();
+        }
+
+        protected override void OnDisable()
+        {
+            m_Expanded = false;
+            base.OnDisable();
+        }
+
+        /// <summary>Shows the chosen option's text and image in the caption.</summary>
+        public void RefreshShownValue()
+        {
+            OptionData data = null;
+            if (options.Count > 0 && m_Value >= 0)
+            {
+                data = options[Mathf.Clamp(m_Value, 0, options.Count - 1)];
+            }
+            if (m_CaptionText != null)
+            {
+                m_CaptionText.text = data != null && data.text != null ? data.text : "";
+            }
+            if (m_CaptionImage != null)
+            {
+                m_CaptionImage.sprite = data == null ? null : data.image;
+                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
+            }
+        }
+
+        public void AddOptions(List<OptionData> options)
+        {
+            this.options.AddRange(options);
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<string> options)
+        {
+            foreach (string option in options)
+            {
+                this.options.Add(new OptionData(option));
+            }
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<Sprite> options)
+        {
+            foreach (Sprite option in options)
+            {
+                this.options.Add(new OptionData(option));
+            }
+            RefreshShownValue();
+        }
+
+        public void ClearOptions()
+        {
+            options.Clear();
+            m_Value = 0;
+            RefreshShownValue();
+        }
+
+        /// <summary>Opens the list, if active, enabled and interactable.</summary>
+        public void Show()
+        {
+            if (!IsActive() || !IsInteractable() || m_Expanded)
+            {
+                return;
+            }
+            m_Expanded = true;
+        }
+
+        public void Hide()
+        {
+            m_Expanded = false;
+        }
+
+        /// <summary>The user clicks the item at index in the open list: it becomes the value and the list closes.</summary>
+        public void OnSelectItem(int index)
+        {
+            if (!m_Expanded)
+            {
+                return;
+            }
+            value = index;
+            Hide();
+            Select();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            Show();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Show();
+        }
+
+        public virtual void OnCancel(BaseEventData eventData)
+        {
+            Hide();
+        }
+    }
+}

@@ -1,0 +1,215 @@
+// Stand-in for UnityEngine.UI.Selectable (interactable, selection, pointer state) and Button (onClick).
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    /// <summary>
+    /// Base of the widgets the user can interact with. A click on an interactable Selectable selects
+    /// it in the EventSystem; a non-interactable one ignores the user.
+    /// </summary>
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    {
+        public enum Transition { None, ColorTint, SpriteSwap, Animation }
+
+        #region Fields
+        [SerializeField] private Transition m_Transition = Transition.ColorTint;
+        [SerializeField] private bool m_Interactable = true;
+        [SerializeField] private Graphic m_TargetGraphic;
+
+        [NonSerialized] private bool m_IsPointerInside;
+        [NonSerialized] private bool m_IsPointerDown;
+        [NonSerialized] private bool m_HasSelection;
+        #endregion
+
+        public Transition transition
+        {
+            get { return m_Transition; }
+            set { m_Transition = value; }
+        }
+
+        /// <summary>
+        /// The graphic the transitions act on; as the Editor does when the component is added, it
+        /// defaults to the Graphic on the same object.
+        /// </summary>
+        public Graphic targetGraphic
+        {
+            get
+            {
+                if (ReferenceEquals(m_TargetGraphic, null) && gameObject != null)
+                {
+                    m_TargetGraphic = GetComponent<Graphic>();
+                }
+                return m_TargetGraphic;
+            }
+            set { m_TargetGraphic = value; }
+        }
+
+        public Image image
+        {
+            get { return targetGraphic as Image; }
+            set { m_TargetGraphic = value; }
+        }
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set
+            {
+                if (m_Interactable == value)
+                {
+                    return;
+                }
+                m_Interactable = value;
+                if (!m_Interactable && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+                {
+                    EventSystem.current.SetSelectedGameObject(null);
+                }
+            }
+        }
+
+        /// <summary>Interactable, and no enclosing CanvasGroup forbids interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            return m_Interactable && GroupsAllowInteraction(transform);
+        }
+
+        internal static bool GroupsAllowInteraction(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && !group.interactable)
+                    {
+                        return false;
+                    }
+                    if (group.enabled && group.ignoreParentGroups)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return true;
+        }
+
+        protected bool isPointerInside
+        {
+            get { return m_IsPointerInside; }
+        }
+
+        protected bool isPointerDown
+        {
+            get { return m_IsPointerDown; }
+        }
+
+        protected bool hasSelection
+        {
+            get { return m_HasSelection; }
+        }
+
+        protected override void OnDisable()
+        {
+            m_IsPointerInside = false;
+            m_IsPointerDown = false;
+            m_HasSelection = false;
+            base.OnDisable();
+        }
+
+        /// <summary>Selects this widget in the EventSystem (deselecting the previous one).</summary>
+        public virtual void Select()
+        {
+            if (EventSystem.current == null || EventSystem.current.alreadySelecting)
+            {
+                return;
+            }
+            EventSystem.current.SetSelectedGameObject(gameObject);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            if (IsInteractable() && EventSystem.current != null)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+            }
+            m_IsPointerDown = true;
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            m_IsPointerDown = false;
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+            m_IsPointerInside = true;
+        }
+
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+            m_IsPointerInside = false;
+        }
+
+        public virtual void OnSelect(BaseEventData eventData)
+        {
+            m_HasSelection = true;
+        }
+
+        public virtual void OnDeselect(BaseEventData eventData)
+        {
+            m_HasSelection = false;
+        }
+    }
+
+    /// <summary>
+    /// A button: a left click or a submit (Return while selected) invokes onClick, only when it is
+    /// active, enabled and interactable.
+    /// </summary>
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+
+        private void Press()
+        {
+            if (!IsActive() || !IsInteractable())
+            {
+                return;
+            }
+            m_OnClick.Invoke();
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Press();
+        }
+    }
+}

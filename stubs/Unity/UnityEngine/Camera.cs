@@ -1,0 +1,253 @@
+// Stand-in for Unity's Camera (UnityEngine.CoreModule): the projection between the screen and the world, from the
+// camera's transform, field of view and the screen (or target texture) size. Nothing is rendered.
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags
+    {
+        Skybox = 1,
+        Color = 2,
+        SolidColor = 2,
+        Depth = 3,
+        Nothing = 4,
+    }
+
+    public class Camera : Behaviour
+    {
+        [SerializeField] private float m_FieldOfView = 60f;
+        [SerializeField] private float m_NearClipPlane = 0.3f;
+        [SerializeField] private float m_FarClipPlane = 1000f;
+        [SerializeField] private bool m_Orthographic;
+        [SerializeField] private float m_OrthographicSize = 5f;
+        [SerializeField] private float m_Depth;
+        [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
+        [SerializeField] private Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+        [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        [SerializeField] private int m_CullingMask = -1;
+        [SerializeField] private RenderTexture m_TargetTexture;
+        [NonSerialized] private float m_Aspect = -1f;
+
+        /// <summary>
+        /// As in Unity: the first enabled camera, on an active GameObject, tagged "MainCamera" (in creation order);
+        /// null when there is none. Untagged cameras are never the main camera.
+        /// </summary>
+        public static Camera main
+        {
+            get
+            {
+                return Engine.AllComponents().OfType<Camera>()
+                    .FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.CompareTag("MainCamera"));
+            }
+        }
+
+        /// <summary>The enabled cameras on active GameObjects.</summary>
+        public static Camera[] allCameras
+        {
+            get { return Engine.AllComponents().OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); }
+        }
+
+        public static int allCamerasCount
+        {
+            get { return allCameras.Length; }
+        }
+
+        /// <summary>Vertical field of view in degrees.</summary>
+        public float fieldOfView
+        {
+            get { return m_FieldOfView; }
+            set { m_FieldOfView = Mathf.Clamp(value, 0.00001f, 179f); }
+        }
+
+        public float nearClipPlane
+        {
+            get { return m_NearClipPlane; }
+            set { m_NearClipPlane = value; }
+        }
+
+        public float farClipPlane
+        {
+            get { return m_FarClipPlane; }
+            set { m_FarClipPlane = value; }
+        }
+
+        public bool orthographic
+        {
+            get { return m_Orthographic; }
+            set { m_Orthographic = value; }
+        }
+
+        public float orthographicSize
+        {
+            get { return m_OrthographicSize; }
+            set { m_OrthographicSize = value; }
+        }
+
+        public float depth
+        {
+            get { return m_Depth; }
+            set { m_Depth = value; }
+        }
+
+        /// <summary>The part of the screen the camera draws to, in 0..1.</summary>
+        public Rect rect
+        {
+            get { return m_Rect; }
+            set { m_Rect = value; }
+        }
+
+        public Color backgroundColor
+        {
+            get { return m_BackgroundColor; }
+            set { m_BackgroundColor = value; }
+        }
+
+        public CameraClearFlags clearFlags
+        {
+            get { return m_ClearFlags; }
+            set { m_ClearFlags = value; }
+        }
+
+        public int cullingMask
+        {
+            get { return m_CullingMask; }
+            set { m_CullingMask = value; }
+        }
+
+        public RenderTexture targetTexture
+        {
+            get { return m_TargetTexture; }
+            set { m_TargetTexture = value; }
+        }
+
+        /// <summary>The rectangle in pixels of the screen (or of the target texture) the camera draws to.</summary>
+        public Rect pixelRect
+        {
+            get
+            {
+                float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
+                float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
+                return new Rect(m_Rect.x * w, m_Rect.y * h, m_Rect.width * w, m_Rect.height * h);
+            }
+            set
+            {
+                float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
+                float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
+                m_Rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
+            }
+        }
+
+        public int pixelWidth { get { return (int)pixelRect.width; } }
+        public int pixelHeight { get { return (int)pixelRect.height; } }
+
+        /// <summary>Width over height of pixelRect, unless set.</summary>
+        public float aspect
+        {
+            get
+            {
+                if (m_Aspect > 0f)
+                {
+                    return m_Aspect;
+                }
+                Rect r = pixelRect;
+                return r.height > 0f ? r.width / r.height : 1f;
+            }
+            set { m_Aspect = value; }
+        }
+
+        public void ResetAspect()
+        {
+            m_Aspect = -1f;
+        }
+
+        /// <summary>Draws the scene in Unity; nothing is drawn here.</summary>
+        public void Render()
+        {
+        }
+
+        // ---------------------------------------------------------------- projections
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            Rect r = pixelRect;
+            return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z);
+        }
+
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            Rect r = pixelRect;
+            return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z);
+        }
+
+        /// <summary>A point of the view, in camera space, at distance depth in front of the camera; viewport in 0..1.</summary>
+        private Vector3 ViewportToCameraSpace(float vx, float vy, float depth)
+        {
+            float nx = vx * 2f - 1f;
+            float ny = vy * 2f - 1f;
+            if (m_Orthographic)
+            {
+                return new Vector3(nx * m_OrthographicSize * aspect, ny * m_OrthographicSize, depth);
+            }
+            float tan = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
+            return new Vector3(nx * tan * aspect * depth, ny * tan * depth, depth);
+        }
+
+        /// <summary>The ray from the near plane through a viewport point (0..1 across the camera's rectangle).</summary>
+        public Ray ViewportPointToRay(Vector3 position)
+        {
+            Transform t = transform;
+            Quaternion rot = t.rotation;
+            Vector3 near = ViewportToCameraSpace(position.x, position.y, m_NearClipPlane);
+            Vector3 origin = t.position + rot * near;
+            Vector3 direction = m_Orthographic ? rot * Vector3.forward : rot * near;
+            return new Ray(origin, direction);
+        }
+
+        /// <summary>The ray from the near plane through a screen point in pixels (origin bottom-left).</summary>
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            return ViewportPointToRay(ScreenToViewportPoint(position));
+        }
+
+        /// <summary>x, y in 0..1 across the view; z is the distance in front of the camera along its forward axis.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Transform t = transform;
+            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
+            float nx, ny;
+            if (m_Orthographic)
+            {
+                nx = local.x / (m_OrthographicSize * aspect);
+                ny = local.y / m_OrthographicSize;
+            }
+            else
+            {
+                float tan = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
+                float z = Math.Abs(local.z) < 1e-7f ? 1e-7f : local.z;
+                nx = local.x / (z * tan * aspect);
+                ny = local.y / (z * tan);
+            }
+            return new Vector3((nx + 1f) * 0.5f, (ny + 1f) * 0.5f, local.z);
+        }
+
+        /// <summary>Pixels (origin bottom-left); z is the distance in front of the camera.</summary>
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            return ViewportToScreenPoint(WorldToViewportPoint(position));
+        }
+
+        /// <summary>The world point at viewport (x, y) and distance z in front of the camera.</summary>
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            Transform t = transform;
+            return t.position + t.rotation * ViewportToCameraSpace(position.x, position.y, position.z);
+        }
+
+        /// <summary>The world point at screen pixel (x, y) and distance z in front of the camera.</summary>
+        public Vector3 ScreenToWorldPoint(Vector3 position)
+        {
+            return ViewportToWorldPoint(ScreenToViewportPoint(position));
+        }
+    }
+}

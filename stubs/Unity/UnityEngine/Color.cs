@@ -1,0 +1,349 @@
+// Stand-in for Unity's colour types (UnityEngine.CoreModule: Color, Color32, ColorUtility).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Color : IEquatable<Color>
+    {
+        public float r;
+        public float g;
+        public float b;
+        public float a;
+
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public Color(float r, float g, float b)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            a = 1f;
+        }
+
+        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
+        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
+        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
+        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
+        public static Color yellow { get { return new Color(1f, 0.9215686f, 0.01568628f, 1f); } }
+        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
+        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
+        public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+        public float grayscale { get { return 0.299f * r + 0.587f * g + 0.114f * b; } }
+        public float maxColorComponent { get { return Math.Max(Math.Max(r, g), b); } }
+
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return r;
+                    case 1: return g;
+                    case 2: return b;
+                    case 3: return a;
+                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: r = value; break;
+                    case 1: g = value; break;
+                    case 2: b = value; break;
+                    case 3: a = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
+                }
+            }
+        }
+
+        public static Color Lerp(Color a, Color b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return LerpUnclamped(a, b, t);
+        }
+
+        public static Color LerpUnclamped(Color a, Color b, float t)
+        {
+            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+        }
+
+        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
+        {
+            float max = Math.Max(rgbColor.r, Math.Max(rgbColor.g, rgbColor.b));
+            float min = Math.Min(rgbColor.r, Math.Min(rgbColor.g, rgbColor.b));
+            float delta = max - min;
+            V = max;
+            S = max > 0f ? delta / max : 0f;
+            if (delta <= 0f)
+            {
+                H = 0f;
+                return;
+            }
+            float h;
+            if (max == rgbColor.r)
+            {
+                h = (rgbColor.g - rgbColor.b) / delta;
+            }
+            else if (max == rgbColor.g)
+            {
+                h = 2f + (rgbColor.b - rgbColor.r) / delta;
+            }
+            else
+            {
+                h = 4f + (rgbColor.r - rgbColor.g) / delta;
+            }
+            h /= 6f;
+            if (h < 0f)
+            {
+                h += 1f;
+            }
+            H = h;
+        }
+
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            return HSVToRGB(H, S, V, true);
+        }
+
+        public static Color HSVToRGB(float H, float S, float V, bool hdr)
+        {
+            Color white = Color.white;
+            if (S == 0f)
+            {
+                white.r = V;
+                white.g = V;
+                white.b = V;
+                return white;
+            }
+            if (V == 0f)
+            {
+                white.r = 0f;
+                white.g = 0f;
+                white.b = 0f;
+                return white;
+            }
+            float h = H * 6f;
+            int sector = (int)Math.Floor(h);
+            float f = h - sector;
+            float p = V * (1f - S);
+            float q = V * (1f - S * f);
+            float t = V * (1f - S * (1f - f));
+            switch (((sector % 6) + 6) % 6)
+            {
+                case 0: white.r = V; white.g = t; white.b = p; break;
+                case 1: white.r = q; white.g = V; white.b = p; break;
+                case 2: white.r = p; white.g = V; white.b = t; break;
+                case 3: white.r = p; white.g = q; white.b = V; break;
+                case 4: white.r = t; white.g = p; white.b = V; break;
+                default: white.r = V; white.g = p; white.b = q; break;
+            }
+            if (!hdr)
+            {
+                white.r = Mathf.Clamp01(white.r);
+                white.g = Mathf.Clamp01(white.g);
+                white.b = Mathf.Clamp01(white.b);
+            }
+            return white;
+        }
+
+        public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+        public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
+        public static Color operator *(Color a, float b) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
+        public static Color operator *(float b, Color a) { return new Color(a.r * b, a.g * b, a.b * b, a.a * b); }
+        public static Color operator /(Color a, float b) { return new Color(a.r / b, a.g / b, a.b / b, a.a / b); }
+
+        public static bool operator ==(Color lhs, Color rhs) { return (Vector4)lhs == (Vector4)rhs; }
+        public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
+
+        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
+        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
+
+        public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
+        public override bool Equals(object other) { return other is Color c && Equals(c); }
+        public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+        }
+    }
+
+    [Serializable]
+    public struct Color32 : IEquatable<Color32>
+    {
+        public byte r;
+        public byte g;
+        public byte b;
+        public byte a;
+
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+
+        public static implicit operator Color32(Color c)
+        {
+            return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
+        }
+
+        public static implicit operator Color(Color32 c)
+        {
+            return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        }
+
+        internal static byte ToByte(float f)
+        {
+            return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+        }
+
+        public static Color32 Lerp(Color32 a, Color32 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color32(
+                (byte)(a.r + (b.r - a.r) * t),
+                (byte)(a.g + (b.g - a.g) * t),
+                (byte)(a.b + (b.b - a.b) * t),
+                (byte)(a.a + (b.a - a.a) * t));
+        }
+
+        public bool Equals(Color32 other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
+        public override bool Equals(object other) { return other is Color32 c && Equals(c); }
+        public override int GetHashCode() { return r | (g << 8) | (b << 16) | (a << 24); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "RGBA({0}, {1}, {2}, {3})", r, g, b, a);
+        }
+    }
+
+    public static class ColorUtility
+    {
+        // The colour names Unity's parser knows.
+        private static readonly Dictionary<string, Color32> sNamed = new Dictionary<string, Color32>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "red", new Color32(255, 0, 0, 255) },
+            { "cyan", new Color32(0, 255, 255, 255) },
+            { "blue", new Color32(0, 0, 255, 255) },
+            { "darkblue", new Color32(0, 0, 160, 255) },
+            { "lightblue", new Color32(173, 216, 230, 255) },
+            { "purple", new Color32(128, 0, 128, 255) },
+            { "yellow", new Color32(255, 255, 0, 255) },
+            { "lime", new Color32(0, 255, 0, 255) },
+            { "fuchsia", new Color32(255, 0, 255, 255) },
+            { "white", new Color32(255, 255, 255, 255) },
+            { "silver", new Color32(192, 192, 192, 255) },
+            { "grey", new Color32(128, 128, 128, 255) },
+            { "gray", new Color32(128, 128, 128, 255) },
+            { "black", new Color32(0, 0, 0, 255) },
+            { "orange", new Color32(255, 165, 0, 255) },
+            { "brown", new Color32(165, 42, 42, 255) },
+            { "maroon", new Color32(128, 0, 0, 255) },
+            { "green", new Color32(0, 128, 0, 255) },
+            { "olive", new Color32(128, 128, 0, 255) },
+            { "navy", new Color32(0, 0, 128, 255) },
+            { "teal", new Color32(0, 128, 128, 255) },
+            { "aqua", new Color32(0, 255, 255, 255) },
+            { "magenta", new Color32(255, 0, 255, 255) },
+        };
+
+        /// <summary>
+        /// Accepts "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" and the colour names; hexadecimal needs the '#', as in Unity.
+        /// On failure it returns false and the colour is opaque black.
+        /// </summary>
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(0f, 0f, 0f, 1f);
+            if (string.IsNullOrEmpty(htmlString))
+            {
+                return false;
+            }
+            if (htmlString[0] != '#')
+            {
+                if (sNamed.TryGetValue(htmlString, out Color32 named))
+                {
+                    color = named;
+                    return true;
+                }
+                return false;
+            }
+
+            string hex = htmlString.Substring(1);
+            foreach (char c in hex)
+            {
+                if (!Uri.IsHexDigit(c))
+                {
+                    return false;
+                }
+            }
+            byte r, g, b, a = 255;
+            switch (hex.Length)
+            {
+                case 3:
+                case 4:
+                    r = Nibble(hex[0]);
+                    g = Nibble(hex[1]);
+                    b = Nibble(hex[2]);
+                    if (hex.Length == 4)
+                    {
+                        a = Nibble(hex[3]);
+                    }
+                    break;
+                case 6:
+                case 8:
+                    r = Byte(hex, 0);
+                    g = Byte(hex, 2);
+                    b = Byte(hex, 4);
+                    if (hex.Length == 8)
+                    {
+                        a = Byte(hex, 6);
+                    }
+                    break;
+                default:
+                    return false;
+            }
+            color = new Color32(r, g, b, a);
+            return true;
+        }
+
+        private static byte Nibble(char c)
+        {
+            int v = Convert.ToInt32(c.ToString(), 16);
+            return (byte)(v * 17);
+        }
+
+        private static byte Byte(string s, int index)
+        {
+            return byte.Parse(s.Substring(index, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+        }
+
+        public static string ToHtmlStringRGB(Color color)
+        {
+            Color32 c = color;
+            return string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
+        }
+
+        public static string ToHtmlStringRGBA(Color color)
+        {
+            Color32 c = color;
+            return string.Format(CultureInfo.InvariantCulture, "{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
+        }
+    }
+}

@@ -1,0 +1,309 @@
+// Stand-in for Unity's rendering objects (UnityEngine.CoreModule: Shader, Material, Renderer, MeshRenderer).
+// Nothing is drawn: materials keep their properties (textures, colours, numbers) so that the program and the
+// tests can read what a renderer would show.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> sShaders = new Dictionary<string, Shader>();
+
+        private Shader(string name)
+        {
+            this.name = name;
+        }
+
+        /// <summary>The shader of that name ("Standard", "Unlit/Texture", ...). Any name is found here, as no build strips shaders.</summary>
+        public static Shader Find(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return null;
+            }
+            lock (sShaders)
+            {
+                if (!sShaders.TryGetValue(name, out Shader shader) || shader == null)
+                {
+                    shader = new Shader(name);
+                    sShaders[name] = shader;
+                }
+                return shader;
+            }
+        }
+
+        public static int PropertyToID(string name)
+        {
+            return name == null ? 0 : name.GetHashCode();
+        }
+
+        public bool isSupported { get { return true; } }
+    }
+
+    public class Material : Object
+    {
+        [SerializeField] private Shader m_Shader;
+        [SerializeField] private int m_RenderQueue = -1;
+        [NonSerialized] private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+        [NonSerialized] private Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+        [NonSerialized] private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        [NonSerialized] private Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
+        [NonSerialized] private Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
+        [NonSerialized] private Dictionary<string, Vector2> m_TextureOffsets = new Dictionary<string, Vector2>();
+        [NonSerialized] private HashSet<string> m_Keywords = new HashSet<string>();
+        // The renderer that made this material as its own copy (Renderer.material), if any.
+        [NonSerialized] internal Renderer mInstanceOwner;
+
+        public Material(Shader shader)
+        {
+            m_Shader = shader;
+            name = "";
+            m_Colors["_Color"] = Color.white;
+        }
+
+        /// <summary>A copy of source, with its own property values.</summary>
+        public Material(Material source)
+        {
+            if (source == null)
+            {
+                throw new ArgumentNullException(nameof(source));
+            }
+            name = source.name;
+            CopyPropertiesFromMaterial(source);
+        }
+
+        public Shader shader
+        {
+            get { return m_Shader; }
+            set { m_Shader = value; }
+        }
+
+        public int renderQueue
+        {
+            get { return m_RenderQueue; }
+            set { m_RenderQueue = value; }
+        }
+
+        public Texture mainTexture
+        {
+            get { return GetTexture("_MainTex"); }
+            set { SetTexture("_MainTex", value); }
+        }
+
+        public Vector2 mainTextureScale
+        {
+            get { return GetTextureScale("_MainTex"); }
+            set { SetTextureScale("_MainTex", value); }
+        }
+
+        public Vector2 mainTextureOffset
+        {
+            get { return GetTextureOffset("_MainTex"); }
+            set { SetTextureOffset("_MainTex", value); }
+        }
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public void CopyPropertiesFromMaterial(Material mat)
+        {
+            m_Shader = mat.m_Shader;
+            m_RenderQueue = mat.m_RenderQueue;
+            m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
+            m_Colors = new Dictionary<string, Color>(mat.m_Colors);
+            m_Floats = new Dictionary<string, float>(mat.m_Floats);
+            m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
+            m_TextureScales = new Dictionary<string, Vector2>(mat.m_TextureScales);
+            m_TextureOffsets = new Dictionary<string, Vector2>(mat.m_TextureOffsets);
+            m_Keywords = new HashSet<string>(mat.m_Keywords);
+        }
+
+        public bool HasProperty(string name)
+        {
+            return m_Textures.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name);
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            m_Textures[name] = value;
+        }
+
+        public Texture GetTexture(string name)
+        {
+            return m_Textures.TryGetValue(name, out Texture t) && t != null ? t : null;
+        }
+
+        public void SetTextureScale(string name, Vector2 value)
+        {
+            m_TextureScales[name] = value;
+        }
+
+        public Vector2 GetTextureScale(string name)
+        {
+            return m_TextureScales.TryGetValue(name, out Vector2 v) ? v : Vector2.one;
+        }
+
+        public void SetTextureOffset(string name, Vector2 value)
+        {
+            m_TextureOffsets[name] = value;
+        }
+
+        public Vector2 GetTextureOffset(string name)
+        {
+            return m_TextureOffsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
+        }
+
+        public void SetColor(string name, Color value)
+        {
+            m_Colors[name] = value;
+        }
+
+        public Color GetColor(string name)
+        {
+            return m_Colors.TryGetValue(name, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            m_Floats[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            return m_Floats.TryGetValue(name, out float f) ? f : 0f;
+        }
+
+        public void SetInt(string name, int value)
+        {
+            m_Floats[name] = value;
+        }
+
+        public int GetInt(string name)
+        {
+            return (int)GetFloat(name);
+        }
+
+        public void SetVector(string name, Vector4 value)
+        {
+            m_Vectors[name] = value;
+        }
+
+        public Vector4 GetVector(string name)
+        {
+            return m_Vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero;
+        }
+
+        public void EnableKeyword(string keyword)
+        {
+            m_Keywords.Add(keyword);
+        }
+
+        public void DisableKeyword(string keyword)
+        {
+            m_Keywords.Remove(keyword);
+        }
+
+        public bool IsKeywordEnabled(string keyword)
+        {
+            return m_Keywords.Contains(keyword);
+        }
+    }
+
+    /// <summary>Draws its GameObject with materials (here: holds them). Renderer is a Component with its own enabled flag, as in Unity.</summary>
+    public class Renderer : Component
+    {
+        [SerializeField] private bool m_Enabled = true;
+        [SerializeField] private Material[] m_Materials = new Material[0];
+        [SerializeField] private int m_SortingOrder;
+
+        public bool enabled
+        {
+            get { return m_Enabled; }
+            set { m_Enabled = value; }
+        }
+
+        /// <summary>Enabled, on an active GameObject (nothing is culled here).</summary>
+        public bool isVisible
+        {
+            get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; }
+        }
+
+        public int sortingOrder
+        {
+            get { return m_SortingOrder; }
+            set { m_SortingOrder = value; }
+        }
+
+        public Material sharedMaterial
+        {
+            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
+            set
+            {
+                Material[] copy = m_Materials.Length > 0 ? (Material[])m_Materials.Clone() : new Material[1];
+                copy[0] = value;
+                m_Materials = copy;
+            }
+        }
+
+        public Material[] sharedMaterials
+        {
+            get { return (Material[])m_Materials.Clone(); }
+            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
+        }
+
+        /// <summary>
+        /// The renderer's own copy of its first material, made on first use as Unity does, so that changing it
+        /// changes this object only. Assigning a material makes the next read copy it again.
+        /// </summary>
+        public Material material
+        {
+            get
+            {
+                if (m_Materials.Length == 0 || m_Materials[0] == null)
+                {
+                    return null;
+                }
+                return OwnCopy(0);
+            }
+            set { sharedMaterial = value; }
+        }
+
+        public Material[] materials
+        {
+            get
+            {
+                Material[] result = new Material[m_Materials.Length];
+                for (int i = 0; i < result.Length; i++)
+                {
+                    result[i] = m_Materials[i] == null ? null : OwnCopy(i);
+                }
+                return result;
+            }
+            set { sharedMaterials = value; }
+        }
+
+        private Material OwnCopy(int index)
+        {
+            Material current = m_Materials[index];
+            if (ReferenceEquals(current.mInstanceOwner, this))
+            {
+                return current;
+            }
+            Material copy = new Material(current);
+            copy.name = current.name + " (Instance)";
+            copy.mInstanceOwner = this;
+            Material[] array = (Material[])m_Materials.Clone();
+            array[index] = copy;
+            m_Materials = array;
+            return copy;
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+}

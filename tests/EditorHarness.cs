@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using MySql;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Starts the editor as the start program does, on fresh data (database, files, settings folder),
+/// and acts on it through the same typed actions a person uses.
+/// </summary>
+public static class EditorHarness
+{
+    public static readonly string Repo = FindRepo();
+
+    private static string FindRepo()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (dir != null && !File.Exists(Path.Combine(dir, "stubs", "server", "services.sh")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        return dir;
+    }
+
+    /// <summary>
+    /// Reloads the database and the files root, then builds the scene on an empty data folder.
+    /// </summary>
+    public static Scene Start(bool freshData = true)
+    {
+        if (freshData)
+        {
+            Services("reset");
+        }
+        Engine.Reset(MySqlHandler.Get != null ? MySqlHandler.Get.gameObject : null);
+        Ui.Forget();
+        SFB.StandaloneFileBrowser.Reset();
+        RTG.RTGizmosEngine.Reset();
+        Application.OpenedUrls.Clear();
+        Settings settings = new Settings();
+        if (freshData && Directory.Exists(settings.DataFolder))
+        {
+            Directory.Delete(settings.DataFolder, true);
+        }
+        Scene scene = Scene.Build(settings);
+        Assert.True(UserActions.Until(() => Widgets.Find("LoginPanel") != null));
+        return scene;
+    }
+
+    public static void Services(string command)
+    {
+        Process process = Process.Start(new ProcessStartInfo("bash", Path.Combine(Repo, "stubs", "server", "services.sh") + " " + command)
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        });
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+    }
+
+    /// <summary>
+    /// Does the typed action and fails the test when the editor refuses it.
+    /// </summary>
+    public static void Do(string line)
+    {
+        string answer = UserActions.Do(line);
+        Assert.True(answer == "", line + ": " + answer);
+    }
+
+    public static string Show()
+    {
+        return UserActions.Do("show");
+    }
+
+    /// <summary>
+    /// Runs the editor until the screen shows the text.
+    /// </summary>
+    public static string WaitFor(string text, float seconds = 20f)
+    {
+        UserActions.Until(() => Show().Contains(text), seconds);
+        string screen = Show();
+        Assert.True(screen.Contains(text), "waited for \"" + text + "\", the screen shows:\n" + screen);
+        return screen;
+    }
+
+    public static string SignIn(string login = "admin", string password = "admin-pass")
+    {
+        Do("type Login " + login);
+        Do("type Pwd " + password);
+        Do("click Btn");
+        return Show();
+    }
+}
