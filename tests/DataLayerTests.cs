@@ -39,12 +39,12 @@ public class DataLayerTests : System.IDisposable
         mPhp.Body = " 42\n";
         string id = null;
         bool error = true;
-        Assert.True(mHandler.SaveData(new List<string> { "t.a", "t.b" }, new List<string> { "x\"y\\z", null, "3", "4" }, "t", (r, e) => { id = r; error = e; }));
+        Assert.True(mHandler.SaveData(new List<string> { "t.a", "t.b", "t.c" }, new List<string> { "x\"y\\z", null, "2", "3", "4", "5" }, "t", (r, e) => { id = r; error = e; }));
         Pump(() => id != null);
 
         Assert.Equal("Insert", mPhp.Form["Request"]);
-        Assert.Equal("(t.a,t.b)", mPhp.Form["Columns"]);
-        Assert.Equal("(\"x\\\"y\\\\z\",null),(\"3\",\"4\")", mPhp.Form["Values"]);
+        Assert.Equal("(t.a,t.b,t.c)", mPhp.Form["Columns"]);
+        Assert.Equal("(\"x\\\"y\\\\z\",null,\"2\"),(\"3\",\"4\",\"5\")", mPhp.Form["Values"]);
         Assert.Equal("t", mPhp.Form["Table"]);
         Assert.False(error);
         Assert.Equal(42, int.Parse(id));

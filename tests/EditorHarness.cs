@@ -13,6 +13,11 @@ public static class EditorHarness
 {
     public static readonly string Repo = FindRepo();
 
+    /// <summary>
+    /// The folder that the FTP server writes and the server stand-in serves.
+    /// </summary>
+    public static readonly string FilesRoot = Path.Combine(Environment.GetEnvironmentVariable("VR_STATE") ?? "/tmp/vr-editor", "files");
+
     private static string FindRepo()
     {
         string dir = AppContext.BaseDirectory;
@@ -26,7 +31,21 @@ public static class EditorHarness
     /// <summary>
     /// Reloads the database and the files root, then builds the scene on an empty data folder.
     /// </summary>
-    public static Scene Start(bool freshData = true)
+    public static Scene Start()
+    {
+        return Build(true);
+    }
+
+    /// <summary>
+    /// Quits and starts the editor again on the same data, as a person would.
+    /// </summary>
+    public static Scene Restart()
+    {
+        UnityEngine.Engine.Quit();
+        return Build(false);
+    }
+
+    private static Scene Build(bool freshData)
     {
         if (freshData)
         {
@@ -44,6 +63,7 @@ public static class EditorHarness
         }
         Scene scene = Scene.Build(settings);
         Assert.True(UserActions.Until(() => Widgets.Find("LoginPanel") != null));
+        UserActions.Wait(0.1f);
         return scene;
     }
 

@@ -13,7 +13,7 @@ public class ServerTests
 {
     private static (DataManager.eStatusData, string) LoadUser(string login, string password)
     {
-        EditorHarness.Start(false);
+        EditorHarness.Start();
         DataManager.eStatusData last = DataManager.eStatusData.NOT_START;
         string code = null;
         DataManager.Get.OnChangeStatusLoadingData.AddListener((status, msg) => { last = status; code = msg; });

@@ -42,40 +42,5 @@ namespace HSVPicker
                 onHSVChanged.Invoke(h, s, v);
             }
         }
-
-        public float H
-        {
-            get
-            {
-                float h, s, v;
-                Color.RGBToHSV(m_Color, out h, out s, out v);
-                return h;
-            }
-        }
-
-        public float S
-        {
-            get
-            {
-                float h, s, v;
-                Color.RGBToHSV(m_Color, out h, out s, out v);
-                return s;
-            }
-        }
-
-        public float V
-        {
-            get
-            {
-                float h, s, v;
-                Color.RGBToHSV(m_Color, out h, out s, out v);
-                return v;
-            }
-        }
-
-        public float R { get { return m_Color.r; } }
-        public float G { get { return m_Color.g; } }
-        public float B { get { return m_Color.b; } }
-        public float A { get { return m_Color.a; } }
     }
 }

@@ -13,27 +13,12 @@ namespace RTG
     /// <summary>Ids of the gizmo handles the code tests.</summary>
     public static class GizmoHandleId
     {
-        public static int None { get { return 0; } }
         public static int PXSlider { get { return 1; } }
-        public static int NXSlider { get { return 2; } }
         public static int PYSlider { get { return 3; } }
-        public static int NYSlider { get { return 4; } }
-        public static int PZSlider { get { return 5; } }
-        public static int NZSlider { get { return 6; } }
         public static int PXCap { get { return 7; } }
-        public static int NXCap { get { return 8; } }
         public static int PYCap { get { return 9; } }
-        public static int NYCap { get { return 10; } }
-        public static int PZCap { get { return 11; } }
-        public static int NZCap { get { return 12; } }
         public static int XYDblSlider { get { return 13; } }
-        public static int YZDblSlider { get { return 14; } }
-        public static int ZXDblSlider { get { return 15; } }
         public static int XRotationSlider { get { return 16; } }
-        public static int YRotationSlider { get { return 17; } }
-        public static int ZRotationSlider { get { return 18; } }
-        public static int CamXYRotationDsc { get { return 19; } }
-        public static int CamZRotationCircle { get { return 20; } }
         public static int MidScaleCap { get { return 21; } }
     }
 
@@ -67,8 +52,6 @@ namespace RTG
         public bool IsEnabled { get { return mIsEnabled; } }
         public bool IsDragged { get; private set; }
         public int DragHandleId { get; private set; }
-        public int HoverHandleId { get; internal set; }
-        public bool IsHovered { get { return RTGizmosEngine.Get.HoveredGizmo == this; } }
         public GizmoDragChannel ActiveDragChannel { get; private set; }
 
         /// <summary>Offset, rotation and scale of the current drag step.</summary>
@@ -158,11 +141,6 @@ namespace RTG
         public Quaternion Rotation { get; private set; } = Quaternion.identity;
 
         public bool IsEnabled { get { return mIsEnabled; } }
-
-        public void SetEnabled(bool isEnabled)
-        {
-            mIsEnabled = isEnabled;
-        }
 
         public void SetTargetObject(GameObject targetObject)
         {
@@ -305,21 +283,6 @@ namespace RTG
         public Gizmo HoveredGizmo { get; set; }
 
         public IReadOnlyList<ObjectTransformGizmo> ObjectTransformGizmos { get { return mGizmos; } }
-
-        /// <summary>The enabled gizmos that have an active target (what the screen shows).</summary>
-        public IEnumerable<ObjectTransformGizmo> VisibleGizmos
-        {
-            get
-            {
-                foreach (ObjectTransformGizmo g in mGizmos)
-                {
-                    if (g.IsEnabled && g.Gizmo.IsEnabled && g.TargetObject != null && g.TargetObject.activeInHierarchy)
-                    {
-                        yield return g;
-                    }
-                }
-            }
-        }
 
         private ObjectTransformGizmo Create(ObjectTransformGizmo.Kind kind)
         {

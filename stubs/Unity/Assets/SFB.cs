@@ -83,12 +83,6 @@ namespace SFB
             Debug.Log("StandaloneFileBrowser: " + request + " opened");
         }
 
-        public static void OpenFilePanelAsync(string title, string directory, string extension, bool multiselect, Action<string[]> cb)
-        {
-            ExtensionFilter[] extensions = string.IsNullOrEmpty(extension) ? null : new[] { new ExtensionFilter("", extension) };
-            OpenFilePanelAsync(title, directory, extensions, multiselect, cb);
-        }
-
         public static void OpenFilePanelAsync(string title, string directory, ExtensionFilter[] extensions, bool multiselect, Action<string[]> cb)
         {
             string filterText = BuildFilterText(extensions);
@@ -176,12 +170,6 @@ namespace SFB
         {
             Pending = null;
             History.Clear();
-        }
-
-        /// <summary>The user cancels the open dialog (the callback gets an empty array).</summary>
-        public static bool Cancel()
-        {
-            return Answer();
         }
     }
 }

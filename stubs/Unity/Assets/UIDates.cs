@@ -25,32 +25,6 @@ namespace UI.Dates
         public DateSelectedEvent OnDaySelected = new DateSelectedEvent();
 
         [SerializeField] private bool m_IsShown;
-        [SerializeField] private long m_SelectedTicks;
-
-        public bool IsShown
-        {
-            get { return m_IsShown; }
-        }
-
-        public DateTime SelectedDate
-        {
-            get { return new DateTime(m_SelectedTicks); }
-            set { m_SelectedTicks = value.Ticks; }
-        }
-
-        public bool HasSelectedDate
-        {
-            get { return m_SelectedTicks != 0; }
-        }
-
-        public void Show()
-        {
-            m_IsShown = true;
-            if (Ref_Calendar != null)
-            {
-                Ref_Calendar.SetActive(true);
-            }
-        }
 
         public void Hide()
         {
@@ -59,18 +33,6 @@ namespace UI.Dates
             {
                 Ref_Calendar.SetActive(false);
             }
-        }
-
-        /// <summary>The user picks a day in the calendar.</summary>
-        public void SelectDate(DateTime date)
-        {
-            SelectedDate = date.Date;
-            if (Ref_InputField != null)
-            {
-                Ref_InputField.text = date.ToString(DateFormat, CultureInfo.InvariantCulture);
-            }
-            OnDaySelected.Invoke(date.Date);
-            Hide();
         }
     }
 }

@@ -22,14 +22,6 @@ namespace UnityEngine
         AUDIOQUEUE = 24
     }
 
-    public enum AudioDataLoadState
-    {
-        Unloaded = 0,
-        Loading = 1,
-        Loaded = 2,
-        Failed = 3
-    }
-
     public sealed class AudioClip : Object
     {
         #region Fields
@@ -45,38 +37,6 @@ namespace UnityEngine
 
         /// <summary>Length in seconds.</summary>
         public float length { get { return mFrequency > 0 ? (float)mSamples / mFrequency : 0f; } }
-
-        /// <summary>Length in samples (per channel).</summary>
-        public int samples { get { return mSamples; } }
-
-        public int frequency { get { return mFrequency; } }
-
-        public int channels { get { return mChannels; } }
-
-        public AudioDataLoadState loadState { get { return AudioDataLoadState.Loaded; } }
-
-        /// <summary>The format the header was read as (stand-in detail, for display).</summary>
-        public AudioType format { get { return mFormat; } }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            if (channels <= 0)
-            {
-                throw new ArgumentException("Number of channels in created clip must be greater than 0.");
-            }
-            if (frequency <= 0)
-            {
-                throw new ArgumentException("Frequency in created clip must be greater than 0.");
-            }
-            return new AudioClip
-            {
-                name = name,
-                mSamples = lengthSamples,
-                mChannels = channels,
-                mFrequency = frequency,
-                mFormat = AudioType.UNKNOWN,
-            };
-        }
 
         /// <summary>
         /// A clip from a file's bytes, as DownloadHandlerAudioClip makes one; null (with Unity's
@@ -99,12 +59,6 @@ namespace UnityEngine
                 mFrequency = header.Frequency,
                 mFormat = header.Format,
             };
-        }
-
-        /// <summary>A clip from a file on disk, named after the file (for the start and tests).</summary>
-        public static AudioClip FromFile(string path)
-        {
-            return FromBytes(Path.GetFileNameWithoutExtension(path), File.ReadAllBytes(path));
         }
     }
 }

@@ -12,10 +12,8 @@ namespace UnityEngine
     {
         #region Fields
         [SerializeField] private AudioClip mClip;
-        [SerializeField] private float mVolume = 1f;
         [SerializeField] private float mPitch = 1f;
         [SerializeField] private bool mLoop;
-        [SerializeField] private bool mMute;
         [SerializeField] private bool mPlayOnAwake = true;
 
         /// <summary>A clip being played: its start on the clock and, while paused, its position.</summary>
@@ -35,51 +33,9 @@ namespace UnityEngine
 
         private static readonly List<AudioSource> sSounding = new List<AudioSource>();
         private static readonly List<(float time, AudioSource source, string clip)> sHistory = new List<(float, AudioSource, string)>();
+
         #endregion
-
         #region Inspector properties
-        public AudioClip clip
-        {
-            get { return mClip; }
-            set { mClip = value; }
-        }
-
-        public float volume
-        {
-            get { return mVolume; }
-            set { mVolume = Mathf01(value); }
-        }
-
-        public float pitch
-        {
-            get { return mPitch; }
-            set { mPitch = value; }
-        }
-
-        public bool loop
-        {
-            get { return mLoop; }
-            set
-            {
-                mLoop = value;
-                if (mMain != null)
-                {
-                    mMain.Loop = value;
-                }
-            }
-        }
-
-        public bool mute
-        {
-            get { return mMute; }
-            set { mMute = value; }
-        }
-
-        public bool playOnAwake
-        {
-            get { return mPlayOnAwake; }
-            set { mPlayOnAwake = value; }
-        }
         #endregion
 
         #region Playback
@@ -93,32 +49,6 @@ namespace UnityEngine
                     return false;
                 }
                 return (mMain != null && IsSounding(mMain)) || mOneShots.Any(IsSounding);
-            }
-        }
-
-        /// <summary>Playback position of the clip, in seconds.</summary>
-        public float time
-        {
-            get
-            {
-                if (mMain == null || mMain.Clip == null)
-                {
-                    return 0f;
-                }
-                float elapsed = Elapsed(mMain);
-                float length = mMain.Clip.length;
-                if (length <= 0f)
-                {
-                    return 0f;
-                }
-                return mMain.Loop ? elapsed % length : Math.Min(elapsed, length);
-            }
-            set
-            {
-                if (mMain != null)
-                {
-                    mMain.Start = Now() - Math.Max(0f, value) / Math.Max(mPitch, 0.0001f);
-                }
             }
         }
 
@@ -136,11 +66,6 @@ namespace UnityEngine
             }
             mMain = new Voice { Clip = mClip, Start = Time.time, Volume = 1f, Loop = mLoop };
             Started(mClip);
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -165,32 +90,6 @@ namespace UnityEngine
             mOneShots.Clear();
             mPaused = false;
             sSounding.Remove(this);
-        }
-
-        public void Pause()
-        {
-            if (!mPaused)
-            {
-                mPaused = true;
-                mPausedAt = Time.time;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (mPaused)
-            {
-                float gap = Time.time - mPausedAt;
-                if (mMain != null)
-                {
-                    mMain.Start += gap;
-                }
-                foreach (Voice v in mOneShots)
-                {
-                    v.Start += gap;
-                }
-                mPaused = false;
-            }
         }
         #endregion
 
@@ -243,17 +142,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Every clip started since the last ClearHistory: when, by which source, which clip.</summary>
-        public static IReadOnlyList<(float time, AudioSource source, string clip)> History
-        {
-            get { return sHistory.ToList(); }
-        }
-
-        public static void ClearHistory()
-        {
-            sHistory.Clear();
-        }
-
         private void Started(AudioClip clip)
         {
             if (!sSounding.Contains(this))
@@ -296,11 +184,6 @@ namespace UnityEngine
                 return true;
             }
             return Elapsed(v) < v.Clip.length;
-        }
-
-        private static float Mathf01(float value)
-        {
-            return value < 0f ? 0f : (value > 1f ? 1f : value);
         }
         #endregion
     }

@@ -18,8 +18,6 @@ namespace UnityEngine.EventSystems
         private static readonly List<EventSystem> sEventSystems = new List<EventSystem>();
 
         [SerializeField] private GameObject m_FirstSelected;
-        [SerializeField] private bool m_sendNavigationEvents = true;
-        [SerializeField] private int m_DragThreshold = 10;
 
         [System.NonSerialized] private GameObject m_CurrentSelected;
         [System.NonSerialized] private bool m_SelectionGuard;
@@ -41,24 +39,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool sendNavigationEvents
-        {
-            get { return m_sendNavigationEvents; }
-            set { m_sendNavigationEvents = value; }
-        }
-
-        public int pixelDragThreshold
-        {
-            get { return m_DragThreshold; }
-            set { m_DragThreshold = value; }
-        }
-
-        public GameObject firstSelectedGameObject
-        {
-            get { return m_FirstSelected; }
-            set { m_FirstSelected = value; }
-        }
-
         public GameObject currentSelectedGameObject
         {
             get { return m_CurrentSelected; }
@@ -67,11 +47,6 @@ namespace UnityEngine.EventSystems
         public bool alreadySelecting
         {
             get { return m_SelectionGuard; }
-        }
-
-        public bool isFocused
-        {
-            get { return true; }
         }
 
         private BaseEventData baseEventDataCache
@@ -193,29 +168,6 @@ namespace UnityEngine.EventSystems
                 }
                 return a.index.CompareTo(b.index);
             });
-        }
-
-        /// <summary>Whether the mouse (Input.mousePosition) is over a UI element.</summary>
-        public bool IsPointerOverGameObject()
-        {
-            return IsPointerOverGameObject(-1);
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            PointerEventData data = new PointerEventData(this) { pointerId = pointerId, position = Input.mousePosition };
-            List<RaycastResult> results = new List<RaycastResult>();
-            RaycastAll(data, results);
-            return results.Count > 0;
-        }
-
-        /// <summary>The topmost UI element at a screen point, or null (for the start).</summary>
-        public GameObject UIObjectAt(Vector2 screenPosition)
-        {
-            PointerEventData data = new PointerEventData(this) { position = screenPosition };
-            List<RaycastResult> results = new List<RaycastResult>();
-            RaycastAll(data, results);
-            return results.Count > 0 ? results[0].gameObject : null;
         }
         #endregion
 
@@ -404,12 +356,6 @@ namespace UnityEngine.EventSystems
             HandlePointerExitAndEnter(data, parent == null ? null : parent.gameObject);
         }
 
-        /// <summary>The mouse leaves everything (out of the window).</summary>
-        public void PointerExit()
-        {
-            HandlePointerExitAndEnter(pointerData, null);
-        }
-
         /// <summary>
         /// A left click on the object: hover, pointer-down (which moves the selection as Unity does:
         /// the previous selection is deselected, a Selectable selects itself), pointer-up, then
@@ -476,17 +422,6 @@ namespace UnityEngine.EventSystems
             return clicked;
         }
 
-        /// <summary>Selects the object as keyboard navigation would (deselecting the previous one).</summary>
-        public void Select(GameObject go)
-        {
-            if (go == null || !go.activeInHierarchy)
-            {
-                Debug.LogWarning("EventSystem.Select: the object is missing or inactive");
-                return;
-            }
-            SetSelectedGameObject(go, pointerData);
-        }
-
         /// <summary>Clears the selection (a click on empty space): a focused input field ends its edit.</summary>
         public void Deselect()
         {
@@ -536,59 +471,6 @@ namespace UnityEngine.EventSystems
                 legacy.SimulateTyping(text ?? "");
             }
             return true;
-        }
-
-        /// <summary>
-        /// The Return key: a focused input field submits and ends its edit (a multi-line one gets a
-        /// new line); otherwise the selected object gets a submit event (a Button presses, a Toggle
-        /// toggles). The start also feeds Input with the key for the scripts that read it.
-        /// </summary>
-        public void PressReturn()
-        {
-            GameObject selected = m_CurrentSelected;
-            if (selected == null || !selected.activeInHierarchy)
-            {
-                return;
-            }
-            TMP_InputField tmp = selected.GetComponent<TMP_InputField>();
-            if (tmp != null && tmp.isFocused)
-            {
-                tmp.SimulateReturn();
-                return;
-            }
-            InputField legacy = selected.GetComponent<InputField>();
-            if (legacy != null && legacy.isFocused)
-            {
-                legacy.SimulateReturn();
-                return;
-            }
-            ExecuteEvents.Execute(selected, baseEventDataCache, ExecuteEvents.submitHandler);
-        }
-
-        /// <summary>
-        /// The Escape key on a focused input field: the edit is cancelled (the text it had when focused
-        /// comes back) and ended.
-        /// </summary>
-        public void PressEscape()
-        {
-            GameObject selected = m_CurrentSelected;
-            if (selected == null)
-            {
-                return;
-            }
-            TMP_InputField tmp = selected.GetComponent<TMP_InputField>();
-            if (tmp != null && tmp.isFocused)
-            {
-                tmp.SimulateEscape();
-                return;
-            }
-            InputField legacy = selected.GetComponent<InputField>();
-            if (legacy != null && legacy.isFocused)
-            {
-                legacy.SimulateEscape();
-                return;
-            }
-            ExecuteEvents.Execute(selected, baseEventDataCache, ExecuteEvents.cancelHandler);
         }
 
         /// <summary>

@@ -9,8 +9,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     /// <summary>
     /// One call wired in the Inspector: a method on a UnityEngine.Object, called either with the
@@ -131,29 +129,9 @@ namespace UnityEngine.Events
         {
             Calls.Clear();
         }
+
         #endregion
-
         #region Persistent listeners
-        public int GetPersistentEventCount()
-        {
-            return Persistent.Count;
-        }
-
-        public Object GetPersistentTarget(int index)
-        {
-            return index >= 0 && index < Persistent.Count ? Persistent[index].Target : null;
-        }
-
-        public string GetPersistentMethodName(int index)
-        {
-            return index >= 0 && index < Persistent.Count && Persistent[index].Method != null ? Persistent[index].Method.Name : string.Empty;
-        }
-
-        /// <summary>The calls wired "in the Inspector", for the start to read.</summary>
-        public IReadOnlyList<PersistentCall> PersistentCalls
-        {
-            get { return Persistent; }
-        }
 
         private static Object CheckTarget(Delegate call)
         {
@@ -188,11 +166,6 @@ namespace UnityEngine.Events
         protected void AddPersistentDynamic(Delegate call)
         {
             Persistent.Add(new PersistentCall(CheckTarget(call), call.Method));
-        }
-
-        public void RemovePersistentListeners()
-        {
-            Persistent.Clear();
         }
         #endregion
 
@@ -282,11 +255,6 @@ namespace UnityEngine.Events
             RemoveCall(call);
         }
 
-        public void AddPersistentListener(UnityAction<T0, T1> call)
-        {
-            AddPersistentDynamic(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1)
         {
             InvokeAll(new object[] { arg0, arg1 });
@@ -296,48 +264,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1, T2> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call)
-        {
-            RemoveCall(call);
-        }
-
-        public void AddPersistentListener(UnityAction<T0, T1, T2> call)
-        {
-            AddPersistentDynamic(call);
-        }
-
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
             InvokeAll(new object[] { arg0, arg1, arg2 });
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2, T3> call)
-        {
-            AddCall(call);
-        }
-
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call)
-        {
-            RemoveCall(call);
-        }
-
-        public void AddPersistentListener(UnityAction<T0, T1, T2, T3> call)
-        {
-            AddPersistentDynamic(call);
-        }
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            InvokeAll(new object[] { arg0, arg1, arg2, arg3 });
         }
     }
 }

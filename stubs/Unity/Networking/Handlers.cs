@@ -22,10 +22,6 @@ namespace UnityEngine.Networking
 
         public bool isDone { get { return mDone; } }
 
-        public string error { get { return mError; } }
-
-        public byte[] data { get { return GetData(); } }
-
         public string text { get { return GetText(); } }
 
         public virtual void Dispose()
@@ -45,11 +41,6 @@ namespace UnityEngine.Networking
                 return "";
             }
             return GetTextEncoder().GetString(bytes);
-        }
-
-        protected virtual float GetProgress()
-        {
-            return 0f;
         }
 
         /// <summary>
@@ -129,11 +120,6 @@ namespace UnityEngine.Networking
         {
             mError = message;
         }
-
-        internal float Progress()
-        {
-            return GetProgress();
-        }
         #endregion
     }
 
@@ -165,11 +151,6 @@ namespace UnityEngine.Networking
         public override void Dispose()
         {
             mData = null;
-        }
-
-        public static string GetContent(UnityWebRequest www)
-        {
-            return GetCheckedDownloader<DownloadHandlerBuffer>(www).text;
         }
     }
 
@@ -256,13 +237,6 @@ namespace UnityEngine.Networking
             mUrl = url;
             mAudioType = audioType;
         }
-
-        public DownloadHandlerAudioClip(Uri uri, AudioType audioType) : this(uri.OriginalString, audioType)
-        {
-        }
-
-        public bool streamAudio { get; set; }
-        public bool compressed { get; set; }
 
         /// <summary>
         /// The clip decoded from the body (its header gives length, channels and frequency), or

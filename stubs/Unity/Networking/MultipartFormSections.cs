@@ -19,25 +19,6 @@ namespace UnityEngine.Networking
         private readonly byte[] mData;
         private readonly string mContentType;
 
-        public MultipartFormDataSection(string name, byte[] data, string contentType)
-        {
-            if (data == null || data.Length < 1)
-            {
-                throw new ArgumentException("Cannot create a multipart form data section without body data");
-            }
-            mName = name;
-            mData = data;
-            mContentType = contentType;
-        }
-
-        public MultipartFormDataSection(string name, byte[] data) : this(name, data, null)
-        {
-        }
-
-        public MultipartFormDataSection(byte[] data) : this(null, data)
-        {
-        }
-
         public MultipartFormDataSection(string name, string data, Encoding encoding, string contentType)
         {
             if (string.IsNullOrEmpty(data))
@@ -59,10 +40,6 @@ namespace UnityEngine.Networking
         }
 
         public MultipartFormDataSection(string name, string data) : this(name, data, "text/plain")
-        {
-        }
-
-        public MultipartFormDataSection(string data) : this(null, data)
         {
         }
 
@@ -97,36 +74,7 @@ namespace UnityEngine.Networking
             mContentType = string.IsNullOrEmpty(contentType) ? "application/octet-stream" : contentType;
         }
 
-        public MultipartFormFileSection(byte[] data) : this(null, data, null, null)
-        {
-        }
-
         public MultipartFormFileSection(string fileName, byte[] data) : this(null, data, fileName, null)
-        {
-        }
-
-        public MultipartFormFileSection(string name, string data, Encoding dataEncoding, string fileName)
-        {
-            if (string.IsNullOrEmpty(data))
-            {
-                throw new ArgumentException("Cannot create a multipart form file section without body data");
-            }
-            if (dataEncoding == null)
-            {
-                dataEncoding = Encoding.UTF8;
-            }
-            mName = string.IsNullOrEmpty(name) ? ANONYMOUS_NAME : name;
-            mData = dataEncoding.GetBytes(data);
-            mFileName = string.IsNullOrEmpty(fileName) ? "file.txt" : fileName;
-            mContentType = "text/plain; charset=" + dataEncoding.WebName;
-        }
-
-        public MultipartFormFileSection(string data, Encoding dataEncoding, string fileName)
-            : this(null, data, dataEncoding, fileName)
-        {
-        }
-
-        public MultipartFormFileSection(string data, string fileName) : this(data, null, fileName)
         {
         }
 

@@ -67,7 +67,6 @@ namespace UnityEngine.Networking
         private UploadHandler mUploadHandler;
         private readonly List<KeyValuePair<string, string>> mRequestHeaders = new List<KeyValuePair<string, string>>();
         private int mTimeout;
-        private int mRedirectLimit = 32;
 
         private bool mSent;
         private bool mFinal;
@@ -148,21 +147,7 @@ namespace UnityEngine.Networking
             return request;
         }
 
-        public static UnityWebRequest Post(Uri uri, WWWForm formData)
-        {
-            UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST);
-            SetupPost(request, formData);
-            return request;
-        }
-
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections)
-        {
-            UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST);
-            SetupPost(request, multipartFormSections, GenerateBoundary());
-            return request;
-        }
-
-        public static UnityWebRequest Post(Uri uri, List<IMultipartFormSection> multipartFormSections)
         {
             UnityWebRequest request = new UnityWebRequest(uri, kHttpVerbPOST);
             SetupPost(request, multipartFormSections, GenerateBoundary());
@@ -268,15 +253,6 @@ namespace UnityEngine.Networking
             }
             return boundary;
         }
-
-        public static string EscapeURL(string s)
-        {
-            if (string.IsNullOrEmpty(s))
-            {
-                return s;
-            }
-            return Encoding.ASCII.GetString(WWWTranscoder.URLEncode(Encoding.UTF8.GetBytes(s)));
-        }
         #endregion
 
         #region Properties
@@ -352,14 +328,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public int redirectLimit
-        {
-            get { return mRedirectLimit; }
-            set { mRedirectLimit = value; }
-        }
-
-        public bool isModifiable { get { return !mSent; } }
-
         public bool isDone
         {
             get
@@ -401,15 +369,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public long responseCode
-        {
-            get
-            {
-                Poll();
-                return mResponseCode;
-            }
-        }
-
         public float downloadProgress
         {
             get
@@ -427,21 +386,6 @@ namespace UnityEngine.Networking
                 return total > 0 ? Math.Min(1f, (float)done / total) : 0f;
             }
         }
-
-        public float uploadProgress
-        {
-            get
-            {
-                if (!mSent)
-                {
-                    return -1f;
-                }
-                return isDone || Volatile.Read(ref mHeadersReceived) != 0 ? 1f : 0f;
-            }
-        }
-
-        public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref mDownloadedBytes); } }
-        public ulong uploadedBytes { get { return (ulong)Interlocked.Read(ref mUploadedBytes); } }
         #endregion
 
         #region Headers
@@ -458,38 +402,6 @@ namespace UnityEngine.Networking
             CheckModifiable("its request headers cannot be altered");
             mRequestHeaders.RemoveAll(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase));
             mRequestHeaders.Add(new KeyValuePair<string, string>(name, value));
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            foreach (KeyValuePair<string, string> h in mRequestHeaders)
-            {
-                if (string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase))
-                {
-                    return h.Value;
-                }
-            }
-            return "";
-        }
-
-        public string GetResponseHeader(string name)
-        {
-            Poll();
-            if (mResponseHeaders != null && mResponseHeaders.TryGetValue(name, out string value))
-            {
-                return value;
-            }
-            return null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            Poll();
-            if (mResponseHeaders == null || mResponseHeaders.Count == 0)
-            {
-                return null;
-            }
-            return new Dictionary<string, string>(mResponseHeaders, StringComparer.OrdinalIgnoreCase);
         }
         #endregion
 
@@ -518,12 +430,6 @@ namespace UnityEngine.Networking
             };
             mTask = Task.Run(() => transfer.Run());
             return mOperation;
-        }
-
-        [Obsolete("Use SendWebRequest.  It returns a UnityWebRequestAsyncOperation which contains a reference to the WebRequest object.", false)]
-        public AsyncOperation Send()
-        {
-            return SendWebRequest();
         }
 
         public void Abort()

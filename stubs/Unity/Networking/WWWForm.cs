@@ -47,36 +47,6 @@ namespace UnityEngine
             AddField(fieldName, i.ToString());
         }
 
-        public void AddBinaryData(string fieldName, byte[] contents)
-        {
-            AddBinaryData(fieldName, contents, null, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-        {
-            AddBinaryData(fieldName, contents, fileName, null);
-        }
-
-        public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-        {
-            mContainsFiles = true;
-            bool isPng = contents.Length > 8 && contents[0] == 0x89 && contents[1] == 0x50 && contents[2] == 0x4e
-                && contents[3] == 0x47 && contents[4] == 0x0d && contents[5] == 0x0a && contents[6] == 0x1a
-                && contents[7] == 0x0a;
-            if (fileName == null)
-            {
-                fileName = fieldName + (isPng ? ".png" : ".dat");
-            }
-            if (mimeType == null)
-            {
-                mimeType = isPng ? "image/png" : "application/octet-stream";
-            }
-            mFieldNames.Add(fieldName);
-            mFileNames.Add(fileName);
-            mFormData.Add(contents);
-            mTypes.Add(mimeType);
-        }
-
         public Dictionary<string, string> headers
         {
             get
@@ -170,25 +140,14 @@ namespace UnityEngine
     {
         private static readonly byte[] sLowerHex = Encoding.ASCII.GetBytes("0123456789abcdef");
         private static readonly byte[] sUpperHex = Encoding.ASCII.GetBytes("0123456789ABCDEF");
-        private static readonly byte[] sUrlSpace = { (byte)'+' };
         private static readonly byte[] sDataSpace = Encoding.ASCII.GetBytes("%20");
         private static readonly byte[] sUrlForbidden = Encoding.ASCII.GetBytes("@&;:<>=?\"'/\\!#%+$,{}|^[]`");
         private static readonly byte[] sQpSpace = { (byte)'_' };
         private static readonly byte[] sQpForbidden = Encoding.ASCII.GetBytes("&;=?\"'%+_");
 
-        public static byte[] URLEncode(byte[] input)
-        {
-            return Encode(input, (byte)'%', sUrlSpace, sUrlForbidden, false);
-        }
-
         public static byte[] DataEncode(byte[] input)
         {
             return Encode(input, (byte)'%', sDataSpace, sUrlForbidden, false);
-        }
-
-        public static string DataEncode(string input)
-        {
-            return Encoding.ASCII.GetString(DataEncode(Encoding.UTF8.GetBytes(input)));
         }
 
         public static string QPEncode(string input)

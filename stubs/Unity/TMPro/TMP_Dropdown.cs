@@ -30,17 +30,6 @@ namespace TMPro
                 m_Text = text;
             }
 
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
-
             public string text
             {
                 get { return m_Text; }
@@ -60,25 +49,16 @@ namespace TMPro
         }
 
         #region Fields
-        [SerializeField] private RectTransform m_Template;
         [SerializeField] private TMP_Text m_CaptionText;
         [SerializeField] private Image m_CaptionImage;
-        [SerializeField] private TMP_Text m_ItemText;
         [SerializeField] private Graphic m_Placeholder;
-        [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        [SerializeField] private float m_AlphaFadeSpeed = 0.15f;
 
         [NonSerialized] private bool m_Expanded;
-        #endregion
 
-        public RectTransform template
-        {
-            get { return m_Template; }
-            set { m_Template = value; }
-        }
+        #endregion
 
         public TMP_Text captionText
         {
@@ -86,39 +66,6 @@ namespace TMPro
             set
             {
                 m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image captionImage
-        {
-            get { return m_CaptionImage; }
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
-        public TMP_Text itemText
-        {
-            get { return m_ItemText; }
-            set { m_ItemText = value; }
-        }
-
-        public Image itemImage
-        {
-            get { return m_ItemImage; }
-            set { m_ItemImage = value; }
-        }
-
-        /// <summary>Shown instead of the caption while nothing is chosen (value -1).</summary>
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set
-            {
-                m_Placeholder = value;
                 RefreshShownValue();
             }
         }
@@ -144,12 +91,6 @@ namespace TMPro
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        public float alphaFadeSpeed
-        {
-            get { return m_AlphaFadeSpeed; }
-            set { m_AlphaFadeSpeed = value; }
         }
 
         public int value
@@ -218,24 +159,9 @@ namespace TMPro
             }
         }
 
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
-            RefreshShownValue();
-        }
-
         public void AddOptions(List<string> options)
         {
             foreach (string option in options)
-            {
-                this.options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (Sprite option in options)
             {
                 this.options.Add(new OptionData(option));
             }
@@ -279,16 +205,6 @@ namespace TMPro
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             Show();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Show();
-        }
-
-        public virtual void OnCancel(BaseEventData eventData)
-        {
-            Hide();
         }
     }
 }

@@ -42,13 +42,7 @@ namespace TMPro
         {
         }
 
-        [Serializable]
-        public class TextSelectionEvent : UnityEvent<string, int, int>
-        {
-        }
-
         #region Fields
-        [SerializeField] protected RectTransform m_TextViewport;
         [SerializeField] protected TMP_Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
@@ -57,23 +51,16 @@ namespace TMPro
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
         [SerializeField] private string m_RegexValue = string.Empty;
-        [SerializeField] private float m_GlobalPointSize = 14f;
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
         [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
         [SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
-        [SerializeField] private TextSelectionEvent m_OnTextSelection = new TextSelectionEvent();
-        [SerializeField] private TextSelectionEvent m_OnEndTextSelection = new TextSelectionEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private bool m_ReadOnly;
-        [SerializeField] private bool m_RichText = true;
-        [SerializeField] protected TMP_FontAsset m_GlobalFontAsset;
         [SerializeField] protected bool m_OnFocusSelectAll = true;
-        [SerializeField] protected bool m_ResetOnDeActivation = true;
         [SerializeField] private bool m_RestoreOriginalTextOnEscape = true;
-        [SerializeField] protected int m_LineLimit;
 
         [NonSerialized] private OnValidateInput m_OnValidateInput;
         [NonSerialized] private bool m_AllowInput;
@@ -96,12 +83,6 @@ namespace TMPro
             get { return m_AllowInput; }
         }
 
-        public RectTransform textViewport
-        {
-            get { return m_TextViewport; }
-            set { m_TextViewport = value; }
-        }
-
         public TMP_Text textComponent
         {
             get { return m_TextComponent; }
@@ -122,52 +103,16 @@ namespace TMPro
             }
         }
 
-        public SubmitEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
-        public SubmitEvent onSubmit
-        {
-            get { return m_OnSubmit; }
-            set { m_OnSubmit = value; }
-        }
-
-        public SelectionEvent onSelect
-        {
-            get { return m_OnSelect; }
-            set { m_OnSelect = value; }
-        }
-
         public SelectionEvent onDeselect
         {
             get { return m_OnDeselect; }
             set { m_OnDeselect = value; }
         }
 
-        public TextSelectionEvent onTextSelection
-        {
-            get { return m_OnTextSelection; }
-            set { m_OnTextSelection = value; }
-        }
-
-        public TextSelectionEvent onEndTextSelection
-        {
-            get { return m_OnEndTextSelection; }
-            set { m_OnEndTextSelection = value; }
-        }
-
         public OnChangeEvent onValueChanged
         {
             get { return m_OnValueChanged; }
             set { m_OnValueChanged = value; }
-        }
-
-        public OnValidateInput onValidateInput
-        {
-            get { return m_OnValidateInput; }
-            set { m_OnValidateInput = value; }
         }
 
         /// <summary>Maximum number of characters the user can type (0: no limit).</summary>
@@ -179,50 +124,6 @@ namespace TMPro
                 m_CharacterLimit = Math.Max(0, value);
                 UpdateLabel();
             }
-        }
-
-        public float pointSize
-        {
-            get { return m_GlobalPointSize; }
-            set
-            {
-                m_GlobalPointSize = Math.Max(0f, value);
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.fontSize = m_GlobalPointSize;
-                }
-            }
-        }
-
-        public TMP_FontAsset fontAsset
-        {
-            get { return m_GlobalFontAsset; }
-            set
-            {
-                m_GlobalFontAsset = value;
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.font = value;
-                }
-            }
-        }
-
-        public bool onFocusSelectAll
-        {
-            get { return m_OnFocusSelectAll; }
-            set { m_OnFocusSelectAll = value; }
-        }
-
-        public bool resetOnDeActivation
-        {
-            get { return m_ResetOnDeActivation; }
-            set { m_ResetOnDeActivation = value; }
-        }
-
-        public bool restoreOriginalTextOnEscape
-        {
-            get { return m_RestoreOriginalTextOnEscape; }
-            set { m_RestoreOriginalTextOnEscape = value; }
         }
 
         public ContentType contentType
@@ -239,143 +140,13 @@ namespace TMPro
             }
         }
 
-        public LineType lineType
-        {
-            get { return m_LineType; }
-            set
-            {
-                if (m_LineType == value)
-                {
-                    return;
-                }
-                m_LineType = value;
-                if (m_ContentType != ContentType.Standard && m_ContentType != ContentType.Autocorrected)
-                {
-                    m_ContentType = ContentType.Custom;
-                }
-            }
-        }
-
-        public int lineLimit
-        {
-            get { return m_LineLimit; }
-            set { m_LineLimit = m_LineType == LineType.SingleLine ? 1 : value; }
-        }
-
-        public InputType inputType
-        {
-            get { return m_InputType; }
-            set
-            {
-                if (m_InputType == value)
-                {
-                    return;
-                }
-                m_InputType = value;
-                m_ContentType = ContentType.Custom;
-                UpdateLabel();
-            }
-        }
-
-        public CharacterValidation characterValidation
-        {
-            get { return m_CharacterValidation; }
-            set
-            {
-                if (m_CharacterValidation == value)
-                {
-                    return;
-                }
-                m_CharacterValidation = value;
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
-        public bool readOnly
-        {
-            get { return m_ReadOnly; }
-            set { m_ReadOnly = value; }
-        }
-
-        public bool richText
-        {
-            get { return m_RichText; }
-            set
-            {
-                m_RichText = value;
-                if (m_TextComponent != null)
-                {
-                    m_TextComponent.richText = value;
-                }
-            }
-        }
-
         public bool multiLine
         {
             get { return m_LineType == LineType.MultiLineNewline || m_LineType == LineType.MultiLineSubmit; }
         }
 
-        public char asteriskChar
-        {
-            get { return m_AsteriskChar; }
-            set
-            {
-                m_AsteriskChar = value;
-                UpdateLabel();
-            }
-        }
-
-        public bool wasCanceled
-        {
-            get { return m_WasCanceled; }
-        }
-
-        public int caretPosition
-        {
-            get { return m_StringSelectPosition; }
-            set
-            {
-                m_StringPosition = ClampPos(value);
-                m_StringSelectPosition = m_StringPosition;
-            }
-        }
-
-        public int stringPosition
-        {
-            get { return caretPosition; }
-            set { caretPosition = value; }
-        }
-
-        public int selectionAnchorPosition
-        {
-            get { return m_StringPosition; }
-            set { m_StringPosition = ClampPos(value); }
-        }
-
-        public int selectionFocusPosition
-        {
-            get { return m_StringSelectPosition; }
-            set { m_StringSelectPosition = ClampPos(value); }
-        }
-
-        public int selectionStringAnchorPosition
-        {
-            get { return selectionAnchorPosition; }
-            set { selectionAnchorPosition = value; }
-        }
-
-        public int selectionStringFocusPosition
-        {
-            get { return selectionFocusPosition; }
-            set { selectionFocusPosition = value; }
-        }
         #endregion
-
         #region Text
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
 
         private void SetText(string value, bool sendCallback = true)
         {
@@ -403,11 +174,6 @@ namespace TMPro
             }
         }
 
-        private int ClampPos(int pos)
-        {
-            return Math.Max(0, Math.Min(pos, m_Text == null ? 0 : m_Text.Length));
-        }
-
         /// <summary>
         /// Shows the text in the text component (asterisks for a password) and the placeholder while
         /// the text is empty.
@@ -423,11 +189,6 @@ namespace TMPro
             {
                 m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, value.Length) : value;
             }
-        }
-
-        public void ForceLabelUpdate()
-        {
-            UpdateLabel();
         }
 
         private void EnforceContentType()
@@ -591,19 +352,6 @@ namespace TMPro
                 ActivateInputField();
             }
         }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            if (!isFocused)
-            {
-                ActivateInputField();
-            }
-            SendOnSubmit();
-        }
         #endregion
 
         #region Typing (what the keyboard does while the field is focused)
@@ -681,17 +429,6 @@ namespace TMPro
             m_StringPosition = m_StringSelectPosition = m_StringPosition + 1;
             UpdateLabel();
             SendOnValueChanged();
-        }
-
-        public void Append(string input)
-        {
-            foreach (char c in input)
-            {
-                if (c >= ' ' || c == '\t' || c == '\r' || c == '\n')
-                {
-                    Append(c);
-                }
-            }
         }
 
         protected char Validate(string text, int pos, char ch)
@@ -830,36 +567,6 @@ namespace TMPro
             {
                 Append(c);
             }
-        }
-
-        /// <summary>
-        /// The Return key while focused: a single-line (or multi-line submit) field submits and ends the
-        /// edit; a multi-line newline field gets a new line.
-        /// </summary>
-        public void SimulateReturn()
-        {
-            if (!m_AllowInput)
-            {
-                return;
-            }
-            if (m_LineType == LineType.MultiLineNewline)
-            {
-                Append('\n');
-                return;
-            }
-            SendOnSubmit();
-            DeactivateInputField();
-        }
-
-        /// <summary>The Escape key while focused: the edit is cancelled (original text back) and ended.</summary>
-        public void SimulateEscape()
-        {
-            if (!m_AllowInput)
-            {
-                return;
-            }
-            m_WasCanceled = true;
-            DeactivateInputField();
         }
         #endregion
 

@@ -23,22 +23,6 @@ namespace UnityEngine.UI
             {
             }
 
-            public OptionData(string text)
-            {
-                m_Text = text;
-            }
-
-            public OptionData(Sprite image)
-            {
-                m_Image = image;
-            }
-
-            public OptionData(string text, Sprite image)
-            {
-                m_Text = text;
-                m_Image = image;
-            }
-
             public string text
             {
                 get { return m_Text; }
@@ -58,56 +42,15 @@ namespace UnityEngine.UI
         }
 
         #region Fields
-        [SerializeField] private RectTransform m_Template;
         [SerializeField] private Text m_CaptionText;
         [SerializeField] private Image m_CaptionImage;
-        [SerializeField] private Text m_ItemText;
-        [SerializeField] private Image m_ItemImage;
         [SerializeField] private int m_Value;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
-        [SerializeField] private float m_AlphaFadeSpeed = 0.15f;
 
         [NonSerialized] private bool m_Expanded;
+
         #endregion
-
-        public RectTransform template
-        {
-            get { return m_Template; }
-            set { m_Template = value; }
-        }
-
-        public Text captionText
-        {
-            get { return m_CaptionText; }
-            set
-            {
-                m_CaptionText = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Image captionImage
-        {
-            get { return m_CaptionImage; }
-            set
-            {
-                m_CaptionImage = value;
-                RefreshShownValue();
-            }
-        }
-
-        public Text itemText
-        {
-            get { return m_ItemText; }
-            set { m_ItemText = value; }
-        }
-
-        public Image itemImage
-        {
-            get { return m_ItemImage; }
-            set { m_ItemImage = value; }
-        }
 
         public List<OptionData> options
         {
@@ -126,18 +69,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public DropdownEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public float alphaFadeSpeed
-        {
-            get { return m_AlphaFadeSpeed; }
-            set { m_AlphaFadeSpeed = value; }
-        }
-
         public int value
         {
             get { return m_Value; }
@@ -148,11 +79,6 @@ namespace UnityEngine.UI
         public bool IsExpanded
         {
             get { return m_Expanded; }
-        }
-
-        public void SetValueWithoutNotify(int input)
-        {
-            SetValue(input, false);
         }
 
         private void SetValue(int input, bool sendCallback = true)
@@ -200,37 +126,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public void AddOptions(List<OptionData> options)
-        {
-            this.options.AddRange(options);
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string option in options)
-            {
-                this.options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<Sprite> options)
-        {
-            foreach (Sprite option in options)
-            {
-                this.options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
-        }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            m_Value = 0;
-            RefreshShownValue();
-        }
-
         /// <summary>Opens the list, if active, enabled and interactable.</summary>
         public void Show()
         {
@@ -261,16 +156,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             Show();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            Show();
-        }
-
-        public virtual void OnCancel(BaseEventData eventData)
-        {
-            Hide();
         }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         #region Fields
-        [SerializeField] protected Material m_Material;
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private bool m_RaycastTarget = true;
         #endregion
@@ -28,17 +27,6 @@ namespace UnityEngine.UI
             set { m_RaycastTarget = value; }
         }
 
-        public virtual Material material
-        {
-            get { return m_Material; }
-            set { m_Material = value; }
-        }
-
-        public virtual Material materialForRendering
-        {
-            get { return material; }
-        }
-
         public virtual Texture mainTexture
         {
             get { return null; }
@@ -47,50 +35,6 @@ namespace UnityEngine.UI
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
-        }
-
-        /// <summary>The nearest Canvas above (or on) this element.</summary>
-        public Canvas canvas
-        {
-            get { return GetComponentInParent<Canvas>(); }
-        }
-
-        /// <summary>Drawing order inside its canvas (later siblings are drawn on top).</summary>
-        public int depth
-        {
-            get
-            {
-                Canvas c = canvas;
-                return c == null ? -1 : GraphicRaycaster.DrawOrder(c.transform, transform);
-            }
-        }
-
-        public virtual void SetAllDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
-        }
-
-        public virtual void SetMaterialDirty()
-        {
-        }
-
-        public virtual void SetLayoutDirty()
-        {
-        }
-
-        public virtual void SetNativeSize()
-        {
-        }
-
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-        }
-
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
         }
 
         /// <summary>
@@ -149,31 +93,12 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] private bool m_Maskable = true;
-
-        public bool maskable
-        {
-            get { return m_Maskable; }
-            set { m_Maskable = value; }
-        }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
         #region Fields
         [SerializeField] private Sprite m_Sprite;
-        [System.NonSerialized] private Sprite m_OverrideSprite;
-        [SerializeField] private Type m_Type = Type.Simple;
-        [SerializeField] private bool m_PreserveAspect;
-        [SerializeField] private bool m_FillCenter = true;
-        [SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
-        [SerializeField] private float m_FillAmount = 1f;
-        [SerializeField] private bool m_FillClockwise = true;
-        [SerializeField] private int m_FillOrigin;
-        [SerializeField] private float m_AlphaHitTestMinimumThreshold;
         #endregion
 
         public Sprite sprite
@@ -181,77 +106,16 @@ namespace UnityEngine.UI
             get { return m_Sprite; }
             set { m_Sprite = value; }
         }
-
-        public Sprite overrideSprite
-        {
-            get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
-            set { m_OverrideSprite = value; }
-        }
-
-        public Type type
-        {
-            get { return m_Type; }
-            set { m_Type = value; }
-        }
-
-        public bool preserveAspect
-        {
-            get { return m_PreserveAspect; }
-            set { m_PreserveAspect = value; }
-        }
-
-        public bool fillCenter
-        {
-            get { return m_FillCenter; }
-            set { m_FillCenter = value; }
-        }
-
-        public FillMethod fillMethod
-        {
-            get { return m_FillMethod; }
-            set { m_FillMethod = value; }
-        }
-
-        public float fillAmount
-        {
-            get { return m_FillAmount; }
-            set { m_FillAmount = Mathf.Clamp01(value); }
-        }
-
-        public bool fillClockwise
-        {
-            get { return m_FillClockwise; }
-            set { m_FillClockwise = value; }
-        }
-
-        public int fillOrigin
-        {
-            get { return m_FillOrigin; }
-            set { m_FillOrigin = value; }
-        }
-
-        public float alphaHitTestMinimumThreshold
-        {
-            get { return m_AlphaHitTestMinimumThreshold; }
-            set { m_AlphaHitTestMinimumThreshold = value; }
-        }
     }
 
     public class RawImage : MaskableGraphic
     {
         [SerializeField] private Texture m_Texture;
-        [SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture
         {
             get { return m_Texture; }
             set { m_Texture = value; }
-        }
-
-        public Rect uvRect
-        {
-            get { return m_UVRect; }
-            set { m_UVRect = value; }
         }
 
         public override Texture mainTexture
@@ -267,23 +131,6 @@ namespace UnityEngine.UI
     /// </summary>
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None, TwoD, ThreeD, All }
-
-        [SerializeField] private bool m_IgnoreReversedGraphics = true;
-        [SerializeField] private BlockingObjects m_BlockingObjects = BlockingObjects.None;
-
-        public bool ignoreReversedGraphics
-        {
-            get { return m_IgnoreReversedGraphics; }
-            set { m_IgnoreReversedGraphics = value; }
-        }
-
-        public BlockingObjects blockingObjects
-        {
-            get { return m_BlockingObjects; }
-            set { m_BlockingObjects = value; }
-        }
-
         private Canvas canvas
         {
             get { return GetComponent<Canvas>(); }
@@ -358,29 +205,6 @@ namespace UnityEngine.UI
             {
                 Collect(t.GetChild(i), result);
             }
-        }
-
-        internal static int DrawOrder(Transform root, Transform target)
-        {
-            int index = 0;
-            return Walk(root, target, ref index) ? index : -1;
-        }
-
-        private static bool Walk(Transform t, Transform target, ref int index)
-        {
-            if (t == target)
-            {
-                return true;
-            }
-            index++;
-            for (int i = 0; i < t.childCount; i++)
-            {
-                if (Walk(t.GetChild(i), target, ref index))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 }

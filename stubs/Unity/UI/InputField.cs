@@ -12,8 +12,6 @@ namespace UnityEngine.UI
     /// </summary>
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
         public enum InputType { Standard, AutoCorrect, Password }
 
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
@@ -21,11 +19,6 @@ namespace UnityEngine.UI
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
 
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
 
         [Serializable]
         public class EndEditEvent : UnityEvent<string>
@@ -40,14 +33,12 @@ namespace UnityEngine.UI
         #region Fields
         [SerializeField] protected Text m_TextComponent;
         [SerializeField] protected Graphic m_Placeholder;
-        [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private InputType m_InputType = InputType.Standard;
         [SerializeField] private char m_AsteriskChar = '*';
         [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private EndEditEvent m_OnEndEdit = new EndEditEvent();
-        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private bool m_ReadOnly;
@@ -72,131 +63,13 @@ namespace UnityEngine.UI
             get { return m_AllowInput; }
         }
 
-        public Text textComponent
-        {
-            get { return m_TextComponent; }
-            set
-            {
-                m_TextComponent = value;
-                UpdateLabel();
-            }
-        }
-
-        public Graphic placeholder
-        {
-            get { return m_Placeholder; }
-            set
-            {
-                m_Placeholder = value;
-                UpdateLabel();
-            }
-        }
-
-        public EndEditEvent onEndEdit
-        {
-            get { return m_OnEndEdit; }
-            set { m_OnEndEdit = value; }
-        }
-
-        public SubmitEvent onSubmit
-        {
-            get { return m_OnSubmit; }
-            set { m_OnSubmit = value; }
-        }
-
-        public OnChangeEvent onValueChanged
-        {
-            get { return m_OnValueChanged; }
-            set { m_OnValueChanged = value; }
-        }
-
-        public OnValidateInput onValidateInput
-        {
-            get { return m_OnValidateInput; }
-            set { m_OnValidateInput = value; }
-        }
-
-        public int characterLimit
-        {
-            get { return m_CharacterLimit; }
-            set { m_CharacterLimit = Math.Max(0, value); }
-        }
-
-        public ContentType contentType
-        {
-            get { return m_ContentType; }
-            set
-            {
-                if (m_ContentType == value)
-                {
-                    return;
-                }
-                m_ContentType = value;
-                EnforceContentType();
-            }
-        }
-
-        public LineType lineType
-        {
-            get { return m_LineType; }
-            set { m_LineType = value; }
-        }
-
-        public InputType inputType
-        {
-            get { return m_InputType; }
-            set
-            {
-                m_InputType = value;
-                m_ContentType = ContentType.Custom;
-                UpdateLabel();
-            }
-        }
-
-        public CharacterValidation characterValidation
-        {
-            get { return m_CharacterValidation; }
-            set
-            {
-                m_CharacterValidation = value;
-                m_ContentType = ContentType.Custom;
-            }
-        }
-
-        public bool readOnly
-        {
-            get { return m_ReadOnly; }
-            set { m_ReadOnly = value; }
-        }
-
         public bool multiLine
         {
             get { return m_LineType != LineType.SingleLine; }
         }
 
-        public char asteriskChar
-        {
-            get { return m_AsteriskChar; }
-            set { m_AsteriskChar = value; }
-        }
-
-        public bool wasCanceled
-        {
-            get { return m_WasCanceled; }
-        }
-
-        public int caretPosition
-        {
-            get { return m_CaretSelectPosition; }
-            set { m_CaretPosition = m_CaretSelectPosition = Math.Max(0, Math.Min(value, m_Text.Length)); }
-        }
         #endregion
-
         #region Text
-        public void SetTextWithoutNotify(string input)
-        {
-            SetText(input, false);
-        }
 
         /// <summary>
         /// Sets the text as Unity's legacy field does: a single-line field drops line breaks, and with a
@@ -254,55 +127,6 @@ namespace UnityEngine.UI
             {
                 m_TextComponent.text = m_InputType == InputType.Password ? new string(m_AsteriskChar, value.Length) : value;
             }
-        }
-
-        public void ForceLabelUpdate()
-        {
-            UpdateLabel();
-        }
-
-        private void EnforceContentType()
-        {
-            switch (m_ContentType)
-            {
-                case ContentType.Standard:
-                case ContentType.Autocorrected:
-                    m_InputType = m_ContentType == ContentType.Standard ? InputType.Standard : InputType.AutoCorrect;
-                    m_CharacterValidation = CharacterValidation.None;
-                    break;
-                case ContentType.IntegerNumber:
-                case ContentType.Pin:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = m_ContentType == ContentType.Pin ? InputType.Password : InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Integer;
-                    break;
-                case ContentType.DecimalNumber:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Decimal;
-                    break;
-                case ContentType.Alphanumeric:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Alphanumeric;
-                    break;
-                case ContentType.Name:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Name;
-                    break;
-                case ContentType.EmailAddress:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.EmailAddress;
-                    break;
-                case ContentType.Password:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Password;
-                    m_CharacterValidation = CharacterValidation.None;
-                    break;
-            }
-            UpdateLabel();
         }
 
         protected char Validate(string text, int pos, char ch)
@@ -414,18 +238,6 @@ namespace UnityEngine.UI
                 ActivateInputField();
             }
         }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            if (!IsActive() || !IsInteractable())
-            {
-                return;
-            }
-            if (!isFocused)
-            {
-                ActivateInputField();
-            }
-        }
         #endregion
 
         #region Typing
@@ -503,17 +315,6 @@ namespace UnityEngine.UI
             SendOnValueChanged();
         }
 
-        public void Append(string input)
-        {
-            foreach (char c in input)
-            {
-                if (c >= ' ' || c == '\t' || c == '\r' || c == '\n')
-                {
-                    Append(c);
-                }
-            }
-        }
-
         /// <summary>The user types text into the focused field (an empty string erases the selected text).</summary>
         public void SimulateTyping(string typed)
         {
@@ -538,36 +339,6 @@ namespace UnityEngine.UI
             {
                 Append(c);
             }
-        }
-
-        /// <summary>The Return key while focused: submit and end the edit (a new line in a multi-line newline field).</summary>
-        public void SimulateReturn()
-        {
-            if (!m_AllowInput)
-            {
-                return;
-            }
-            if (m_LineType == LineType.MultiLineNewline)
-            {
-                Append('\n');
-                return;
-            }
-            if (m_OnSubmit != null)
-            {
-                m_OnSubmit.Invoke(m_Text);
-            }
-            DeactivateInputField();
-        }
-
-        /// <summary>The Escape key while focused: the edit is cancelled and ended.</summary>
-        public void SimulateEscape()
-        {
-            if (!m_AllowInput)
-            {
-                return;
-            }
-            m_WasCanceled = true;
-            DeactivateInputField();
         }
         #endregion
 

@@ -11,23 +11,15 @@ namespace UnityEngine.UI
     /// </summary>
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         #region Fields
-        [SerializeField] private Transition m_Transition = Transition.ColorTint;
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
 
         [NonSerialized] private bool m_IsPointerInside;
         [NonSerialized] private bool m_IsPointerDown;
         [NonSerialized] private bool m_HasSelection;
-        #endregion
 
-        public Transition transition
-        {
-            get { return m_Transition; }
-            set { m_Transition = value; }
-        }
+        #endregion
 
         /// <summary>
         /// The graphic the transitions act on; as the Editor does when the component is added, it
@@ -92,21 +84,6 @@ namespace UnityEngine.UI
                 }
             }
             return true;
-        }
-
-        protected bool isPointerInside
-        {
-            get { return m_IsPointerInside; }
-        }
-
-        protected bool isPointerDown
-        {
-            get { return m_IsPointerDown; }
-        }
-
-        protected bool hasSelection
-        {
-            get { return m_HasSelection; }
         }
 
         protected override void OnDisable()
@@ -204,11 +181,6 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
             Press();
         }
     }

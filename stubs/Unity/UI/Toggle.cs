@@ -135,11 +135,6 @@ namespace UnityEngine.UI
             }
             InternalToggle();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData)
-        {
-            InternalToggle();
-        }
     }
 
     /// <summary>

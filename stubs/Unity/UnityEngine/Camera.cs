@@ -5,27 +5,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
-    }
 
     public class Camera : Behaviour
     {
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private bool m_Orthographic;
         [SerializeField] private float m_OrthographicSize = 5f;
-        [SerializeField] private float m_Depth;
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] private Color m_BackgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-        [SerializeField] private CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
-        [SerializeField] private int m_CullingMask = -1;
         [SerializeField] private RenderTexture m_TargetTexture;
         [NonSerialized] private float m_Aspect = -1f;
 
@@ -42,83 +29,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The enabled cameras on active GameObjects.</summary>
-        public static Camera[] allCameras
-        {
-            get { return Engine.AllComponents().OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); }
-        }
-
-        public static int allCamerasCount
-        {
-            get { return allCameras.Length; }
-        }
-
         /// <summary>Vertical field of view in degrees.</summary>
         public float fieldOfView
         {
             get { return m_FieldOfView; }
             set { m_FieldOfView = Mathf.Clamp(value, 0.00001f, 179f); }
-        }
-
-        public float nearClipPlane
-        {
-            get { return m_NearClipPlane; }
-            set { m_NearClipPlane = value; }
-        }
-
-        public float farClipPlane
-        {
-            get { return m_FarClipPlane; }
-            set { m_FarClipPlane = value; }
-        }
-
-        public bool orthographic
-        {
-            get { return m_Orthographic; }
-            set { m_Orthographic = value; }
-        }
-
-        public float orthographicSize
-        {
-            get { return m_OrthographicSize; }
-            set { m_OrthographicSize = value; }
-        }
-
-        public float depth
-        {
-            get { return m_Depth; }
-            set { m_Depth = value; }
-        }
-
-        /// <summary>The part of the screen the camera draws to, in 0..1.</summary>
-        public Rect rect
-        {
-            get { return m_Rect; }
-            set { m_Rect = value; }
-        }
-
-        public Color backgroundColor
-        {
-            get { return m_BackgroundColor; }
-            set { m_BackgroundColor = value; }
-        }
-
-        public CameraClearFlags clearFlags
-        {
-            get { return m_ClearFlags; }
-            set { m_ClearFlags = value; }
-        }
-
-        public int cullingMask
-        {
-            get { return m_CullingMask; }
-            set { m_CullingMask = value; }
-        }
-
-        public RenderTexture targetTexture
-        {
-            get { return m_TargetTexture; }
-            set { m_TargetTexture = value; }
         }
 
         /// <summary>The rectangle in pixels of the screen (or of the target texture) the camera draws to.</summary>
@@ -138,9 +53,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-
         /// <summary>Width over height of pixelRect, unless set.</summary>
         public float aspect
         {
@@ -154,16 +66,6 @@ namespace UnityEngine
                 return r.height > 0f ? r.width / r.height : 1f;
             }
             set { m_Aspect = value; }
-        }
-
-        public void ResetAspect()
-        {
-            m_Aspect = -1f;
-        }
-
-        /// <summary>Draws the scene in Unity; nothing is drawn here.</summary>
-        public void Render()
-        {
         }
 
         // ---------------------------------------------------------------- projections
@@ -235,19 +137,6 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             return ViewportToScreenPoint(WorldToViewportPoint(position));
-        }
-
-        /// <summary>The world point at viewport (x, y) and distance z in front of the camera.</summary>
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Transform t = transform;
-            return t.position + t.rotation * ViewportToCameraSpace(position.x, position.y, position.z);
-        }
-
-        /// <summary>The world point at screen pixel (x, y) and distance z in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
     }
 }

@@ -137,15 +137,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        internal static Transform TransformOf(Object o)
-        {
-            if (o is GameObject go)
-            {
-                return go.transform;
-            }
-            return (o as Component)?.transform;
-        }
         #endregion
 
         #region Lifecycle
@@ -394,31 +385,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == owner && c.mRoot == routine))
-            {
-                c.mDone = true;
-            }
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == owner))
-            {
-                c.mDone = true;
-            }
-        }
-
-        internal static IEnumerator InvokeLater(MonoBehaviour owner, string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            CallMessage(owner, methodName);
-        }
-
-        internal static void StopInvokes(MonoBehaviour owner)
-        {
-            foreach (Coroutine c in sCoroutines.Where(c => c.mOwner == owner && c.mRoot.GetType().Name.Contains("InvokeLater")))
             {
                 c.mDone = true;
             }
@@ -664,7 +633,6 @@ namespace UnityEngine
     {
         public virtual bool isDone { get; protected set; }
         public virtual float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
 
         public event Action<AsyncOperation> completed;
 

@@ -195,67 +195,7 @@ namespace UnityEngine
             }
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            lock (sLock)
-            {
-                return sHeld.Contains(key);
-            }
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            lock (sLock)
-            {
-                return sUp.Contains(key);
-            }
-        }
-
-        public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-        public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-        public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(MouseKey(button)); }
-        public static bool GetMouseButton(int button) { return GetKey(MouseKey(button)); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(MouseKey(button)); }
-
-        public static bool GetButtonDown(string buttonName) { return ButtonKeys(buttonName, sDown); }
-        public static bool GetButton(string buttonName) { return ButtonKeys(buttonName, sHeld); }
-        public static bool GetButtonUp(string buttonName) { return ButtonKeys(buttonName, sUp); }
-
-        public static bool anyKey
-        {
-            get
-            {
-                lock (sLock)
-                {
-                    return sHeld.Count > 0;
-                }
-            }
-        }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                lock (sLock)
-                {
-                    return sDown.Count > 0;
-                }
-            }
-        }
-
-        /// <summary>The characters typed during this frame.</summary>
-        public static string inputString
-        {
-            get
-            {
-                lock (sLock)
-                {
-                    return sInputString;
-                }
-            }
-        }
 
         /// <summary>Pixels from the bottom-left corner of the screen; z is 0.</summary>
         public static Vector3 mousePosition
@@ -279,10 +219,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static bool mousePresent { get { return true; } }
-        public static bool touchSupported { get { return false; } }
-        public static int touchCount { get { return 0; } }
 
         /// <summary>
         /// "Mouse X"/"Mouse Y": the mouse movement during this frame times 0.1, unless InputFeed.SetAxis gave
@@ -340,27 +276,6 @@ namespace UnityEngine
             return sHeld.Contains(a) || sHeld.Contains(b) ? 1f : 0f;
         }
 
-        private static bool ButtonKeys(string buttonName, HashSet<KeyCode> set)
-        {
-            lock (sLock)
-            {
-                switch (buttonName)
-                {
-                    case "Fire1": return set.Contains(KeyCode.LeftControl) || set.Contains(KeyCode.Mouse0);
-                    case "Fire2": return set.Contains(KeyCode.LeftAlt) || set.Contains(KeyCode.Mouse1);
-                    case "Fire3": return set.Contains(KeyCode.LeftShift) || set.Contains(KeyCode.Mouse2);
-                    case "Jump": return set.Contains(KeyCode.Space);
-                    case "Submit": return set.Contains(KeyCode.Return) || set.Contains(KeyCode.KeypadEnter);
-                    case "Cancel": return set.Contains(KeyCode.Escape);
-                }
-                if (!sKnownAxes.Contains(buttonName))
-                {
-                    throw new ArgumentException("Input Button " + buttonName + " is not setup.\n To change the input settings use: Edit -> Settings -> Input");
-                }
-                return false;
-            }
-        }
-
         internal static KeyCode MouseKey(int button)
         {
             if (button < 0 || button > 6)
@@ -368,45 +283,6 @@ namespace UnityEngine
                 throw new ArgumentException("Invalid mouse button index.");
             }
             return KeyCode.Mouse0 + button;
-        }
-
-        private static KeyCode KeyFromName(string name)
-        {
-            // Unity's key names: "a", "1", "return", "escape", "space", "left shift", "up", "mouse 0"...
-            string n = (name ?? "").Trim().ToLowerInvariant();
-            if (n.Length == 1 && n[0] >= 'a' && n[0] <= 'z')
-            {
-                return KeyCode.A + (n[0] - 'a');
-            }
-            if (n.Length == 1 && n[0] >= '0' && n[0] <= '9')
-            {
-                return KeyCode.Alpha0 + (n[0] - '0');
-            }
-            if (n.StartsWith("mouse ") && int.TryParse(n.Substring(6), out int b))
-            {
-                return MouseKey(b);
-            }
-            switch (n)
-            {
-                case "return": return KeyCode.Return;
-                case "enter": return KeyCode.KeypadEnter;
-                case "escape": return KeyCode.Escape;
-                case "space": return KeyCode.Space;
-                case "tab": return KeyCode.Tab;
-                case "backspace": return KeyCode.Backspace;
-                case "delete": return KeyCode.Delete;
-                case "up": return KeyCode.UpArrow;
-                case "down": return KeyCode.DownArrow;
-                case "left": return KeyCode.LeftArrow;
-                case "right": return KeyCode.RightArrow;
-                case "left shift": return KeyCode.LeftShift;
-                case "right shift": return KeyCode.RightShift;
-                case "left ctrl": return KeyCode.LeftControl;
-                case "right ctrl": return KeyCode.RightControl;
-                case "left alt": return KeyCode.LeftAlt;
-                case "right alt": return KeyCode.RightAlt;
-            }
-            throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
         /// <summary>Called by the engine's frame at its end: this frame's edges, typed text, scroll and fed axes are over.</summary>
@@ -464,42 +340,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Puts the key down and keeps it held until ReleaseKey.</summary>
-        public static void HoldKey(KeyCode key)
-        {
-            lock (Input.sLock)
-            {
-                if (!Input.sHeld.Contains(key))
-                {
-                    Input.sDown.Add(key);
-                    Input.sHeld.Add(key);
-                }
-                Input.sReleaseAtEndOfFrame.Remove(key);
-            }
-        }
-
-        /// <summary>Releases a held key: GetKeyUp is true during the next frame.</summary>
-        public static void ReleaseKey(KeyCode key)
-        {
-            lock (Input.sLock)
-            {
-                if (Input.sHeld.Remove(key))
-                {
-                    Input.sUp.Add(key);
-                }
-                Input.sReleaseAtEndOfFrame.Remove(key);
-            }
-        }
-
-        /// <summary>Characters typed during the next frame (Input.inputString).</summary>
-        public static void TypeText(string text)
-        {
-            lock (Input.sLock)
-            {
-                Input.sInputString += text ?? "";
-            }
-        }
-
         /// <summary>Moves the mouse to a screen point in pixels (origin bottom-left). The move shows in "Mouse X"/"Mouse Y" next frame.</summary>
         public static void SetMousePosition(Vector3 position)
         {
@@ -507,11 +347,6 @@ namespace UnityEngine
             {
                 Input.sMousePosition = new Vector3(position.x, position.y, 0f);
             }
-        }
-
-        public static void SetMousePosition(float x, float y)
-        {
-            SetMousePosition(new Vector3(x, y, 0f));
         }
 
         /// <summary>A click of a mouse button (0 left, 1 right, 2 middle) at the current mouse position: down next frame, up the frame after.</summary>
@@ -527,32 +362,12 @@ namespace UnityEngine
             ClickMouse(button);
         }
 
-        /// <summary>Presses a mouse button and keeps it held (for drags) until ReleaseMouse.</summary>
-        public static void HoldMouse(int button)
-        {
-            HoldKey(Input.MouseKey(button));
-        }
-
-        public static void ReleaseMouse(int button)
-        {
-            ReleaseKey(Input.MouseKey(button));
-        }
-
         /// <summary>Gives an axis a value for the next frame (e.g. "Mouse X", "Mouse Y", "Mouse ScrollWheel", or a custom name).</summary>
         public static void SetAxis(string axisName, float value)
         {
             lock (Input.sLock)
             {
                 Input.sAxes[axisName] = value;
-            }
-        }
-
-        /// <summary>Turns the mouse wheel during the next frame (Input.mouseScrollDelta.y; "Mouse ScrollWheel" is 0.1 per notch).</summary>
-        public static void Scroll(float notches)
-        {
-            lock (Input.sLock)
-            {
-                Input.sScrollDelta = new Vector2(0f, Input.sScrollDelta.y + notches);
             }
         }
 

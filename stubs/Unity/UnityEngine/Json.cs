@@ -77,25 +77,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null)
-            {
-                throw new ArgumentNullException(nameof(objectToOverwrite));
-            }
-            if (string.IsNullOrEmpty(json))
-            {
-                return;
-            }
-            Type type = objectToOverwrite.GetType();
-            if (type.IsValueType)
-            {
-                throw new ArgumentException("Cannot overwrite a value type; box it in a class first.");
-            }
-            JObject root = Parse(json);
-            ReadObject(root, objectToOverwrite, type, 0);
-        }
-
         private static JObject Parse(string json)
         {
             JToken token;

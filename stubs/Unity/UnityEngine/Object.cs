@@ -23,8 +23,6 @@ namespace UnityEngine
             set { mName = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID()
         {
             return mInstanceId;
@@ -83,67 +81,13 @@ namespace UnityEngine
             Engine.ScheduleDestroy(obj, 0f);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.ScheduleDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
-        }
-
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Engine.Clone(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Engine.Clone(original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)Engine.Clone(original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T clone = (T)Engine.Clone(original, null);
-            Transform t = Engine.TransformOf(clone);
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T clone = (T)Engine.Clone(original, parent);
-            Transform t = Engine.TransformOf(clone);
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return clone;
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Clone(original, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Engine.Clone(original, parent);
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -162,9 +106,6 @@ namespace UnityEngine
         }
         #endregion
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 
     public sealed class GameObject : Object
     {
@@ -213,7 +154,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return mTransform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return mActiveSelf; } }
 
         public bool activeInHierarchy
@@ -280,30 +220,9 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            return mComponents.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.mDestroyed);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return mComponents.Where(c => !c.mDestroyed).OfType<T>().ToArray();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -344,34 +263,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>()
-        {
-            List<T> result = new List<T>();
-            for (Transform t = mTransform; t != null; t = t.mParent)
-            {
-                result.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return result.ToArray();
-        }
         #endregion
-
-        public void SendMessage(string methodName)
-        {
-            foreach (Component c in mComponents.ToList())
-            {
-                Engine.CallMessage(c, methodName);
-            }
-        }
-
-        public static GameObject Find(string name)
-        {
-            return Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        }
     }
 
     public class Component : Object
@@ -393,28 +285,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
-        public bool CompareTag(string value)
-        {
-            return mGameObject.CompareTag(value);
-        }
-
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return mGameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return mGameObject.GetComponentsInParent<T>(); }
-        public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
     }
 
     public class Behaviour : Component
@@ -447,17 +320,9 @@ namespace UnityEngine
         [NonSerialized] internal bool mStarted;
         [NonSerialized] internal bool mOnEnableCalled;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             return Engine.StartCoroutine(this, routine);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            IEnumerator routine = Engine.CallMessage(this, methodName) as IEnumerator;
-            return routine == null ? null : Engine.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -465,29 +330,9 @@ namespace UnityEngine
             Engine.StopCoroutine(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            Engine.StopCoroutine(this, routine);
-        }
-
         public void StopAllCoroutines()
         {
             Engine.StopAllCoroutines(this);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.StartCoroutine(this, Engine.InvokeLater(this, methodName, time));
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.StopInvokes(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 

@@ -51,10 +51,7 @@ namespace UnityEngine
         internal float m_Distance;
 
         public Collider collider { get { return m_Collider; } }
-        public Vector3 point { get { return m_Point; } set { m_Point = value; } }
-        public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
         public float distance { get { return m_Distance; } set { m_Distance = value; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
     }
 
     public enum QueryTriggerInteraction
@@ -80,12 +77,6 @@ namespace UnityEngine
         {
             get { return m_Center; }
             set { m_Center = value; }
-        }
-
-        public Vector3 size
-        {
-            get { return m_Extents * 2f; }
-            set { m_Extents = value * 0.5f; }
         }
 
         public Vector3 extents
@@ -117,47 +108,6 @@ namespace UnityEngine
             SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         }
 
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public void Expand(float amount)
-        {
-            m_Extents += new Vector3(amount, amount, amount) * 0.5f;
-        }
-
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min;
-            Vector3 hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-
-        public bool Intersects(Bounds bounds)
-        {
-            return min.x <= bounds.max.x && max.x >= bounds.min.x
-                && min.y <= bounds.max.y && max.y >= bounds.min.y
-                && min.z <= bounds.max.z && max.z >= bounds.min.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            return Vector3.Max(min, Vector3.Min(max, point));
-        }
-
-        /// <summary>Whether the ray meets the box; distance is along the ray (0 when the origin is inside).</summary>
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            return Geometry.RayBox(ray.origin, ray.direction, min, max, out distance, out _) ;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            return IntersectRay(ray, out _);
-        }
-
         public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
         public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 
@@ -182,18 +132,6 @@ namespace UnityEngine
             m_Distance = -Vector3.Dot(m_Normal, inPoint);
         }
 
-        public Plane(Vector3 inNormal, float d)
-        {
-            m_Normal = inNormal.normalized;
-            m_Distance = d;
-        }
-
-        public Plane(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_Normal = Vector3.Cross(b - a, c - a).normalized;
-            m_Distance = -Vector3.Dot(m_Normal, a);
-        }
-
         public Vector3 normal
         {
             get { return m_Normal; }
@@ -204,90 +142,6 @@ namespace UnityEngine
         {
             get { return m_Distance; }
             set { m_Distance = value; }
-        }
-
-        public float GetDistanceToPoint(Vector3 point)
-        {
-            return Vector3.Dot(m_Normal, point) + m_Distance;
-        }
-
-        public bool GetSide(Vector3 point)
-        {
-            return GetDistanceToPoint(point) > 0f;
-        }
-
-        public Vector3 ClosestPointOnPlane(Vector3 point)
-        {
-            return point - m_Normal * GetDistanceToPoint(point);
-        }
-
-        /// <summary>
-        /// As Unity: true when the ray meets the plane in front of its origin; enter is the distance along the ray.
-        /// A ray pointing away gives false with a negative enter; a parallel ray false with enter 0.
-        /// </summary>
-        public bool Raycast(Ray ray, out float enter)
-        {
-            float vdot = Vector3.Dot(ray.direction, m_Normal);
-            float ndot = -Vector3.Dot(ray.origin, m_Normal) - m_Distance;
-            if (Math.Abs(vdot) < 1e-6f)
-            {
-                enter = 0f;
-                return false;
-            }
-            enter = ndot / vdot;
-            return enter > 0f;
-        }
-    }
-
-    [Serializable]
-    public struct LayerMask
-    {
-        private static readonly string[] sLayerNames = BuildNames();
-
-        [SerializeField] private int m_Mask;
-
-        private static string[] BuildNames()
-        {
-            string[] names = new string[32];
-            names[0] = "Default";
-            names[1] = "TransparentFX";
-            names[2] = "Ignore Raycast";
-            names[4] = "Water";
-            names[5] = "UI";
-            return names;
-        }
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? sLayerNames[layer] ?? "" : "";
-        }
-
-        public static int NameToLayer(string layerName)
-        {
-            return Array.IndexOf(sLayerNames, layerName);
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int layer = NameToLayer(n);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
     }
 
@@ -443,13 +297,6 @@ namespace UnityEngine
         [SerializeField] private Vector3 m_Center = Vector3.zero;
         [SerializeField] private Vector3 m_Size = Vector3.one;
 
-        /// <summary>Centre of the box in the object's local space.</summary>
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
         /// <summary>Size of the box in the object's local space (default 1x1x1).</summary>
         public Vector3 size
         {
@@ -468,115 +315,6 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        [SerializeField] private Vector3 m_Center = Vector3.zero;
-        [SerializeField] private float m_Radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
-
-        private float WorldRadius
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return m_Radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            }
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                float r = WorldRadius;
-                return new Bounds(transform.TransformPoint(m_Center), new Vector3(r, r, r) * 2f);
-            }
-        }
-
-        internal override bool TestRay(Ray ray, out float distance, out Vector3 normal)
-        {
-            distance = 0f;
-            normal = Vector3.zero;
-            Vector3 c = transform.TransformPoint(m_Center);
-            float r = WorldRadius;
-            Vector3 oc = ray.origin - c;
-            float b = Vector3.Dot(oc, ray.direction);
-            float cc = Vector3.Dot(oc, oc) - r * r;
-            if (cc <= 0f)
-            {
-                // the ray starts inside the sphere
-                return false;
-            }
-            float disc = b * b - cc;
-            if (disc < 0f)
-            {
-                return false;
-            }
-            float t = -b - (float)Math.Sqrt(disc);
-            if (t < 0f)
-            {
-                return false;
-            }
-            distance = t;
-            normal = (ray.GetPoint(t) - c).normalized;
-            return true;
-        }
-    }
-
-    /// <summary>
-    /// Meshes are not loaded here: a MeshCollider is the flat rectangle of its object's RectTransform (size and
-    /// pivot, in local space, zero thickness), which is the shape of a UI element or a quad marker.
-    /// </summary>
-    public class MeshCollider : Collider
-    {
-        [SerializeField] private bool m_Convex;
-
-        public bool convex
-        {
-            get { return m_Convex; }
-            set { m_Convex = value; }
-        }
-
-        private void LocalRect(out Vector3 center, out Vector3 size)
-        {
-            RectTransform rt = transform as RectTransform;
-            if (rt == null)
-            {
-                center = Vector3.zero;
-                size = new Vector3(1f, 1f, 0f);
-                return;
-            }
-            Rect r = rt.rect;
-            center = new Vector3(r.center.x, r.center.y, 0f);
-            size = new Vector3(r.width, r.height, 0f);
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                LocalRect(out Vector3 center, out Vector3 size);
-                return WorldBoundsOfLocalBox(transform, center, size);
-            }
-        }
-
-        internal override bool TestRay(Ray ray, out float distance, out Vector3 normal)
-        {
-            LocalRect(out Vector3 center, out Vector3 size);
-            return TestLocalBox(ray, center, size, out distance, out normal);
-        }
-    }
-
     public static class Physics
     {
         public const int IgnoreRaycastLayer = 1 << 2;
@@ -586,19 +324,9 @@ namespace UnityEngine
         /// <summary>Whether queries hit trigger colliders by default (Unity's default: true).</summary>
         public static bool queriesHitTriggers { get; set; } = true;
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(ray, out hitInfo, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
         }
 
         /// <summary>The nearest hit among the enabled colliders of active objects in the layers of layerMask.</summary>
@@ -612,61 +340,6 @@ namespace UnityEngine
             }
             hitInfo = hits[0];
             return true;
-        }
-
-        public static bool Raycast(Ray ray)
-        {
-            return Raycast(ray, out _, float.PositiveInfinity);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance)
-        {
-            return Raycast(ray, out _, maxDistance);
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance, int layerMask)
-        {
-            return Raycast(ray, out _, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction)
-        {
-            return Raycast(new Ray(origin, direction), out _, float.PositiveInfinity);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out _, maxDistance);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, float.PositiveInfinity);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray)
-        {
-            return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
-        {
-            return RaycastAll(ray, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
-        }
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
-        {
-            return RaycastAll(ray, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal);
         }
 
         /// <summary>All hits, nearest first (Unity does not order them; nearest first is one valid order).</summary>

@@ -32,13 +32,6 @@ namespace UnityEngine
                 return shader;
             }
         }
-
-        public static int PropertyToID(string name)
-        {
-            return name == null ? 0 : name.GetHashCode();
-        }
-
-        public bool isSupported { get { return true; } }
     }
 
     public class Material : Object
@@ -73,40 +66,10 @@ namespace UnityEngine
             CopyPropertiesFromMaterial(source);
         }
 
-        public Shader shader
-        {
-            get { return m_Shader; }
-            set { m_Shader = value; }
-        }
-
-        public int renderQueue
-        {
-            get { return m_RenderQueue; }
-            set { m_RenderQueue = value; }
-        }
-
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }
             set { SetTexture("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale("_MainTex"); }
-            set { SetTextureScale("_MainTex", value); }
-        }
-
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset("_MainTex"); }
-            set { SetTextureOffset("_MainTex", value); }
-        }
-
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
         }
 
         public void CopyPropertiesFromMaterial(Material mat)
@@ -122,11 +85,6 @@ namespace UnityEngine
             m_Keywords = new HashSet<string>(mat.m_Keywords);
         }
 
-        public bool HasProperty(string name)
-        {
-            return m_Textures.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Floats.ContainsKey(name) || m_Vectors.ContainsKey(name);
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_Textures[name] = value;
@@ -136,107 +94,12 @@ namespace UnityEngine
         {
             return m_Textures.TryGetValue(name, out Texture t) && t != null ? t : null;
         }
-
-        public void SetTextureScale(string name, Vector2 value)
-        {
-            m_TextureScales[name] = value;
-        }
-
-        public Vector2 GetTextureScale(string name)
-        {
-            return m_TextureScales.TryGetValue(name, out Vector2 v) ? v : Vector2.one;
-        }
-
-        public void SetTextureOffset(string name, Vector2 value)
-        {
-            m_TextureOffsets[name] = value;
-        }
-
-        public Vector2 GetTextureOffset(string name)
-        {
-            return m_TextureOffsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            m_Colors[name] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            return m_Colors.TryGetValue(name, out Color c) ? c : new Color(0f, 0f, 0f, 0f);
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            m_Floats[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            return m_Floats.TryGetValue(name, out float f) ? f : 0f;
-        }
-
-        public void SetInt(string name, int value)
-        {
-            m_Floats[name] = value;
-        }
-
-        public int GetInt(string name)
-        {
-            return (int)GetFloat(name);
-        }
-
-        public void SetVector(string name, Vector4 value)
-        {
-            m_Vectors[name] = value;
-        }
-
-        public Vector4 GetVector(string name)
-        {
-            return m_Vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero;
-        }
-
-        public void EnableKeyword(string keyword)
-        {
-            m_Keywords.Add(keyword);
-        }
-
-        public void DisableKeyword(string keyword)
-        {
-            m_Keywords.Remove(keyword);
-        }
-
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return m_Keywords.Contains(keyword);
-        }
     }
 
     /// <summary>Draws its GameObject with materials (here: holds them). Renderer is a Component with its own enabled flag, as in Unity.</summary>
     public class Renderer : Component
     {
-        [SerializeField] private bool m_Enabled = true;
         [SerializeField] private Material[] m_Materials = new Material[0];
-        [SerializeField] private int m_SortingOrder;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
-
-        /// <summary>Enabled, on an active GameObject (nothing is culled here).</summary>
-        public bool isVisible
-        {
-            get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
-
-        public int sortingOrder
-        {
-            get { return m_SortingOrder; }
-            set { m_SortingOrder = value; }
-        }
 
         public Material sharedMaterial
         {
@@ -247,12 +110,6 @@ namespace UnityEngine
                 copy[0] = value;
                 m_Materials = copy;
             }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 
         /// <summary>
@@ -270,20 +127,6 @@ namespace UnityEngine
                 return OwnCopy(0);
             }
             set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                Material[] result = new Material[m_Materials.Length];
-                for (int i = 0; i < result.Length; i++)
-                {
-                    result[i] = m_Materials[i] == null ? null : OwnCopy(i);
-                }
-                return result;
-            }
-            set { sharedMaterials = value; }
         }
 
         private Material OwnCopy(int index)

@@ -40,16 +40,6 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes
-        {
-            get { return (byte[])m_Bytes.Clone(); }
-        }
-
-        public long dataSize
-        {
-            get { return m_Bytes.Length; }
-        }
-
         public override string ToString()
         {
             return text;
@@ -75,11 +65,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
         }
 
         /// <summary>
@@ -152,38 +137,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string folder = Path.Combine(RootFolder, path.Replace('/', Path.DirectorySeparatorChar));
-            if (!Directory.Exists(folder))
-            {
-                return new T[0];
-            }
-            List<T> result = new List<T>();
-            foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
-            {
-                string relative = Path.GetRelativePath(RootFolder, file).Replace(Path.DirectorySeparatorChar, '/');
-                string withoutExt = relative.Substring(0, relative.Length - Path.GetExtension(relative).Length);
-                T asset = Load<T>(withoutExt);
-                if (asset != null && !result.Contains(asset))
-                {
-                    result.Add(asset);
-                }
-            }
-            return result.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload)
-        {
-            lock (sCache)
-            {
-                foreach (var key in sCache.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToList())
-                {
-                    sCache.Remove(key);
-                }
-            }
         }
     }
 }

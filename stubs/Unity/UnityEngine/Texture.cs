@@ -51,26 +51,12 @@ namespace UnityEngine
         BGRA32 = 20,
     }
 
-    public enum RenderTextureReadWrite
-    {
-        Default = 0,
-        Linear = 1,
-        sRGB = 2,
-    }
-
     public enum TextureWrapMode
     {
         Repeat = 0,
         Clamp = 1,
         Mirror = 2,
         MirrorOnce = 3,
-    }
-
-    public enum FilterMode
-    {
-        Point = 0,
-        Bilinear = 1,
-        Trilinear = 2,
     }
 
     public enum SpriteMeshType
@@ -88,10 +74,6 @@ namespace UnityEngine
         public UnityException(string message) : base(message)
         {
         }
-
-        public UnityException(string message, Exception innerException) : base(message, innerException)
-        {
-        }
     }
 
     /// <summary>Base of all textures. Pixels: RGBA bytes, width*height*4, row 0 at the bottom.</summary>
@@ -107,9 +89,6 @@ namespace UnityEngine
         }
 
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
 
         public virtual int width
         {
@@ -124,11 +103,6 @@ namespace UnityEngine
         }
 
         public virtual int mipmapCount { get { return 1; } }
-
-        public Vector2 texelSize
-        {
-            get { return new Vector2(1f / Math.Max(1, width), 1f / Math.Max(1, height)); }
-        }
 
         /// <summary>Resizes the pixel store; the new contents are transparent black.</summary>
         internal void AllocatePixels(int w, int h)
@@ -257,7 +231,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get { return m_Format; } }
-        public bool isReadable { get { return m_IsReadable; } }
 
         public override int mipmapCount
         {
@@ -478,49 +451,11 @@ namespace UnityEngine
             return Encode(MagickFormat.Jpeg, quality);
         }
 
-        // ---------------------------------------------------------------- pixels
-
-        public Color GetPixel(int x, int y)
-        {
-            CheckReadable();
-            if (m_Width <= 0 || m_Height <= 0)
-            {
-                return new Color(0f, 0f, 0f, 0f);
-            }
-            return ReadTexel(WrapCoordinate(x, m_Width, wrapMode), WrapCoordinate(y, m_Height, wrapMode));
-        }
-
-        public Color GetPixel(int x, int y, int mipLevel)
-        {
-            if (mipLevel == 0)
-            {
-                return GetPixel(x, y);
-            }
-            int w, h;
-            Color32[] mip = MipPixels(mipLevel, out w, out h);
-            return mip[WrapCoordinate(y, h, wrapMode) * w + WrapCoordinate(x, w, wrapMode)];
-        }
-
         /// <summary>Bilinear sample at (u, v) in [0, 1], v = 0 at the bottom; outside, the texture wraps by wrapMode.</summary>
         public Color GetPixelBilinear(float u, float v)
         {
             CheckReadable();
             return SampleBilinear(u, v);
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            CheckReadable();
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height)
-            {
-                return;
-            }
-            WriteTexel(x, y, Stored(color));
-        }
-
-        public Color[] GetPixels()
-        {
-            return GetPixels(0);
         }
 
         /// <summary>Left to right, bottom to top. Levels above 0 are the box-filtered mipmaps.</summary>
@@ -537,105 +472,8 @@ namespace UnityEngine
             return result;
         }
 
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            return GetPixels(x, y, blockWidth, blockHeight, 0);
-        }
-
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight, int miplevel)
-        {
-            CheckReadable();
-            int w, h;
-            Color32[] src = MipPixels(miplevel, out w, out h);
-            if (x < 0 || y < 0 || blockWidth < 0 || blockHeight < 0 || x + blockWidth > w || y + blockHeight > h)
-            {
-                throw new ArgumentException("Texture rectangle is out of bounds");
-            }
-            Color[] result = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    result[j * blockWidth + i] = src[(y + j) * w + x + i];
-                }
-            }
-            return result;
-        }
-
-        public Color32[] GetPixels32()
-        {
-            return GetPixels32(0);
-        }
-
-        public Color32[] GetPixels32(int miplevel)
-        {
-            CheckReadable();
-            int w, h;
-            return MipPixels(miplevel, out w, out h);
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            SetPixels(colors, 0);
-        }
-
         /// <summary>Level 0 only holds pixels here; the mipmaps are computed from it when read.</summary>
         public void SetPixels(Color[] colors, int miplevel)
-        {
-            CheckReadable();
-            if (colors == null)
-            {
-                throw new ArgumentNullException(nameof(colors));
-            }
-            if (miplevel != 0)
-            {
-                return;
-            }
-            if (colors.Length < m_Width * m_Height)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            for (int i = 0; i < m_Width * m_Height; i++)
-            {
-                WriteTexel(i % m_Width, i / m_Width, Stored(colors[i]));
-            }
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            SetPixels(x, y, blockWidth, blockHeight, colors, 0);
-        }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel)
-        {
-            CheckReadable();
-            if (miplevel != 0)
-            {
-                return;
-            }
-            if (x < 0 || y < 0 || x + blockWidth > m_Width || y + blockHeight > m_Height)
-            {
-                throw new ArgumentException("Texture rectangle is out of bounds");
-            }
-            if (colors == null || colors.Length < blockWidth * blockHeight)
-            {
-                throw new ArgumentException("Array size must be at least blockWidth*blockHeight");
-            }
-            for (int j = 0; j < blockHeight; j++)
-            {
-                for (int i = 0; i < blockWidth; i++)
-                {
-                    WriteTexel(x + i, y + j, Stored(colors[j * blockWidth + i]));
-                }
-            }
-        }
-
-        public void SetPixels32(Color32[] colors)
-        {
-            SetPixels32(colors, 0);
-        }
-
-        public void SetPixels32(Color32[] colors, int miplevel)
         {
             CheckReadable();
             if (colors == null)
@@ -709,40 +547,12 @@ namespace UnityEngine
             Apply(true, false);
         }
 
-        public void Apply(bool updateMipmaps)
-        {
-            Apply(updateMipmaps, false);
-        }
-
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
             if (makeNoLongerReadable)
             {
                 m_IsReadable = false;
             }
-        }
-
-        public bool Reinitialize(int width, int height)
-        {
-            return Reinitialize(width, height, m_Format, m_MipChain);
-        }
-
-        public bool Reinitialize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_Format = format;
-            m_MipChain = hasMipMap;
-            AllocatePixels(width, height);
-            return true;
-        }
-
-        public bool Resize(int width, int height)
-        {
-            return Reinitialize(width, height);
-        }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            return Reinitialize(width, height, format, hasMipMap);
         }
 
         /// <summary>
@@ -789,26 +599,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-                t.Fill(new Color32(255, 255, 255, 255));
-                return t;
-            }
-        }
-
-        public static Texture2D blackTexture
-        {
-            get
-            {
-                Texture2D t = new Texture2D(4, 4, TextureFormat.RGBA32, false);
-                t.Fill(new Color32(0, 0, 0, 255));
-                return t;
-            }
-        }
     }
 
     /// <summary>
@@ -820,7 +610,6 @@ namespace UnityEngine
     {
         [SerializeField] private int m_Depth;
         [SerializeField] private RenderTextureFormat m_Format;
-        [NonSerialized] private bool m_Created;
 
         private static RenderTexture sActive;
 
@@ -833,14 +622,6 @@ namespace UnityEngine
             m_Depth = depth;
             m_Format = format;
             AllocatePixels(width, height);
-        }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format)
-        {
-        }
-
-        public RenderTexture(RenderTexture textureToCopy) : this(textureToCopy.width, textureToCopy.height, textureToCopy.depth, textureToCopy.format)
-        {
         }
 
         /// <summary>The render texture ReadPixels reads and GL.Clear clears; null is the screen.</summary>
@@ -871,92 +652,6 @@ namespace UnityEngine
                 {
                     AllocatePixels(m_Width, value);
                 }
-            }
-        }
-
-        public int depth
-        {
-            get { return m_Depth; }
-            set { m_Depth = value; }
-        }
-
-        public RenderTextureFormat format
-        {
-            get { return m_Format; }
-            set { m_Format = value; }
-        }
-
-        public int antiAliasing { get; set; } = 1;
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; } = true;
-        public bool enableRandomWrite { get; set; }
-
-        public bool Create()
-        {
-            m_Created = true;
-            return true;
-        }
-
-        public bool IsCreated()
-        {
-            return m_Created;
-        }
-
-        /// <summary>Frees the GPU copy in Unity: the contents are lost.</summary>
-        public void Release()
-        {
-            m_Created = false;
-            Array.Clear(PixelData, 0, PixelData.Length);
-        }
-
-        public void DiscardContents()
-        {
-        }
-
-        public static RenderTexture GetTemporary(int width, int height)
-        {
-            return new RenderTexture(width, height, 0);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
-        {
-            return new RenderTexture(width, height, depthBuffer);
-        }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
-        {
-            return new RenderTexture(width, height, depthBuffer, format);
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-            if (temp != null)
-            {
-                temp.Release();
-            }
-        }
-
-        /// <summary>Not Unity API: the pixels, left to right, bottom to top.</summary>
-        public Color32[] GetPixels32()
-        {
-            Color32[] result = new Color32[m_Width * m_Height];
-            for (int i = 0; i < result.Length; i++)
-            {
-                result[i] = ReadTexel(i % m_Width, i / m_Width);
-            }
-            return result;
-        }
-
-        /// <summary>Not Unity API: replaces the pixels (left to right, bottom to top); for the video stand-in.</summary>
-        public void SetPixels32(Color32[] colors)
-        {
-            if (colors == null || colors.Length < m_Width * m_Height)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            for (int i = 0; i < m_Width * m_Height; i++)
-            {
-                WriteTexel(i % m_Width, i / m_Width, colors[i]);
             }
         }
 
@@ -994,26 +689,6 @@ namespace UnityEngine
             return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero, false);
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero, false);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero, false);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero, false);
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
-        {
-            return Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, border, false);
-        }
-
         /// <summary>The rectangle must lie inside the texture, as Unity checks; otherwise an error is logged and null returned.</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, bool generateFallbackPhysicsShape)
         {
@@ -1041,65 +716,6 @@ namespace UnityEngine
         }
 
         public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
-        public Rect textureRect { get { return m_Rect; } }
-        public Vector2 textureRectOffset { get { return Vector2.zero; } }
-
-        /// <summary>The pivot in pixels from the rectangle's bottom-left corner, as Unity returns it.</summary>
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
-        public Vector4 border { get { return m_Border; } }
-        public bool packed { get { return false; } }
-
-        public Bounds bounds
-        {
-            get
-            {
-                Vector3 size = new Vector3(m_Rect.width / m_PixelsPerUnit, m_Rect.height / m_PixelsPerUnit, 0f);
-                Vector3 center = new Vector3((m_Rect.width / 2f - m_Pivot.x) / m_PixelsPerUnit, (m_Rect.height / 2f - m_Pivot.y) / m_PixelsPerUnit, 0f);
-                return new Bounds(center, size);
-            }
-        }
-    }
-
-    public static class Graphics
-    {
-        /// <summary>Copies source into dest scaled with bilinear sampling; a null dest is the screen (not kept here).</summary>
-        public static void Blit(Texture source, RenderTexture dest)
-        {
-            if (source == null || dest == null)
-            {
-                return;
-            }
-            int w = dest.width;
-            int h = dest.height;
-            for (int y = 0; y < h; y++)
-            {
-                for (int x = 0; x < w; x++)
-                {
-                    dest.WriteTexel(x, y, source.SampleBilinear((x + 0.5f) / w, (y + 0.5f) / h));
-                }
-            }
-        }
-
-        public static void Blit(Texture source, RenderTexture dest, Material mat)
-        {
-            Blit(source, dest);
-        }
-
-        public static void CopyTexture(Texture src, Texture dst)
-        {
-            if (src == null || dst == null)
-            {
-                return;
-            }
-            if (src.width != dst.width || src.height != dst.height)
-            {
-                Debug.LogError("Graphics.CopyTexture called with mismatching texture sizes");
-                return;
-            }
-            Array.Copy(src.PixelData, dst.PixelData, dst.PixelData.Length);
-        }
     }
 
     public static class GL
@@ -1117,10 +733,6 @@ namespace UnityEngine
             {
                 target.Fill(backgroundColor);
             }
-        }
-
-        public static void Flush()
-        {
         }
     }
 }
