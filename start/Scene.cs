@@ -6,12 +6,17 @@ using UnityEngine;
 /// </summary>
 public class Settings
 {
-    public string Server = "http://127.0.0.1:8089/";
-    public string FtpServer = "ftp://127.0.0.1:2121/";
+    // The same variables as stubs/server/services.sh.
+    private static readonly string HTTP_PORT = System.Environment.GetEnvironmentVariable("VR_HTTP_PORT") ?? "8089";
+    private static readonly string FTP_PORT = System.Environment.GetEnvironmentVariable("VR_FTP_PORT") ?? "2121";
+    public static readonly string State = System.Environment.GetEnvironmentVariable("VR_STATE") ?? "/tmp/vr-editor";
+
+    public string Server = "http://127.0.0.1:" + HTTP_PORT + "/";
+    public string FtpServer = "ftp://127.0.0.1:" + FTP_PORT + "/";
     public string FtpUser = "vrftp";
     public string FtpPassword = "vrftp-pass";
-    public string LicenceServer = "http://127.0.0.1:8089/user_list_role/";
-    public string DataFolder = System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("VR_STATE") ?? "/tmp/vr-editor", "data");
+    public string LicenceServer = "http://127.0.0.1:" + HTTP_PORT + "/user_list_role/";
+    public string DataFolder = System.IO.Path.Combine(State, "data");
     public string DefaultLibraryFolder = System.IO.Path.Combine(System.AppContext.BaseDirectory, "Default");
 }
 

@@ -16,7 +16,7 @@ public static class EditorHarness
     /// <summary>
     /// The folder that the FTP server writes and the server stand-in serves.
     /// </summary>
-    public static readonly string FilesRoot = Path.Combine(Environment.GetEnvironmentVariable("VR_STATE") ?? "/tmp/vr-editor", "files");
+    public static readonly string FilesRoot = Path.Combine(global::Settings.State, "files");
 
     private static string FindRepo()
     {

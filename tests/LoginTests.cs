@@ -77,7 +77,7 @@ public class LoginTests
         EditorHarness.Start();
         EditorHarness.Do("click OptionsBtn");
         EditorHarness.Do("click ServerBtn");
-        Assert.Contains("Server: field \"http://127.0.0.1:8089/\"", EditorHarness.Show());
+        Assert.Contains("Server: field \"" + new Settings().Server + "\"", EditorHarness.Show());
 
         EditorHarness.Do("type Server http://127.0.0.1:9/");
         EditorHarness.Do("click SaveServerBtn");

@@ -5,6 +5,8 @@
 #   HTTP     port 8089, the stand-in for the PHP server (stubs/server)
 # FTP and HTTP share the files root ${VR_STATE:-/tmp/vr-editor}/files, which starts with the
 # default library's images in files/Default. Logs and pids go to ${VR_STATE:-/tmp/vr-editor}.
+# VR_HTTP_PORT, VR_FTP_PORT and VR_DB change the ports and the database name (the editor's start
+# and tests read the same variables).
 #
 # Usage: stubs/server/services.sh start|stop|reset
 #   start  installs what is missing (apt-get), starts MariaDB if it is not running, recreates the
@@ -20,11 +22,11 @@ VR_STATE="${VR_STATE:-/tmp/vr-editor}"
 FILES="$VR_STATE/files"
 PIDS="$VR_STATE/pids"
 
-HTTP_PORT=8089
-FTP_PORT=2121
+HTTP_PORT="${VR_HTTP_PORT:-8089}"
+FTP_PORT="${VR_FTP_PORT:-2121}"
 FTP_USER=vrftp
 FTP_PASS=vrftp-pass
-DB_NAME=vr_editor
+DB_NAME="${VR_DB:-vr_editor}"
 DB_USER=vr
 DB_PASS=vr-pass
 CONNECTION="Server=127.0.0.1;Port=3306;Database=$DB_NAME;User ID=$DB_USER;Password=$DB_PASS"
