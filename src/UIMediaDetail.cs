@@ -374,6 +374,19 @@ public class UIMediaDetail : MonoBehaviour
 
     private IEnumerator SaveNewMedia(Media media)
     {
+        if (mCurrentType == DataSql.eMediaType.VIDEO || mCurrentType == DataSql.eMediaType.VIDEO360)
+        {
+            // A video above ResizeMedia's size or resolution limits is not imported.
+            bool? isCorrect = null;
+            ResizeMedia.Get.IsCorrectVideo(mMediaSelectedPath, (isValid, is360) => isCorrect = isValid);
+            yield return new WaitUntil(() => isCorrect.HasValue);
+            if (!isCorrect.Value)
+            {
+                PopupCanvas.Get.ShowInfo("[ERROR_VIDEO_TOO_LARGE]", media.Name);
+                yield break;
+            }
+        }
+
         byte[] data = ResizeMedia.Get.ConvertAndResize(mMediaSelectedPath);
 
         UploadManager.Get.UploadFtp(data, mMediaSelectedPath, Path.GetFileName(media.Url));

@@ -81,7 +81,8 @@ public static class ScreenReport
         if (button != null)
         {
             string label = string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)));
-            return address + ": button" + (button.IsInteractable() ? "" : " (off)") + (label.Length > 0 ? " \"" + label + "\"" : "");
+            string images = string.Concat(go.GetComponentsInChildren<RawImage>().Where(r => r.texture != null).Select(r => " image " + Picture(r.texture)));
+            return address + ": button" + (button.IsInteractable() ? "" : " (off)") + (label.Length > 0 ? " \"" + label + "\"" : "") + images;
         }
         Toggle toggle = go.GetComponent<Toggle>();
         if (toggle != null)
@@ -106,15 +107,23 @@ public static class ScreenReport
             return string.IsNullOrEmpty(legacy.text) ? null : address + ": \"" + legacy.text + "\"";
         }
         RawImage raw = go.GetComponent<RawImage>();
-        if (raw != null && raw.texture != null && !string.IsNullOrEmpty(raw.texture.name))
+        if (raw != null && raw.texture != null)
         {
-            return address + ": image " + raw.texture.name;
+            return address + ": image " + Picture(raw.texture);
         }
         if (go.GetComponents<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(UIPanel).Assembly))
         {
             return "[" + address + "]";
         }
         return null;
+    }
+
+    /// <summary>
+    /// A texture by its name, or by its size when it has none (a picture loaded from a file).
+    /// </summary>
+    private static string Picture(Texture texture)
+    {
+        return string.IsNullOrEmpty(texture.name) ? texture.width + "x" + texture.height : texture.name;
     }
 
     private static void WriteSphere(StringBuilder sb)

@@ -151,6 +151,7 @@ public static class Ui
     public static Sprite BlankSprite(string name)
     {
         Texture2D texture = new Texture2D(8, 8);
+        texture.name = name;
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, 8, 8), new Vector2(0.5f, 0.5f));
         sprite.name = name;
         return sprite;
