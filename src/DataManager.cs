@@ -1536,6 +1536,9 @@ public class DataManager : MonoBehaviour
             CurrentStatus = eStatusData.ERROR;
         }
 
+        yield return new WaitForSeconds(DebugTimer);
+
+        yield return new WaitUntil(() => IsStepCompleted());
         if (mError)
         {
             Debug.LogError("Error in Step: " + mCurrentStatus);

@@ -103,8 +103,8 @@ public class ProjectItem : MonoBehaviour
             Debug.LogError(msg);
             return;
         }
-        Panel.ShowProject(errorCode);
         PopupCanvas.Get.HidePopup();
+        Panel.ShowProject(errorCode);
     }
 
     private void SetupImage(int idMedia)

@@ -24,10 +24,14 @@ public static class SceneProjects
         list.ContentTemplate = Ui.Node(list.ListTemplate.transform, "ContentTemplate");
         list.NbPublishProject = Ui.Label(list.transform, "NbPublishProject");
 
-        Button addBtn = Ui.Button(list.transform, "AddBtn", "Nouveau");
-        list.DisplayBtn = addBtn.gameObject.AddComponent<DisplayOnSelect>();
+        // The add menu beside its button, both in a group that holds DisplayOnSelect: the pointer
+        // entering the group opens the menu and it stays open while the pointer is over the group,
+        // so an entry can be clicked (as the space list's add menu).
+        Image group = Ui.Image(list.transform, "AddGroup");
+        Button addBtn = Ui.Button(group.transform, "AddBtn", "Nouveau");
+        list.DisplayBtn = group.gameObject.AddComponent<DisplayOnSelect>();
         list.DisplayBtn.AddBtn = addBtn;
-        list.DisplayBtn.Obj = Ui.Node(addBtn.transform, "AddMenu");
+        list.DisplayBtn.Obj = Ui.Node(group.transform, "AddMenu");
         Ui.Button(list.DisplayBtn.Obj.transform, "NewProjectBtn", "Nouveau projet", list.NewProject);
         list.VraySyncBtn = Ui.Button(list.DisplayBtn.Obj.transform, "VraySyncBtn", "Synchronisation de dossier", list.NewProjectGalery);
 
@@ -59,17 +63,20 @@ public static class SceneProjects
         return preview;
     }
 
+    /// <summary>
+    /// A project row. The title sits in OpenBtn (→ SelectProject), so `show` prints the button
+    /// with the project's name and, beside it, the thumbnail, the state and the user count.
+    /// </summary>
     private static ProjectItem ProjectPrefab(Transform prefabs)
     {
         GameObject go = Ui.Node(prefabs, "ProjectItem");
         go.AddComponent<Image>();
-        Button row = go.AddComponent<Button>();
         ProjectItem item = go.AddComponent<ProjectItem>();
-        Ui.Wire(row, item.SelectProject);
+        Button open = Ui.Button(go.transform, "OpenBtn", null, item.SelectProject);
+        item.Title = Ui.Label(open.transform, "Title");
         item.Img = Ui.RawImage(go.transform, "Img");
         item.Loading = Ui.Image(go.transform, "Loading").gameObject;
         item.IconAr = Ui.Label(go.transform, "IconAr", "AR").gameObject;
-        item.Title = Ui.Label(go.transform, "Title");
         item.StateGroup = Ui.Node(go.transform, "StateGroup");
         item.Publish = Ui.Label(item.StateGroup.transform, "Publish");
         item.PrivateIcon = Ui.Label(item.StateGroup.transform, "PrivateIcon", "Privé").gameObject;

@@ -105,10 +105,11 @@ public static class ScreenReport
         {
             return string.IsNullOrEmpty(legacy.text) ? null : address + ": \"" + legacy.text + "\"";
         }
+        // A picture loaded at run time has no name (as in Unity): its size is printed instead.
         RawImage raw = go.GetComponent<RawImage>();
-        if (raw != null && raw.texture != null && !string.IsNullOrEmpty(raw.texture.name))
+        if (raw != null && raw.enabled && raw.texture != null)
         {
-            return address + ": image " + raw.texture.name;
+            return address + ": image " + (string.IsNullOrEmpty(raw.texture.name) ? raw.texture.width + "x" + raw.texture.height : raw.texture.name);
         }
         if (go.GetComponents<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(UIPanel).Assembly))
         {

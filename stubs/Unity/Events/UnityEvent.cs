@@ -170,16 +170,19 @@ namespace UnityEngine.Events
         #endregion
 
         /// <summary>
-        /// Calls the persistent listeners, then the runtime ones. An exception thrown by a listener
-        /// propagates to the caller (unwrapped).
+        /// Calls the persistent listeners, then the runtime ones. Both lists are taken before the
+        /// first call, as Unity prepares its call list, so a listener that removes listeners does
+        /// not stop the others of this invocation. An exception thrown by a listener propagates to
+        /// the caller (unwrapped).
         /// </summary>
         protected void InvokeAll(object[] args)
         {
+            Delegate[] calls = Calls.ToArray();
             foreach (PersistentCall call in Persistent.ToArray())
             {
                 call.Invoke(args);
             }
-            foreach (Delegate call in Calls.ToArray())
+            foreach (Delegate call in calls)
             {
                 // A listener on a destroyed object is skipped, as Unity does.
                 if (call.Target is Object owner && owner == null)
