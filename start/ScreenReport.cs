@@ -107,7 +107,7 @@ public static class ScreenReport
             return string.IsNullOrEmpty(legacy.text) ? null : address + ": \"" + legacy.text + "\"";
         }
         RawImage raw = go.GetComponent<RawImage>();
-        if (raw != null && raw.texture != null)
+        if (raw != null && raw.enabled && raw.texture != null)
         {
             return address + ": image " + Picture(raw.texture);
         }
