@@ -3718,10 +3718,14 @@ public class DataManager : MonoBehaviour
         requests.Add(UserState.GetDefaultSelectRequest());
         requests.Add(Category.GetDefaultSelectRequest());
 
-        // Spaces are requested only while a project is open. That request then sits at index 4,
-        // which SplitRefreshData checks before reading it.
+        // Spaces, quizzes and their responses are requested only while a project is open. Those
+        // requests then sit at indices 4 to 6, which SplitRefreshData checks before reading them.
         if (CurrentUser.CurrentProject != null && CurrentUser.CurrentProject.Id != -1)
+        {
             requests.Add(Space.GetDefaultSelectRequest());
+            requests.Add(Quizz.GetDefaultSelectRequest());
+            requests.Add(QuizzResponse.GetDefaultSelectRequest());
+        }
 
         mError = false;
         CurrentStatus = eStatusData.REFRESH_DATA;
@@ -3884,7 +3888,7 @@ public class DataManager : MonoBehaviour
         try
         {
             // Response indices follow the order of the requests built in RefreshData: projects,
-            // medias, user states, categories, then spaces when present.
+            // medias, user states, categories, then spaces, quizzes and responses when present.
             mProjectsData = GetDatas<Project>(datas[0].GetListResult());
             mMediasData = GetDatas<Media>(datas[1].GetListResult());
             mUserStates = GetDatas<UserState>(datas[2].GetListResult());
@@ -3893,6 +3897,8 @@ public class DataManager : MonoBehaviour
             if (CurrentUser.CurrentProject != null && CurrentUser.CurrentProject.Id != -1 && datas.Count >= 5)
             {
                 mSpacesData = GetDatas<Space>(datas[4].GetListResult());
+                SaveListQuizzToDico(GetDatas<Quizz>(datas[5].GetListResult()));
+                SaveListQuizzResponseToDico(GetDatas<QuizzResponse>(datas[6].GetListResult()));
             }
         }
         catch (System.Exception e)

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// What the screen shows, as text: the visible panels and rows (the editor's own components) with
-/// their texts, fields, buttons, toggles and dropdowns; the sphere with its background and
+/// their texts, visible images, fields, buttons, toggles and dropdowns; the sphere with its background and
 /// markers; the URLs opened and the sounds playing.
 /// </summary>
 public static class ScreenReport
@@ -113,6 +113,11 @@ public static class ScreenReport
         if (go.GetComponents<MonoBehaviour>().Any(b => b.GetType().Assembly == typeof(UIPanel).Assembly))
         {
             return "[" + address + "]";
+        }
+        Image image = go.GetComponent<Image>();
+        if (image != null && image.enabled && image.sprite != null && image.color.a > 0f)
+        {
+            return address + ": image " + image.sprite.name;
         }
         return null;
     }

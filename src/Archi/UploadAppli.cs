@@ -515,7 +515,7 @@ namespace Archi
             {
                 if (Files[i].NeedDelete)
                 {
-                    StartCoroutine(UploadManager.Get.DeleteFile(Files[i].Path));
+                    StartCoroutine(UploadManager.Get.DeleteFile(System.IO.Path.GetFileName(Files[i].Media.Url)));
                     // DeleteFile is started as a separate coroutine. The wait on IsBusy keeps the
                     // next remote operation from starting before it ends.
                     yield return new WaitUntil(delegate { return !UploadManager.Get.IsBusy; });
@@ -546,6 +546,7 @@ namespace Archi
             }
 
             DataManager.Get.DeleteMedias(mediasToDelete);
+            yield return new WaitUntil(delegate { return DataManager.Get.IsStepCompleted(); });
 
             if (Files != null && Files.Count > 0)
             {

@@ -170,16 +170,19 @@ namespace UnityEngine.Events
         #endregion
 
         /// <summary>
-        /// Calls the persistent listeners, then the runtime ones. An exception thrown by a listener
+        /// Calls the persistent listeners, then the runtime ones, as they stood when the event
+        /// fired (Unity builds the list before the first call): a listener that an earlier one
+        /// removes still runs this time, one it adds does not. An exception thrown by a listener
         /// propagates to the caller (unwrapped).
         /// </summary>
         protected void InvokeAll(object[] args)
         {
+            Delegate[] calls = Calls.ToArray();
             foreach (PersistentCall call in Persistent.ToArray())
             {
                 call.Invoke(args);
             }
-            foreach (Delegate call in Calls.ToArray())
+            foreach (Delegate call in calls)
             {
                 // A listener on a destroyed object is skipped, as Unity does.
                 if (call.Target is Object owner && owner == null)
