@@ -182,7 +182,7 @@ public class SyncJobsTests
         EditorHarness.Do("click ListProjectBtn");
         OtherClient(done => DbManager.UpdateProject(new Project(a) { Name = "Projet A2" }, e => done()));
         WaitForRefresh();
-        Assert.Contains("\"Projet A2 Brouillon", EditorHarness.Show());
+        Assert.Contains("OpenBtn#1: button \"Projet A2\"", EditorHarness.Show());
     }
 
     [Fact]
@@ -196,8 +196,8 @@ public class SyncJobsTests
         OtherClient(done => DbManager.NewProject(new Project { Name = "Projet C", IdUser = 0 }, (id, e) => { idC = id; done(); }));
         WaitForRefresh();
         string screen = EditorHarness.Show();
-        Assert.Contains("\"Projet A Brouillon", screen);
-        Assert.Contains("\"Projet C Brouillon", screen);
+        Assert.Contains("OpenBtn#1: button \"Projet A\"", screen);
+        Assert.Contains("OpenBtn#2: button \"Projet C\"", screen);
 
         OtherClient(done => DbManager.DeleteProject(int.Parse(idC.Trim()), e => done()));
         WaitForRefresh();
