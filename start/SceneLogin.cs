@@ -24,30 +24,30 @@ public static class SceneLogin
         server.FtpUser = Ui.Input(server.transform, "FtpUser");
         server.FtpPwd = Ui.Input(server.transform, "FtpPwd");
         server.FtpPwd.contentType = TMP_InputField.ContentType.Password;
-        Ui.Button(server.transform, "SaveServerBtn", "Enregistrer", server.SaveInfo);
-        Ui.Button(server.transform, "CloseServerBtn", "Fermer", server.Show);
-        Ui.Button(options.transform, "ServerBtn", "Serveur", server.Show);
-        Ui.Button(options.transform, "CloseOptionsBtn", "Fermer", options.Hide);
+        Ui.Button(server.transform, "SaveServerBtn", "[SAVE]", server.SaveInfo);
+        Ui.Button(server.transform, "CloseServerBtn", "[CLOSE]", server.Show);
+        Ui.Button(options.transform, "ServerBtn", "[SERVER]", server.Show);
+        Ui.Button(options.transform, "CloseOptionsBtn", "[CLOSE]", options.Hide);
 
         UILoginPanel login = Ui.Panel<UILoginPanel>(canvas, "LoginPanel");
-        login.Login = Ui.Input(login.transform, "Login", "Identifiant");
-        login.Pwd = Ui.Input(login.transform, "Pwd", "Mot de passe");
+        login.Login = Ui.Input(login.transform, "Login", "[LOGIN]");
+        login.Pwd = Ui.Input(login.transform, "Pwd", "[PASSWORD]");
         login.Pwd.contentType = TMP_InputField.ContentType.Password;
-        login.Remenber = Ui.Toggle(login.transform, "Remenber", "Se souvenir de moi");
-        login.Btn = Ui.Button(login.transform, "Btn", "Connexion", login.Connection);
+        login.Remenber = Ui.Toggle(login.transform, "Remenber", "[REMEMBER_ME]");
+        login.Btn = Ui.Button(login.transform, "Btn", "[SIGN_IN]", login.Connection);
         login.Error = Ui.Label(login.transform, "Error");
-        login.SetupServer = Ui.Button(login.transform, "SetupServer", "Serveur", server.Show);
-        Ui.Button(login.transform, "NewAccountBtn", "Créer un compte", login.NewAccountClick);
-        Ui.Button(login.transform, "OptionsBtn", "Options", options.Show);
+        login.SetupServer = Ui.Button(login.transform, "SetupServer", "[SERVER]", server.Show);
+        Ui.Button(login.transform, "NewAccountBtn", "[CREATE_ACCOUNT]", login.NewAccountClick);
+        Ui.Button(login.transform, "OptionsBtn", "[OPTIONS]", options.Show);
         scene.LoginPanel = login;
 
         UITopPanel top = Ui.Panel<UITopPanel>(canvas, "TopPanel");
-        top.ListProjectBtn = Ui.Button(top.transform, "ListProjectBtn", "Projets");
-        top.ListSpaceBtn = Ui.Button(top.transform, "ListSpaceBtn", "Scènes");
-        top.MediasBtn = Ui.Button(top.transform, "MediasBtn", "Médias");
+        top.ListProjectBtn = Ui.Button(top.transform, "ListProjectBtn", "[PROJECTS]");
+        top.ListSpaceBtn = Ui.Button(top.transform, "ListSpaceBtn", "[SPACES]");
+        top.MediasBtn = Ui.Button(top.transform, "MediasBtn", "[MEDIAS]");
         top.Email = Ui.Label(top.transform, "Email");
         top.Project = Ui.Node(top.transform, "Project");
-        Ui.Button(top.transform, "TopOptionsBtn", "Options", options.Show);
+        Ui.Button(top.transform, "TopOptionsBtn", "[OPTIONS]", options.Show);
         scene.TopPanel = top;
     }
 

@@ -129,7 +129,7 @@ public static class SceneManagers
     {
         T popup = Ui.Panel<T>(parent, name);
         popup.Msg = Ui.Label(popup.transform, "Msg", defaultKey);
-        popup.Btn = Ui.Button(popup.transform, "Btn", "OK", popups.HidePopup);
+        popup.Btn = Ui.Button(popup.transform, "Btn", "[OK]", popups.HidePopup);
         return popup;
     }
 
@@ -138,9 +138,9 @@ public static class SceneManagers
         PopupYesNo popup = Ui.Panel<PopupYesNo>(parent, name);
         popup.Msg = Ui.Label(popup.transform, "Msg", defaultKey);
         popup.YesBtn = Ui.Button(popup.transform, "YesBtn", null, popups.HidePopup);
-        popup.YesTxt = Ui.LegacyLabel(popup.YesBtn.transform, "Text", "Oui");
+        popup.YesTxt = Ui.LegacyLabel(popup.YesBtn.transform, "Text", "[YES]");
         popup.NoBtn = Ui.Button(popup.transform, "NoBtn", null, popups.HidePopup);
-        popup.NoTxt = Ui.LegacyLabel(popup.NoBtn.transform, "Text", "Non");
+        popup.NoTxt = Ui.LegacyLabel(popup.NoBtn.transform, "Text", "[NO]");
         return popup;
     }
     #endregion
