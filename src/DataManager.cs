@@ -575,9 +575,9 @@ public class DataManager : MonoBehaviour
     public List<Space> GetLastSpace(int number)
     {
         List<Space> searchSpaces = new List<Space>();
-        // Takes the last `number` entries in dictionary enumeration order. A number larger than
-        // Spaces.Count throws ArgumentException.
-        List<KeyValuePair<int, Space>> subSpaces = Spaces.ToList().GetRange(Spaces.Count - number, number);
+        // Takes the `number` highest ids, the newest spaces (the dictionary's order reuses the
+        // slots of removed spaces). A number larger than Spaces.Count throws ArgumentException.
+        List<KeyValuePair<int, Space>> subSpaces = Spaces.OrderBy(kvp => kvp.Key).ToList().GetRange(Spaces.Count - number, number);
         foreach (KeyValuePair<int, Space> kvp in subSpaces)
         {
             searchSpaces.Add(kvp.Value);

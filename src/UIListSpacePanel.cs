@@ -87,7 +87,6 @@ public class UIListSpacePanel : UIPanel
         foreach (var item in mData.Spaces)
         {
             node = Instantiate(PrefabSpace, Content.transform);
-            node.Init(item.Value);
             node.UIManager = UIManager;
 
             // The default space goes to sibling index 0 and index 0 of ListNodes, so the visual
@@ -103,6 +102,9 @@ public class UIListSpacePanel : UIPanel
                 ListNodes.Add(node);
                 node.SetDefaultSpaceSkin(false);
             }
+            // After the skin, which frees the default button: Init locks it again for templates
+            // and for spaces in use.
+            node.Init(item.Value);
         }
 
         SetNewSpaceBtn();
@@ -126,7 +128,6 @@ public class UIListSpacePanel : UIPanel
         UINodeTree node = null;
 
         node = Instantiate(PrefabSpace, Content.transform);
-        node.Init(space);
         node.UIManager = UIManager;
 
         if (space.Id == mData.CurrentUser.CurrentProject.IdSpace)
@@ -140,6 +141,7 @@ public class UIListSpacePanel : UIPanel
             ListNodes.Add(node);
             node.SetDefaultSpaceSkin(false);
         }
+        node.Init(space);
 
         SetNewSpaceBtn();
 

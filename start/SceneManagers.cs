@@ -107,6 +107,7 @@ public static class SceneManagers
     {
         GameObject root = scene.Root("PopupCanvas");
         root.AddComponent<Canvas>();
+        root.AddComponent<GraphicRaycaster>();
         PopupCanvas popups = root.AddComponent<PopupCanvas>();
         scene.Popups = popups;
         popups.Overlay = Ui.Image(root.transform, "Overlay").gameObject;
