@@ -41,20 +41,22 @@ public class SpaceJobsTests
 
     /// <summary>
     /// Records a media of the admin's library, as the media picker's import does behind its popup
-    /// (which holds the background refresh off), once the user-state updates of the opening are
-    /// done (they share the data manager's status).
+    /// (which holds the background refresh off). The data manager's requests share one status, so
+    /// this starts once none has run for a few frames.
     /// </summary>
-    private static Media SeedMedia(string name, string url, eMediaType type)
+    private static int SeedMedia(string name, string url, eMediaType type)
     {
-        UserActions.Wait(0.5f);
+        DataManager data = DataManager.Get;
         Media media = new Media { Name = name, Url = url, UrlThumb = "", Description = "", Options = "" };
-        media.IdMediaType = DataManager.Get.GetIdMediaType(type);
-        media.IdLibrary = DataManager.Get.CurrentUser.Library.Id;
+        media.IdMediaType = data.GetIdMediaType(type);
+        media.IdLibrary = data.CurrentUser.Library.Id;
+        int calm = 0;
+        Assert.True(UserActions.Until(() => (calm = data.IsRefreshCompleted() && (data.IsStepCompleted() || data.CurrentStatus == DataManager.eStatusData.REFRESH_IS_DONE) ? calm + 1 : 0) > 5));
         PopupCanvas.Get.ShowWaiting("[SAVE_MEDIA]");
-        DataManager.Get.AddAction(() => DataManager.Get.SaveNewMedia(media));
+        data.SaveNewMedia(media);
         Assert.True(UserActions.Until(() => media.Id > 0));
         PopupCanvas.Get.HidePopup();
-        return media;
+        return media.Id;
     }
 
     private static T Stored<T>(Func<Action<T, DbManager.ErrorDB>, bool> select) where T : class
@@ -92,8 +94,8 @@ public class SpaceJobsTests
     public void NewVideoSpaceNeedsNameAndMediaThenIsListedAndStored()
     {
         OpenNewProject();
-        Media sound = SeedMedia("ambiance", "ambiance.mp3", eMediaType.AUDIO);
-        Media video = SeedMedia("tour", "tour.mp4", eMediaType.VIDEO360);
+        int sound = SeedMedia("ambiance", "ambiance.mp3", eMediaType.AUDIO);
+        int video = SeedMedia("tour", "tour.mp4", eMediaType.VIDEO360);
 
         AddMenu("OneSpaceBtn");
         Act("type Name Tour");
@@ -106,7 +108,7 @@ public class SpaceJobsTests
         EditorHarness.WaitFor("LabelTMP#2: \"Tour\"");
 
         Space stored = StoredSpaces().Single(s => s.Name == "Tour");
-        Assert.Equal((video.Id, sound.Id, DataManager.Get.CurrentUser.CurrentProject.IdSpace), (stored.IdMedia, stored.IdSound, stored.IdSpaceOnEnded));
+        Assert.Equal((video, sound, DataManager.Get.CurrentUser.CurrentProject.IdSpace), (stored.IdMedia, stored.IdSound, stored.IdSpaceOnEnded));
     }
 
     /// <summary>
