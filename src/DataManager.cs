@@ -694,10 +694,10 @@ public class DataManager : MonoBehaviour
         foreach (UserState userState in mUserStates)
         {
             // Counts other users who are in the project, whether in a space of it or on the
-            // project itself. The current user's own state is excluded.
-            if (userState.CurrentAction.Event == eUserEventAction.IN_SPACE && userState.CurrentAction.IdProject == id && userState.Id != CurrentUser.UserState.Id)
+            // project itself. The current user's own states (this session's guid) are excluded.
+            if (userState.CurrentAction.Event == eUserEventAction.IN_SPACE && userState.CurrentAction.IdProject == id && userState.Guid != CurrentUser.UserState.Guid)
                 count++;
-            else if(userState.CurrentAction.Event == eUserEventAction.IN_PROJECT && userState.CurrentAction.IdProject == id && userState.Id != CurrentUser.UserState.Id)
+            else if(userState.CurrentAction.Event == eUserEventAction.IN_PROJECT && userState.CurrentAction.IdProject == id && userState.Guid != CurrentUser.UserState.Guid)
                 count++;
         }
 
@@ -712,7 +712,7 @@ public class DataManager : MonoBehaviour
         int count = 0;
         foreach (UserState userState in mUserStates)
         {
-            if (userState.CurrentAction.Event == eUserEventAction.IN_SPACE && userState.CurrentAction.IdSpace == id && userState.Id != CurrentUser.UserState.Id)
+            if (userState.CurrentAction.Event == eUserEventAction.IN_SPACE && userState.CurrentAction.IdSpace == id && userState.Guid != CurrentUser.UserState.Guid)
                 count++;
         }
 

@@ -264,11 +264,13 @@ public class UIGeneralProperties : MonoBehaviour {
             RaName.text = "Veuillez sélectionner un marqueur";
         }
 
+        // Only dropping a marker marks the space unsaved; loading a hotspot changes nothing.
+        bool dropped = value == false && mCurrentLine.Hotspot.IdMediaAr != 0;
         if (value == false) {
             mCurrentLine.Hotspot.IdMediaAr = 0;            
         }
 
-        Properties.SpacePanel.Refresh(mCurrentLine.Hotspot, false);
+        Properties.SpacePanel.Refresh(mCurrentLine.Hotspot, dropped);
     }
 
     public void Autoplay_OnValueChanged(bool value) {

@@ -570,8 +570,8 @@ public class UISpacePanel:UIPanel
     }
 
     /// <summary>
-    /// Replaces the in-memory list with the stored hotspots so new ones get their stored ids;
-    /// Hotspots must not be null here or the Add fails.
+    /// Replaces the in-memory list with copies of the stored hotspots so new ones get their stored
+    /// ids; Hotspots must not be null here or the Add fails.
     /// </summary>
     private void RefreshHotspot()
     {
@@ -582,7 +582,7 @@ public class UISpacePanel:UIPanel
         List<DataSql.Hotspot> hotspots = DataManager.Get.GetHotSpotInSpace(Space.Id);
         foreach (DataSql.Hotspot spot in hotspots)
         {
-            Hotspots.Add(spot);
+            Hotspots.Add(new Hotspot(spot));
         }
         ListHotspot.Setup(Space.Id, Hotspots);
         Display(Space, Hotspots, false);

@@ -81,7 +81,7 @@ public static class SceneManagers
 
     /// <summary>
     /// The default library as the editor tool would list it into the scene: every image of the
-    /// folder, named after its file, public.
+    /// folder, named after its file, public, with its texture asset (flat and sky).
     /// </summary>
     private static DownloadManager.LibraryFile DefaultLibrary(string folder)
     {
@@ -96,6 +96,11 @@ public static class SceneManagers
                 file.Url = Path.GetFileName(path);
                 file.IsDefaultLibrary = true;
                 file.IsPrivate = false;
+                Texture2D texture = new Texture2D(2, 2);
+                texture.LoadImage(File.ReadAllBytes(path));
+                texture.name = file.Name;
+                file.Texture = texture;
+                file.SkyTexture = texture;
                 library.LocalFiles.Add(file);
             }
         }
@@ -107,6 +112,7 @@ public static class SceneManagers
     {
         GameObject root = scene.Root("PopupCanvas");
         root.AddComponent<Canvas>();
+        root.AddComponent<GraphicRaycaster>();
         PopupCanvas popups = root.AddComponent<PopupCanvas>();
         scene.Popups = popups;
         popups.Overlay = Ui.Image(root.transform, "Overlay").gameObject;

@@ -265,6 +265,18 @@ public static class SceneSpaceEditor
         picker.ColorBtn = general.ColorFont;
         picker.Properties = general;
         picker.DefaultPicker = Ui.Add<HSVPicker.ColorPicker>(picker.transform, "Picker");
+        // The picker's hex field, as HSVPicker's own panel has: the colour typed (RRGGBB) is
+        // picked when the field is left.
+        TMP_InputField hex = Ui.Input(picker.DefaultPicker.transform, "Hex", "RRGGBB");
+        HSVPicker.ColorPicker hsv = picker.DefaultPicker;
+        hex.onDeselect.AddListener(text =>
+        {
+            Color color;
+            if (ColorUtility.TryParseHtmlString("#" + text, out color))
+            {
+                hsv.CurrentColor = color;
+            }
+        });
         Button close = Ui.Button(picker.transform, "CloseBtn", "Fermer");
         Ui.Wire(close, picker.gameObject.SetActive, false);
         Ui.Wire(general.ColorFont, picker.ShowPicker);

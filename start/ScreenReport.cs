@@ -132,7 +132,10 @@ public static class ScreenReport
         }
         else if (sphere.ImageManager != null && sphere.ImageManager.gameObject.activeInHierarchy && renderer != null && renderer.material.mainTexture != null)
         {
-            background = "image " + renderer.material.mainTexture.name;
+            // A downloaded texture has no name: it is the file of the space's media.
+            string name = renderer.material.mainTexture.name;
+            DataSql.Media media = sphere.Space != null ? DataManager.Get.GetMedia(sphere.Space.IdMedia) : null;
+            background = "image " + (string.IsNullOrEmpty(name) && media != null ? media.Name : name);
         }
         sb.AppendLine("Sphere: " + background);
         foreach (UIDefaultSlot slot in Object.FindObjectsOfType<UIDefaultSlot>())
@@ -143,11 +146,60 @@ public static class ScreenReport
                 continue;
             }
             DataSql.Media media = DataManager.Get.GetMedia(h.IdMedia);
-            string content = h.IsText ? "text \"" + h.Text + "\"" : "media " + (media != null ? media.Name : "none");
-            Vector3 p = slot.GetPosition();
+            string content = h.IsText ? "text \"" + h.Text + "\"" + TextLook(slot.MediaText.Txt) : "media " + (media != null ? media.Name : "none") + VideoLook(slot.MediaVideo.Player);
+            Vector2 size = slot.GetSize();
             sb.AppendLine("  marker " + Widgets.Address(slot.gameObject) + ": \"" + h.Name + "\" " + content +
-                " at (" + string.Join(", ", new[] { p.x, p.y, p.z }.Select(f => f.ToString("0.##", CultureInfo.InvariantCulture))) + ")" +
-                (slot.Visible ? "" : " hidden"));
+                " at " + Triple(slot.GetPosition()) + " rot " + Triple(Signed(slot.GetRotation())) + " size " + size.x + "x" + size.y +
+                " scale " + Triple(slot.GetScale()) + (slot.Visible ? "" : " hidden") +
+                (slot.Highlight != null && slot.Highlight.activeSelf ? " highlighted" : "") + Gizmo(slot));
         }
+    }
+
+    private static string Triple(Vector3 v)
+    {
+        return "(" + string.Join(", ", new[] { v.x, v.y, v.z }.Select(f => f.ToString("0.##", CultureInfo.InvariantCulture))) + ")";
+    }
+
+    /// <summary>
+    /// Angles as a person reads them: -90 rather than 270.
+    /// </summary>
+    private static Vector3 Signed(Vector3 angles)
+    {
+        return new Vector3(Signed(angles.x), Signed(angles.y), Signed(angles.z));
+    }
+
+    private static float Signed(float angle)
+    {
+        angle = angle % 360f;
+        return angle > 180f ? angle - 360f : angle < -180f ? angle + 360f : angle;
+    }
+
+    private static string TextLook(Text text)
+    {
+        return " (" + text.fontSize + "px #" + ColorUtility.ToHtmlStringRGB(text.color) + " " + text.alignment + ")";
+    }
+
+    private static string VideoLook(UnityEngine.Video.VideoPlayer player)
+    {
+        if (player == null || !player.gameObject.activeInHierarchy)
+        {
+            return "";
+        }
+        return (player.isLooping ? " loop" : "") + (player.isPlaying ? " playing" : "");
+    }
+
+    /// <summary>
+    /// The transform gizmo drawn on the marker (the rotation one holds its Child).
+    /// </summary>
+    private static string Gizmo(UIDefaultSlot slot)
+    {
+        foreach (RTG.ObjectTransformGizmo gizmo in RTG.RTGizmosEngine.Get.ObjectTransformGizmos)
+        {
+            if (gizmo.IsEnabled && gizmo.Gizmo.IsEnabled && gizmo.TargetObject != null && gizmo.TargetObject.transform.IsChildOf(slot.transform))
+            {
+                return " gizmo " + gizmo.GizmoKind;
+            }
+        }
+        return "";
     }
 }

@@ -170,16 +170,19 @@ namespace UnityEngine.Events
         #endregion
 
         /// <summary>
-        /// Calls the persistent listeners, then the runtime ones. An exception thrown by a listener
-        /// propagates to the caller (unwrapped).
+        /// Calls the persistent listeners, then the runtime ones. Both lists are taken before the
+        /// first call, as Unity does, so a listener removed by an earlier one still runs this time.
+        /// An exception thrown by a listener propagates to the caller (unwrapped).
         /// </summary>
         protected void InvokeAll(object[] args)
         {
-            foreach (PersistentCall call in Persistent.ToArray())
+            PersistentCall[] persistent = Persistent.ToArray();
+            Delegate[] calls = Calls.ToArray();
+            foreach (PersistentCall call in persistent)
             {
                 call.Invoke(args);
             }
-            foreach (Delegate call in Calls.ToArray())
+            foreach (Delegate call in calls)
             {
                 // A listener on a destroyed object is skipped, as Unity does.
                 if (call.Target is Object owner && owner == null)
