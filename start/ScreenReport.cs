@@ -114,6 +114,12 @@ public static class ScreenReport
         {
             return "[" + address + "]";
         }
+        // An icon (a row's kind or event) shows its sprite.
+        Image icon = go.GetComponent<Image>();
+        if (icon != null && icon.enabled && icon.sprite != null)
+        {
+            return address + ": icon " + icon.sprite.name;
+        }
         return null;
     }
 

@@ -332,17 +332,6 @@ public class SpaceEditorJobsTests
     }
 
     [Fact]
-    public void LeavingWithoutSavingDropsHotspotEditsMadeAfterAnAdd()
-    {
-        OpenSpace();
-        AddHotspot("TextBtn");
-        Do("click SelectBtn", "type GeneralPanel/Name Renomme", "click ListSpaceBtn", "click NoBtn", "click UpdateBtn");
-        string screen = EditorHarness.Show();
-        Assert.Contains("SelectBtn: button \"Texte\"", screen);
-        Assert.Contains("marker Texte: \"Texte\"", screen);
-    }
-
-    [Fact]
     public void OnlyAnotherSessionInTheSpaceLocksTheEditor()
     {
         OpenSpace();

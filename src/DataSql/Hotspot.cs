@@ -203,9 +203,9 @@ namespace DataSql
             IdMedia = copy.IdMedia;
             IdMediaAr = copy.IdMediaAr;
             Actions = copy.Actions;
-            // ListActions is assigned by reference, so the copy and the source share the same
-            // action list.
-            ListActions = copy.ListActions;
+            // ListActions is copied through its JSON form, so editing the copy's actions leaves the
+            // source's untouched.
+            ListActions = Utils.FromJsonString<Actions>(Utils.ToJsonFile<Actions>(copy.ListActions));
             Visible = copy.Visible;
             LastChanged = copy.LastChanged;
             IsText = copy.IsText;
