@@ -23,7 +23,7 @@ using DataSql;
 ///       MediaRow (MediaName, MediaBtn), VideoRow (Autoplay, Loop), RaRow/IsRa, RaMediaGroup)
 ///     ListActions: PanelNoAction, PanelListActions (AddActionBtn, Content (rows))
 ///   SpaceNameBottom
-///   SpaceGoTo, ActionPanel, ColorPicker, NewSpaceSettings, NewSpacePanel (popups)
+///   SpaceGoTo, ActionPanel, ColorPicker (Picker/Hex), NewSpaceSettings, NewSpacePanel (popups)
 /// </summary>
 public static class SceneSpaceEditor
 {

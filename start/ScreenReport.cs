@@ -80,7 +80,8 @@ public static class ScreenReport
         Button button = go.GetComponent<Button>();
         if (button != null)
         {
-            string label = string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)));
+            // The popups' Yes/No buttons hold legacy Texts.
+            string label = string.Join(" ", go.GetComponentsInChildren<TMP_Text>().Select(t => t.text).Concat(go.GetComponentsInChildren<Text>().Select(t => t.text)).Where(t => !string.IsNullOrEmpty(t)));
             return address + ": button" + (button.IsInteractable() ? "" : " (off)") + (label.Length > 0 ? " \"" + label + "\"" : "");
         }
         Toggle toggle = go.GetComponent<Toggle>();
