@@ -172,7 +172,7 @@ public class MediaJobsTests
         EditorHarness.WaitFor("MediaItemHotspot(Clone): button \"visite\" image 640x320");
         Do("click MediaItemHotspot(Clone)");
         Do("click ValidateVideoBtn");
-        EditorHarness.WaitFor("media visite at");
+        EditorHarness.WaitFor("\"visite\" media visite");
 
         Do("click AddAssetBtn");
         Do("click AudioBtn");

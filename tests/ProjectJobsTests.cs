@@ -98,7 +98,7 @@ public class ProjectJobsTests
         SignInWithProject("Visite");
         string screen = ToList();
         Assert.Contains("OpenBtn: button \"Visite\"", screen);
-        Assert.Contains("Img: image 256x128", screen);
+        Assert.Contains("Img: image BGBlack", screen);
         Assert.Contains("Publish: \"Brouillon\"", screen);
         Assert.Contains("NbUserTxt: \"0\"", screen);
         Assert.Contains("NbPublishProject: \"Projets publiés : illimité\"", screen);

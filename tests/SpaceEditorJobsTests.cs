@@ -314,7 +314,7 @@ public class SpaceEditorJobsTests
         DataManager.Get.SaveNewMedia(new DataSql.Media { Name = "Marker", Url = "Spot.png", IdMediaType = DataManager.Get.GetIdMediaType(DataSql.eMediaType.AR), IdLibrary = DataManager.Get.CurrentUser.Library.Id });
         Do("click ListProjectBtn", "click SettingBtn", "click ArBtn", "tick IsRa on", "pick RaDropdown Marker", "click ValidateArBtn");
         Idle();
-        Do("click ProjectItem(Clone)");
+        Do("click OpenBtn");
         Idle();
         Do("click UpdateBtn", "click SelectBtn", "tick GeneralPanel/IsRa on");
         Assert.Contains("RaName: \"Veuillez sélectionner un marqueur\"", EditorHarness.Show());

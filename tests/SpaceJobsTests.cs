@@ -187,8 +187,8 @@ public class SpaceJobsTests
 
         Application.OpenedUrls.Clear();
         Act("click ListProjectBtn", "click SettingBtn", "tick IsPublish on", "click ValidateBtn");
-        Assert.True(UserActions.Until(() => !PopupCanvas.Get.IsOpen && EditorHarness.Show().Contains("Publié 0")));
-        Act("click ProjectItem(Clone)");
+        Assert.True(UserActions.Until(() => !PopupCanvas.Get.IsOpen && EditorHarness.Show().Contains("Publish: \"Publié\"")));
+        Act("click OpenBtn");
         EditorHarness.WaitFor("WebVrBtn");
         Act("click LaunchWebVrBtn", "click WebVrBtn");
         Assert.Equal(new[] { player + "projectId=1&userId=0", player + "projectId=1&userId=0&spaceName=Scene%201" }, Application.OpenedUrls);
