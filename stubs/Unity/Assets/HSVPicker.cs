@@ -10,11 +10,6 @@ namespace HSVPicker
     {
     }
 
-    [Serializable]
-    public class HSVChangedEvent : UnityEvent<float, float, float>
-    {
-    }
-
     /// <summary>
     /// The colour picker panel. Setting CurrentColor (from code, or the user picking a colour) fires
     /// onValueChanged when the colour changes.
@@ -24,7 +19,6 @@ namespace HSVPicker
         [SerializeField] private Color m_Color = Color.red;
 
         public ColorChangedEvent onValueChanged = new ColorChangedEvent();
-        public HSVChangedEvent onHSVChanged = new HSVChangedEvent();
 
         public Color CurrentColor
         {
@@ -36,10 +30,7 @@ namespace HSVPicker
                     return;
                 }
                 m_Color = value;
-                float h, s, v;
-                Color.RGBToHSV(m_Color, out h, out s, out v);
                 onValueChanged.Invoke(m_Color);
-                onHSVChanged.Invoke(h, s, v);
             }
         }
     }

@@ -1,11 +1,10 @@
 // Stand-in for the Runtime Transform Gizmos asset (namespace RTG): the gizmos RTGManager creates, their drag events and a simulated drag.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace RTG
 {
-    public enum GizmoSpace { Local, World }
+    public enum GizmoSpace { World }
 
     /// <summary>What a drag acts on (Position, Rotation, Scale) and the input that drives it (Mouse, Vr), as the code names them.</summary>
     public enum GizmoDragChannel { None, Position, Rotation, Scale, Mouse, Vr }
@@ -59,13 +58,6 @@ namespace RTG
         public Quaternion RelativeDragRotation { get; private set; } = Quaternion.identity;
         public Vector3 RelativeDragScale { get; private set; } = Vector3.one;
 
-        /// <summary>Offset, rotation and scale since the drag began.</summary>
-        public Vector3 TotalDragOffset { get; private set; }
-        public Quaternion TotalDragRotation { get; private set; } = Quaternion.identity;
-        public Vector3 TotalDragScale { get; private set; } = Vector3.one;
-
-        public ObjectTransformGizmo ObjectTransformGizmo { get; internal set; }
-
         public void SetEnabled(bool isEnabled)
         {
             if (!isEnabled && IsDragged)
@@ -80,9 +72,6 @@ namespace RTG
             IsDragged = true;
             DragHandleId = handleId;
             ActiveDragChannel = channel;
-            TotalDragOffset = Vector3.zero;
-            TotalDragRotation = Quaternion.identity;
-            TotalDragScale = Vector3.one;
             PreDragBegin?.Invoke(this, handleId);
             PostDragBegin?.Invoke(this, handleId);
         }
@@ -92,9 +81,6 @@ namespace RTG
             RelativeDragOffset = offset;
             RelativeDragRotation = rotation;
             RelativeDragScale = scale;
-            TotalDragOffset += offset;
-            TotalDragRotation = rotation * TotalDragRotation;
-            TotalDragScale = Vector3.Scale(TotalDragScale, scale);
             PostDragUpdate?.Invoke(this, DragHandleId);
         }
 
@@ -127,46 +113,32 @@ namespace RTG
         {
             mKind = kind;
             mGizmo = new Gizmo();
-            mGizmo.ObjectTransformGizmo = this;
         }
 
         public Gizmo Gizmo { get { return mGizmo; } }
         public Kind GizmoKind { get { return mKind; } }
         public GameObject TargetObject { get; private set; }
-        public GameObject TargetPivotObject { get; private set; }
-        public GizmoSpace TransformSpace { get; private set; } = GizmoSpace.World;
-
-        /// <summary>Where the gizmo is drawn (its target's position and rotation after a refresh).</summary>
-        public Vector3 Position { get; private set; }
-        public Quaternion Rotation { get; private set; } = Quaternion.identity;
 
         public bool IsEnabled { get { return mIsEnabled; } }
 
         public void SetTargetObject(GameObject targetObject)
         {
             TargetObject = targetObject;
-            RefreshPositionAndRotation();
         }
 
+        /// <summary>The pivot only changes where the gizmo is drawn; nothing is drawn here.</summary>
         public void SetTargetPivotObject(GameObject pivotObject)
         {
-            TargetPivotObject = pivotObject;
         }
 
+        /// <summary>Transforms act in world space (the only space the code sets).</summary>
         public void SetTransformSpace(GizmoSpace transformSpace)
         {
-            TransformSpace = transformSpace;
-            RefreshPositionAndRotation();
         }
 
+        /// <summary>Moves the drawn gizmo onto its target; nothing is drawn here.</summary>
         public void RefreshPositionAndRotation()
         {
-            if (TargetObject == null)
-            {
-                return;
-            }
-            Position = TargetObject.transform.position;
-            Rotation = TransformSpace == GizmoSpace.World ? Quaternion.identity : TargetObject.transform.rotation;
         }
 
         #region Simulated drags
@@ -210,10 +182,9 @@ namespace RTG
             if (TargetAllows())
             {
                 Transform t = TargetObject.transform;
-                t.position = t.position + (TransformSpace == GizmoSpace.World ? offset : t.rotation * offset);
+                t.position = t.position + offset;
                 NotifyTransformed();
             }
-            RefreshPositionAndRotation();
             mGizmo.UpdateDrag(offset, Quaternion.identity, Vector3.one);
             mGizmo.EndDrag();
             return true;
@@ -230,10 +201,9 @@ namespace RTG
             if (TargetAllows())
             {
                 Transform t = TargetObject.transform;
-                t.rotation = TransformSpace == GizmoSpace.World ? rotation * t.rotation : t.rotation * rotation;
+                t.rotation = rotation * t.rotation;
                 NotifyTransformed();
             }
-            RefreshPositionAndRotation();
             mGizmo.UpdateDrag(Vector3.zero, rotation, Vector3.one);
             mGizmo.EndDrag();
             return true;
@@ -253,7 +223,6 @@ namespace RTG
                 t.localScale = Vector3.Scale(t.localScale, scale);
                 NotifyTransformed();
             }
-            RefreshPositionAndRotation();
             mGizmo.UpdateDrag(Vector3.zero, Quaternion.identity, scale);
             mGizmo.EndDrag();
             return true;

@@ -24,7 +24,6 @@ namespace SFB
     {
         public bool IsFolder;
         public string Title;
-        public string Directory;
         public ExtensionFilter[] Filters;
         public bool Multiselect;
         public Action<string[]> Callback;
@@ -48,9 +47,6 @@ namespace SFB
     {
         /// <summary>The open dialog, or null.</summary>
         public static FileDialogRequest Pending { get; private set; }
-
-        /// <summary>Every dialog opened, in order (for the start to read).</summary>
-        public static readonly List<FileDialogRequest> History = new List<FileDialogRequest>();
 
         private static string BuildFilterText(ExtensionFilter[] extensions)
         {
@@ -79,7 +75,6 @@ namespace SFB
                 Debug.LogWarning("StandaloneFileBrowser: a " + request + " opens while the " + Pending + " is still open; the earlier one is dropped");
             }
             Pending = request;
-            History.Add(request);
             Debug.Log("StandaloneFileBrowser: " + request + " opened");
         }
 
@@ -90,7 +85,6 @@ namespace SFB
             {
                 IsFolder = false,
                 Title = title,
-                Directory = directory,
                 Filters = extensions,
                 Multiselect = multiselect,
                 Callback = cb,
@@ -104,7 +98,6 @@ namespace SFB
             {
                 IsFolder = true,
                 Title = title,
-                Directory = directory,
                 Multiselect = multiselect,
                 Callback = cb,
                 FilterText = "",
@@ -165,11 +158,10 @@ namespace SFB
             return true;
         }
 
-        /// <summary>Forgets the open dialog and the history (for a new scene).</summary>
+        /// <summary>Forgets the open dialog (for a new scene).</summary>
         public static void Reset()
         {
             Pending = null;
-            History.Clear();
         }
     }
 }

@@ -1,25 +1,14 @@
-// Stand-in for Unity's AudioClip and AudioType: a clip knows its length, sample count, frequency
-// and channels, read from the file's own header (WAV, MP3, Ogg Vorbis); no sound is decoded.
+// Stand-in for Unity's AudioClip and AudioType: a clip knows its length, sample count and frequency,
+// read from the file's own header (WAV, MP3, Ogg Vorbis); no sound is decoded.
 using System;
-using System.IO;
 
 namespace UnityEngine
 {
     public enum AudioType
     {
         UNKNOWN = 0,
-        ACC = 1,
-        AIFF = 2,
-        IT = 10,
-        MOD = 12,
         MPEG = 13,
-        OGGVORBIS = 14,
-        S3M = 17,
         WAV = 20,
-        XM = 21,
-        XMA = 22,
-        VAG = 23,
-        AUDIOQUEUE = 24
     }
 
     public sealed class AudioClip : Object
@@ -27,8 +16,6 @@ namespace UnityEngine
         #region Fields
         [SerializeField] private int mSamples;
         [SerializeField] private int mFrequency;
-        [SerializeField] private int mChannels;
-        [SerializeField] private AudioType mFormat;
         #endregion
 
         private AudioClip()
@@ -55,9 +42,7 @@ namespace UnityEngine
             {
                 name = name ?? "",
                 mSamples = (int)Math.Min(int.MaxValue, header.Samples),
-                mChannels = header.Channels,
                 mFrequency = header.Frequency,
-                mFormat = header.Format,
             };
         }
     }

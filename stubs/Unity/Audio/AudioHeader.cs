@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     internal struct AudioHeader
     {
-        public AudioType Format;
         public int Channels;
         public int Frequency;
         public long Samples;
@@ -34,7 +33,7 @@ namespace UnityEngine
         #region WAV
         private static bool TryReadWav(byte[] data, out AudioHeader header)
         {
-            header = new AudioHeader { Format = AudioType.WAV };
+            header = new AudioHeader();
             int blockAlign = 0;
             bool haveFormat = false;
             int pos = 12;
@@ -106,7 +105,6 @@ namespace UnityEngine
             public int Frequency;
             public int Channels;
             public int Version; // 3 = MPEG1, 2 = MPEG2, 0 = MPEG2.5
-            public int Layer;   // 1, 2 or 3
         }
 
         private static bool TryFrame(byte[] d, int pos, out Frame frame)
@@ -139,7 +137,6 @@ namespace UnityEngine
             int column = version == 3 ? layer - 1 : (layer == 1 ? 3 : 4);
             int bitrate = sBitrates[bitrateIndex, column] * 1000;
             frame.Version = version;
-            frame.Layer = layer;
             frame.Frequency = rate;
             frame.Channels = mode == 3 ? 1 : 2;
             if (layer == 1)
@@ -162,7 +159,7 @@ namespace UnityEngine
 
         private static bool TryReadMp3(byte[] d, out AudioHeader header)
         {
-            header = new AudioHeader { Format = AudioType.MPEG };
+            header = new AudioHeader();
             int pos = 0;
             // ID3v2 tags (there may be several) precede the audio: 10-byte header, sync-safe size.
             while (pos + 10 <= d.Length && d[pos] == 'I' && d[pos + 1] == 'D' && d[pos + 2] == '3')
@@ -269,7 +266,7 @@ namespace UnityEngine
         #region Ogg Vorbis
         private static bool TryReadOgg(byte[] d, out AudioHeader header)
         {
-            header = new AudioHeader { Format = AudioType.OGGVORBIS };
+            header = new AudioHeader();
             // First page: 27-byte header, segment table, then the identification packet.
             if (d.Length < 28)
             {

@@ -1,7 +1,6 @@
-// Stand-in for Unity's AudioSource: plays by the clock, with no sound. A clip (or one-shot) plays
-// from the Time.time it started until its length has passed (forever when looping); pausing
-// freezes its position. AudioSource.Playing tells the start what is sounding now and
-// AudioSource.History what was started.
+// Stand-in for Unity's AudioSource: plays by the clock, with no sound. A one-shot plays from the
+// Time.time it started until its length has passed. AudioSource.Playing tells the start what is
+// sounding now.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,61 +10,30 @@ namespace UnityEngine
     public class AudioSource : MonoBehaviour
     {
         #region Fields
-        [SerializeField] private AudioClip mClip;
-        [SerializeField] private float mPitch = 1f;
-        [SerializeField] private bool mLoop;
-        [SerializeField] private bool mPlayOnAwake = true;
-
-        /// <summary>A clip being played: its start on the clock and, while paused, its position.</summary>
+        /// <summary>A clip being played: its start on the clock.</summary>
         private sealed class Voice
         {
             public AudioClip Clip;
             public float Start;
-            public float Volume;
-            public bool Loop;
-            public bool OneShot;
         }
 
-        [NonSerialized] private Voice mMain;
         [NonSerialized] private readonly List<Voice> mOneShots = new List<Voice>();
-        [NonSerialized] private bool mPaused;
-        [NonSerialized] private float mPausedAt;
 
         private static readonly List<AudioSource> sSounding = new List<AudioSource>();
-        private static readonly List<(float time, AudioSource source, string clip)> sHistory = new List<(float, AudioSource, string)>();
-
-        #endregion
-        #region Inspector properties
         #endregion
 
         #region Playback
-        /// <summary>True while the clip or a one-shot sounds (not while paused).</summary>
+        /// <summary>True while a one-shot sounds.</summary>
         public bool isPlaying
         {
             get
             {
-                if (mPaused || !isActiveAndEnabled)
+                if (!isActiveAndEnabled)
                 {
                     return false;
                 }
-                return (mMain != null && IsSounding(mMain)) || mOneShots.Any(IsSounding);
+                return mOneShots.Any(IsSounding);
             }
-        }
-
-        public void Play()
-        {
-            if (!CanPlay())
-            {
-                return;
-            }
-            mPaused = false;
-            if (mClip == null)
-            {
-                mMain = null;
-                return;
-            }
-            mMain = new Voice { Clip = mClip, Start = Time.time, Volume = 1f, Loop = mLoop };
-            Started(mClip);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
@@ -80,28 +48,18 @@ namespace UnityEngine
                 return;
             }
             mOneShots.RemoveAll(v => !IsSounding(v));
-            mOneShots.Add(new Voice { Clip = clip, Start = Now(), Volume = volumeScale, OneShot = true });
+            mOneShots.Add(new Voice { Clip = clip, Start = Time.time });
             Started(clip);
         }
 
         public void Stop()
         {
-            mMain = null;
             mOneShots.Clear();
-            mPaused = false;
             sSounding.Remove(this);
         }
         #endregion
 
         #region Lifecycle
-        private void OnEnable()
-        {
-            if (mPlayOnAwake && mClip != null)
-            {
-                Play();
-            }
-        }
-
         private void OnDisable()
         {
             Stop();
@@ -115,8 +73,8 @@ namespace UnityEngine
 
         #region Record of what plays
         /// <summary>
-        /// What sounds now: each source and the name of each clip it plays (the clip and its
-        /// one-shots), in the order they started.
+        /// What sounds now: each source and the name of each clip it plays (its one-shots), in the
+        /// order they started.
         /// </summary>
         public static IReadOnlyList<(AudioSource source, string clip)> Playing
         {
@@ -128,10 +86,6 @@ namespace UnityEngine
                     if (s == null || !s.isPlaying)
                     {
                         continue;
-                    }
-                    if (s.mMain != null && s.IsSounding(s.mMain))
-                    {
-                        playing.Add((s, s.mMain.Clip.name));
                     }
                     foreach (Voice v in s.mOneShots.Where(s.IsSounding))
                     {
@@ -148,7 +102,6 @@ namespace UnityEngine
             {
                 sSounding.Add(this);
             }
-            sHistory.Add((Time.time, this, clip.name));
         }
         #endregion
 
@@ -163,14 +116,9 @@ namespace UnityEngine
             return true;
         }
 
-        private float Now()
-        {
-            return mPaused ? mPausedAt : Time.time;
-        }
-
         private float Elapsed(Voice v)
         {
-            return (Now() - v.Start) * Math.Max(mPitch, 0f);
+            return Time.time - v.Start;
         }
 
         private bool IsSounding(Voice v)
@@ -178,10 +126,6 @@ namespace UnityEngine
             if (v.Clip == null)
             {
                 return false;
-            }
-            if (v.Loop && !v.OneShot)
-            {
-                return true;
             }
             return Elapsed(v) < v.Clip.length;
         }

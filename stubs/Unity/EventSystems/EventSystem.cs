@@ -9,15 +9,13 @@ namespace UnityEngine.EventSystems
     /// <summary>
     /// Keeps the selected object and raycasts the UI. Unity's input module turns mouse and keyboard
     /// into events; here the start calls the simulation methods instead (Click, PointerEnter,
-    /// PointerExit, Select, Deselect, Type, PressReturn, Pick), which send the same events in the
+    /// PointerExit, Deselect, Type, Pick), which send the same events in the
     /// same order as the StandaloneInputModule would.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
         #region Fields
         private static readonly List<EventSystem> sEventSystems = new List<EventSystem>();
-
-        [SerializeField] private GameObject m_FirstSelected;
 
         [System.NonSerialized] private GameObject m_CurrentSelected;
         [System.NonSerialized] private bool m_SelectionGuard;
@@ -28,15 +26,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return sEventSystems.Count > 0 ? sEventSystems[0] : null; }
-            set
-            {
-                int index = sEventSystems.IndexOf(value);
-                if (index >= 0)
-                {
-                    sEventSystems.RemoveAt(index);
-                    sEventSystems.Insert(0, value);
-                }
-            }
         }
 
         public GameObject currentSelectedGameObject
@@ -68,7 +57,7 @@ namespace UnityEngine.EventSystems
             {
                 if (m_PointerData == null)
                 {
-                    m_PointerData = new PointerEventData(this) { pointerId = -1 };
+                    m_PointerData = new PointerEventData(this);
                 }
                 return m_PointerData;
             }
@@ -88,15 +77,6 @@ namespace UnityEngine.EventSystems
         {
             sEventSystems.Remove(this);
             base.OnDisable();
-        }
-
-        protected override void Start()
-        {
-            base.Start();
-            if (m_FirstSelected != null && m_CurrentSelected == null)
-            {
-                SetSelectedGameObject(m_FirstSelected);
-            }
         }
         #endregion
 
@@ -151,11 +131,6 @@ namespace UnityEngine.EventSystems
                     if (byOrder != 0)
                     {
                         return byOrder;
-                    }
-                    int byRender = b.module.renderOrderPriority.CompareTo(a.module.renderOrderPriority);
-                    if (byRender != 0)
-                    {
-                        return byRender;
                     }
                 }
                 if (a.sortingOrder != b.sortingOrder)
@@ -250,9 +225,8 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// Whether the pointer can reach the object: it is active; if it is in a UI, every Canvas above
-        /// it is enabled, the nearest one with a GraphicRaycaster has it enabled, and no CanvasGroup
-        /// above it stops raycasts. An object outside any Canvas (a world object) is reachable when
-        /// active. why says what stops it.
+        /// it is enabled and the nearest one with a GraphicRaycaster has it enabled. An object outside
+        /// any Canvas (a world object) is reachable when active. why says what stops it.
         /// </summary>
         public static bool IsReachable(GameObject go, out string why)
         {
@@ -269,7 +243,6 @@ namespace UnityEngine.EventSystems
             }
             bool inCanvas = false;
             GraphicRaycaster raycaster = null;
-            bool groupsDone = false;
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 Canvas canvas = t.GetComponent<Canvas>();
@@ -284,21 +257,6 @@ namespace UnityEngine.EventSystems
                     if (raycaster == null)
                     {
                         raycaster = t.GetComponent<GraphicRaycaster>();
-                    }
-                }
-                if (!groupsDone)
-                {
-                    foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                    {
-                        if (group.enabled && !group.blocksRaycasts)
-                        {
-                            why = "the CanvasGroup on '" + t.name + "' does not block raycasts";
-                            return false;
-                        }
-                        if (group.enabled && group.ignoreParentGroups)
-                        {
-                            groupsDone = true;
-                        }
                     }
                 }
             }
@@ -373,12 +331,6 @@ namespace UnityEngine.EventSystems
             data.button = PointerEventData.InputButton.Left;
             data.position = ScreenCenter(go);
             data.eligibleForClick = true;
-            data.delta = Vector2.zero;
-            data.dragging = false;
-            data.useDragThreshold = true;
-            data.pressPosition = data.position;
-            data.pointerPressRaycast = new RaycastResult { gameObject = go, screenPosition = data.position };
-            data.pointerCurrentRaycast = data.pointerPressRaycast;
 
             // Pointer down.
             GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
@@ -391,18 +343,7 @@ namespace UnityEngine.EventSystems
             {
                 newPressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
             }
-            float time = Time.unscaledTime;
-            if (newPressed == data.lastPress && time - data.clickTime < 0.3f)
-            {
-                data.clickCount++;
-            }
-            else
-            {
-                data.clickCount = 1;
-            }
-            data.clickTime = time;
             data.pointerPress = newPressed;
-            data.rawPointerPress = go;
 
             // Pointer up and click.
             bool clicked = false;
@@ -412,13 +353,11 @@ namespace UnityEngine.EventSystems
                 GameObject clickHandler = go.activeInHierarchy ? ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) : null;
                 if (data.pointerPress == clickHandler && data.eligibleForClick && clickHandler != null)
                 {
-                    data.pointerClick = clickHandler;
                     clicked = ExecuteEvents.Execute(clickHandler, data, ExecuteEvents.pointerClickHandler);
                 }
             }
             data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
             return clicked;
         }
 
@@ -429,10 +368,10 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>
-        /// Types into an input field (TMP_InputField or InputField on the object) as a user: a click
+        /// Types into an input field (TMP_InputField on the object) as a user: a click
         /// focuses it (selecting its text), then each character replaces the selection or is appended,
         /// with the field's validation and character limit; an empty string erases the text. The
-        /// field stays focused: end with PressReturn() or Deselect(). False if the field cannot be
+        /// field stays focused: end with Deselect(). False if the field cannot be
         /// typed into (inactive or not interactable).
         /// </summary>
         public bool Type(GameObject go, string text)
@@ -442,39 +381,26 @@ namespace UnityEngine.EventSystems
                 return false;
             }
             TMP_InputField tmp = go.GetComponent<TMP_InputField>();
-            InputField legacy = go.GetComponent<InputField>();
-            if (tmp == null && legacy == null)
+            if (tmp == null)
             {
                 Debug.LogWarning("EventSystem.Type: '" + go.name + "' has no input field");
                 return false;
             }
-            Selectable field = tmp != null ? (Selectable)tmp : legacy;
-            if (!field.IsActive() || !field.IsInteractable())
+            if (!tmp.IsActive() || !tmp.IsInteractable())
             {
                 return false;
             }
             Click(go);
-            if (tmp != null)
+            if (!tmp.isFocused)
             {
-                if (!tmp.isFocused)
-                {
-                    return false;
-                }
-                tmp.SimulateTyping(text ?? "");
+                return false;
             }
-            else
-            {
-                if (!legacy.isFocused)
-                {
-                    return false;
-                }
-                legacy.SimulateTyping(text ?? "");
-            }
+            tmp.SimulateTyping(text ?? "");
             return true;
         }
 
         /// <summary>
-        /// Opens a dropdown (TMP_Dropdown or Dropdown on the object) with a click and picks the option
+        /// Opens a dropdown (TMP_Dropdown on the object) with a click and picks the option
         /// at index, as a user clicking the item of the list. False if it does not open (inactive or
         /// not interactable) or the index is out of range.
         /// </summary>
@@ -485,40 +411,24 @@ namespace UnityEngine.EventSystems
                 return false;
             }
             TMP_Dropdown tmp = go.GetComponent<TMP_Dropdown>();
-            Dropdown legacy = go.GetComponent<Dropdown>();
-            if (tmp == null && legacy == null)
+            if (tmp == null)
             {
                 Debug.LogWarning("EventSystem.Pick: '" + go.name + "' has no dropdown");
                 return false;
             }
-            int count = tmp != null ? tmp.options.Count : legacy.options.Count;
+            int count = tmp.options.Count;
             Click(go);
-            bool expanded = tmp != null ? tmp.IsExpanded : legacy.IsExpanded;
-            if (!expanded)
+            if (!tmp.IsExpanded)
             {
                 return false;
             }
             if (index < 0 || index >= count)
             {
                 Debug.LogWarning("EventSystem.Pick: '" + go.name + "' has no option " + index);
-                if (tmp != null)
-                {
-                    tmp.Hide();
-                }
-                else
-                {
-                    legacy.Hide();
-                }
+                tmp.Hide();
                 return false;
             }
-            if (tmp != null)
-            {
-                tmp.OnSelectItem(index);
-            }
-            else
-            {
-                legacy.OnSelectItem(index);
-            }
+            tmp.OnSelectItem(index);
             return true;
         }
 
@@ -530,15 +440,10 @@ namespace UnityEngine.EventSystems
                 return false;
             }
             TMP_Dropdown tmp = go.GetComponent<TMP_Dropdown>();
-            Dropdown legacy = go.GetComponent<Dropdown>();
             int index = -1;
             if (tmp != null)
             {
                 index = tmp.options.FindIndex(o => o.text == optionText);
-            }
-            else if (legacy != null)
-            {
-                index = legacy.options.FindIndex(o => o.text == optionText);
             }
             if (index < 0)
             {

@@ -43,18 +43,9 @@ namespace UnityEngine.EventSystems
         void OnDeselect(BaseEventData eventData);
     }
 
-    public interface ISubmitHandler : IEventSystemHandler
-    {
-    }
-
-    public interface ICancelHandler : IEventSystemHandler
-    {
-    }
-
     /// <summary>
     /// Sends an event to the components of a GameObject that implement the handler interface and are
-    /// active and enabled; what a handler throws is logged (and recorded in Engine.Exceptions), as
-    /// Unity does.
+    /// active and enabled; what a handler throws is logged, as Unity does.
     /// </summary>
     public static class ExecuteEvents
     {

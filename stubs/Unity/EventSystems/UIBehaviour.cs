@@ -5,10 +5,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake()
-        {
-        }
-
         protected virtual void OnEnable()
         {
         }
@@ -18,10 +14,6 @@ namespace UnityEngine.EventSystems
         }
 
         protected virtual void OnDisable()
-        {
-        }
-
-        protected virtual void OnDestroy()
         {
         }
 
@@ -43,11 +35,6 @@ namespace UnityEngine.EventSystems
         public abstract Camera eventCamera { get; }
 
         public virtual int sortOrderPriority
-        {
-            get { return int.MinValue; }
-        }
-
-        public virtual int renderOrderPriority
         {
             get { return int.MinValue; }
         }

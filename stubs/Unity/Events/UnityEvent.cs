@@ -129,10 +129,9 @@ namespace UnityEngine.Events
         {
             Calls.Clear();
         }
-
         #endregion
-        #region Persistent listeners
 
+        #region Persistent listeners
         private static Object CheckTarget(Delegate call)
         {
             if (call == null)
@@ -260,15 +259,6 @@ namespace UnityEngine.Events
         public void Invoke(T0 arg0, T1 arg1)
         {
             InvokeAll(new object[] { arg0, arg1 });
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            InvokeAll(new object[] { arg0, arg1, arg2 });
         }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.Networking
         #region Fields
         // Written by the transfer thread; read on the main thread only once the request is done.
         private string mContentType;
-        private string mError;
         private bool mDone;
         #endregion
 
@@ -115,11 +114,6 @@ namespace UnityEngine.Networking
         {
             mDone = true;
         }
-
-        internal void SetError(string message)
-        {
-            mError = message;
-        }
         #endregion
     }
 
@@ -157,19 +151,11 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerFile : DownloadHandler
     {
         private readonly string mPath;
-        private readonly bool mAppend;
         private FileStream mFile;
 
-        public bool removeFileOnAbort { get; set; }
-
-        public DownloadHandlerFile(string path) : this(path, false)
-        {
-        }
-
-        public DownloadHandlerFile(string path, bool append)
+        public DownloadHandlerFile(string path)
         {
             mPath = path;
-            mAppend = append;
             string folder = Path.GetDirectoryName(Path.GetFullPath(path));
             if (!Directory.Exists(folder))
             {
@@ -190,7 +176,7 @@ namespace UnityEngine.Networking
         internal override void BeginReceive(string contentType, long contentLength)
         {
             base.BeginReceive(contentType, contentLength);
-            mFile = new FileStream(mPath, mAppend ? FileMode.Append : FileMode.Create, FileAccess.Write);
+            mFile = new FileStream(mPath, FileMode.Create, FileAccess.Write);
         }
 
         internal override void Receive(byte[] buffer, int count)
@@ -204,16 +190,6 @@ namespace UnityEngine.Networking
             {
                 mFile.Dispose();
                 mFile = null;
-            }
-        }
-
-        /// <summary>The request was aborted: the partial file goes when removeFileOnAbort is set.</summary>
-        internal void Aborted()
-        {
-            EndReceive();
-            if (removeFileOnAbort && File.Exists(mPath))
-            {
-                File.Delete(mPath);
             }
         }
 
@@ -308,8 +284,6 @@ namespace UnityEngine.Networking
             get { return mContentType; }
             set { mContentType = value; }
         }
-
-        public float progress { get; internal set; }
 
         public void Dispose()
         {

@@ -23,23 +23,6 @@ namespace UnityEngine.Networking
         {
             get { return webRequest != null && webRequest.isDone; }
         }
-
-        public override float progress
-        {
-            get
-            {
-                if (webRequest == null)
-                {
-                    return 0f;
-                }
-                return webRequest.isDone ? 1f : Math.Max(0f, webRequest.downloadProgress);
-            }
-        }
-
-        internal void Finish()
-        {
-            RaiseCompleted();
-        }
     }
 
     public class UnityWebRequest : IDisposable
@@ -54,11 +37,7 @@ namespace UnityEngine.Networking
         }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
         public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
 
         #region Fields
         private string mUrl = "";
@@ -77,13 +56,6 @@ namespace UnityEngine.Networking
         private Result mResult = Result.InProgress;
         private long mResponseCode;
         private string mError;
-        private Dictionary<string, string> mResponseHeaders;
-
-        // Progress counters written by the transfer thread.
-        private long mDownloadedBytes;
-        private long mContentLength = -1;
-        private long mUploadedBytes;
-        private int mHeadersReceived;
 
         private static readonly Regex sDomain = new Regex(@"^\s*\w+(?:\.\w+)+(\/.*)?$");
         private static readonly System.Random sRandom = new System.Random();
@@ -92,8 +64,6 @@ namespace UnityEngine.Networking
         #region Construction
         public UnityWebRequest()
         {
-            disposeDownloadHandlerOnDispose = true;
-            disposeUploadHandlerOnDispose = true;
         }
 
         public UnityWebRequest(string url) : this()
@@ -256,9 +226,6 @@ namespace UnityEngine.Networking
         #endregion
 
         #region Properties
-        public bool disposeDownloadHandlerOnDispose { get; set; }
-        public bool disposeUploadHandlerOnDispose { get; set; }
-
         public string url
         {
             get { return mUrl; }
@@ -368,24 +335,6 @@ namespace UnityEngine.Networking
                 }
             }
         }
-
-        public float downloadProgress
-        {
-            get
-            {
-                if (!mSent)
-                {
-                    return -1f;
-                }
-                if (isDone)
-                {
-                    return 1f;
-                }
-                long total = Interlocked.Read(ref mContentLength);
-                long done = Interlocked.Read(ref mDownloadedBytes);
-                return total > 0 ? Math.Min(1f, (float)done / total) : 0f;
-            }
-        }
         #endregion
 
         #region Headers
@@ -418,7 +367,6 @@ namespace UnityEngine.Networking
 
             Transfer transfer = new Transfer
             {
-                Request = this,
                 Url = mUrl,
                 Method = mMethod,
                 Body = mUploadHandler != null ? mUploadHandler.data : null,
@@ -446,11 +394,11 @@ namespace UnityEngine.Networking
             {
                 Abort();
             }
-            if (disposeDownloadHandlerOnDispose && mDownloadHandler != null)
+            if (mDownloadHandler != null)
             {
                 mDownloadHandler.Dispose();
             }
-            if (disposeUploadHandlerOnDispose && mUploadHandler != null)
+            if (mUploadHandler != null)
             {
                 mUploadHandler.Dispose();
             }
@@ -470,20 +418,10 @@ namespace UnityEngine.Networking
             mResult = outcome.Result;
             mResponseCode = outcome.ResponseCode;
             mError = outcome.Error;
-            mResponseHeaders = outcome.Headers;
             if (mDownloadHandler != null)
             {
-                if (outcome.HandlerError != null)
-                {
-                    mDownloadHandler.SetError(outcome.HandlerError);
-                }
                 mDownloadHandler.Publish();
             }
-            if (mUploadHandler != null)
-            {
-                mUploadHandler.progress = 1f;
-            }
-            mOperation.Finish();
         }
 
         private void CheckModifiable(string what)
@@ -587,8 +525,6 @@ namespace UnityEngine.Networking
             public Result Result;
             public long ResponseCode;
             public string Error;
-            public string HandlerError;
-            public Dictionary<string, string> Headers;
         }
 
         private sealed class HandlerFailure : Exception
@@ -600,7 +536,6 @@ namespace UnityEngine.Networking
 
         private sealed class Transfer
         {
-            public UnityWebRequest Request;
             public string Url;
             public string Method;
             public byte[] Body;
@@ -612,7 +547,7 @@ namespace UnityEngine.Networking
 
             public async Task<Outcome> Run()
             {
-                Outcome outcome = new Outcome { Headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) };
+                Outcome outcome = new Outcome();
                 using (CancellationTokenSource limit = CancellationTokenSource.CreateLinkedTokenSource(Abort))
                 {
                     if (Timeout > 0)
@@ -643,15 +578,10 @@ namespace UnityEngine.Networking
                     {
                         outcome.Result = Result.DataProcessingError;
                         outcome.Error = "Data Processing Error, see Download Handler error";
-                        outcome.HandlerError = e.Message;
                     }
                     catch (OperationCanceledException)
                     {
                         Fail(outcome, Abort.IsCancellationRequested ? "Request aborted" : "Request timeout");
-                        if (Abort.IsCancellationRequested && Handler is DownloadHandlerFile file)
-                        {
-                            file.Aborted();
-                        }
                     }
                     catch (HttpRequestException e)
                     {
@@ -722,8 +652,6 @@ namespace UnityEngine.Networking
                 }
                 using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
                 {
-                    Interlocked.Exchange(ref Request.mContentLength, stream.Length);
-                    Interlocked.Exchange(ref Request.mHeadersReceived, 1);
                     HandlerCall(() => Handler?.BeginReceive(null, stream.Length));
                     await Pump(stream, token);
                 }
@@ -764,29 +692,15 @@ namespace UnityEngine.Networking
 
                     using (HttpResponseMessage response = await WebTransport.Client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, token))
                     {
-                        Interlocked.Exchange(ref Request.mUploadedBytes, Body != null ? Body.LongLength : 0);
-                        Interlocked.Exchange(ref Request.mHeadersReceived, 1);
                         outcome.ResponseCode = (long)response.StatusCode;
-                        foreach (KeyValuePair<string, IEnumerable<string>> h in response.Headers)
-                        {
-                            outcome.Headers[h.Key] = string.Join(", ", h.Value);
-                        }
-                        foreach (KeyValuePair<string, IEnumerable<string>> h in response.Content.Headers)
-                        {
-                            outcome.Headers[h.Key] = string.Join(", ", h.Value);
-                        }
                         long length = response.Content.Headers.ContentLength ?? -1;
-                        Interlocked.Exchange(ref Request.mContentLength, length);
                         string contentType = response.Content.Headers.ContentType != null
                             ? response.Content.Headers.ContentType.ToString()
                             : null;
                         HandlerCall(() => Handler?.BeginReceive(contentType, length));
-                        if (!string.Equals(Method, kHttpVerbHEAD, StringComparison.Ordinal))
+                        using (Stream body = await response.Content.ReadAsStreamAsync(token))
                         {
-                            using (Stream body = await response.Content.ReadAsStreamAsync(token))
-                            {
-                                await Pump(body, token);
-                            }
+                            await Pump(body, token);
                         }
                         outcome.Result = outcome.ResponseCode >= 400 ? Result.ProtocolError : Result.Success;
                     }
@@ -803,7 +717,6 @@ namespace UnityEngine.Networking
                     {
                         break;
                     }
-                    Interlocked.Add(ref Request.mDownloadedBytes, read);
                     if (Handler != null)
                     {
                         HandlerCall(() => Handler.Receive(buffer, read));

@@ -1,7 +1,5 @@
 // Stand-in for Unity's UnityWebRequestMultimedia: a GET whose DownloadHandlerAudioClip turns the
 // body into an AudioClip.
-using System;
-
 namespace UnityEngine.Networking
 {
     public static class UnityWebRequestMultimedia

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMP_Dropdown: options, value with onValueChanged, caption, placeholder, open/pick.
+// Stand-in for TextMesh Pro's TMP_Dropdown: options, value with onValueChanged, caption, open/pick.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,13 +13,12 @@ namespace TMPro
     /// onValueChanged and shows the option in the caption. A click opens the list (only when active,
     /// enabled and interactable); picking an item sets value and closes it (EventSystem.Pick).
     /// </summary>
-    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
 
             public OptionData()
             {
@@ -35,12 +34,6 @@ namespace TMPro
                 get { return m_Text; }
                 set { m_Text = value; }
             }
-
-            public Sprite image
-            {
-                get { return m_Image; }
-                set { m_Image = value; }
-            }
         }
 
         [Serializable]
@@ -50,14 +43,11 @@ namespace TMPro
 
         #region Fields
         [SerializeField] private TMP_Text m_CaptionText;
-        [SerializeField] private Image m_CaptionImage;
-        [SerializeField] private Graphic m_Placeholder;
         [SerializeField] private int m_Value;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
 
         [NonSerialized] private bool m_Expanded;
-
         #endregion
 
         public TMP_Text captionText
@@ -116,7 +106,7 @@ namespace TMPro
             {
                 return;
             }
-            m_Value = Mathf.Clamp(input, m_Placeholder ? -1 : 0, options.Count - 1);
+            m_Value = Mathf.Clamp(input, 0, options.Count - 1);
             RefreshShownValue();
             if (sendCallback)
             {
@@ -136,7 +126,7 @@ namespace TMPro
             base.OnDisable();
         }
 
-        /// <summary>Shows the chosen option's text and image in the caption.</summary>
+        /// <summary>Shows the chosen option's text in the caption.</summary>
         public void RefreshShownValue()
         {
             OptionData data = null;
@@ -147,15 +137,6 @@ namespace TMPro
             if (m_CaptionText != null)
             {
                 m_CaptionText.text = data != null && data.text != null ? data.text : "";
-            }
-            if (m_CaptionImage != null)
-            {
-                m_CaptionImage.sprite = data == null ? null : data.image;
-                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
-            }
-            if (m_Placeholder != null)
-            {
-                m_Placeholder.enabled = options.Count == 0 || m_Value == -1;
             }
         }
 
@@ -171,7 +152,7 @@ namespace TMPro
         public void ClearOptions()
         {
             options.Clear();
-            m_Value = m_Placeholder ? -1 : 0;
+            m_Value = 0;
             RefreshShownValue();
         }
 

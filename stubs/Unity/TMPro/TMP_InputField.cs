@@ -1,6 +1,5 @@
-// Stand-in for TextMesh Pro's TMP_InputField: text with validation and limit, focus, and its value/end-edit/submit/select/deselect events.
+// Stand-in for TextMesh Pro's TMP_InputField: text with validation and limit, focus, and its value/deselect events.
 using System;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -11,26 +10,16 @@ namespace TMPro
     /// <summary>
     /// An editable text field. Setting text fires onValueChanged when it changes. The user focuses it
     /// with a click (selecting its text), types characters (each validated against the content type
-    /// and the character limit, firing onValueChanged), and ends the edit with Return (onSubmit then
-    /// onEndEdit) or by selecting something else (onEndEdit then onDeselect). See
-    /// EventSystem.Type/PressReturn/Deselect for the simulated user.
+    /// and the character limit, firing onValueChanged), and ends the edit by selecting something else
+    /// (onDeselect). See EventSystem.Type/Deselect for the simulated user.
     /// </summary>
-    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    public class TMP_InputField : Selectable, IPointerClickHandler
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, IntegerNumber, DecimalNumber, Password }
 
-        public enum InputType { Standard, AutoCorrect, Password }
+        public enum InputType { Standard, Password }
 
-        public enum CharacterValidation { None, Digit, Integer, Decimal, Alphanumeric, Name, Regex, EmailAddress, CustomValidator }
-
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-
-        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
-
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
+        public enum CharacterValidation { None, Integer, Decimal }
 
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
@@ -48,24 +37,13 @@ namespace TMPro
         [SerializeField] private ContentType m_ContentType = ContentType.Standard;
         [SerializeField] private InputType m_InputType = InputType.Standard;
         [SerializeField] private char m_AsteriskChar = '*';
-        [SerializeField] private LineType m_LineType = LineType.SingleLine;
         [SerializeField] private CharacterValidation m_CharacterValidation = CharacterValidation.None;
-        [SerializeField] private string m_RegexValue = string.Empty;
         [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] private SubmitEvent m_OnSubmit = new SubmitEvent();
-        [SerializeField] private SelectionEvent m_OnSelect = new SelectionEvent();
         [SerializeField] private SelectionEvent m_OnDeselect = new SelectionEvent();
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private bool m_ReadOnly;
-        [SerializeField] protected bool m_OnFocusSelectAll = true;
-        [SerializeField] private bool m_RestoreOriginalTextOnEscape = true;
 
-        [NonSerialized] private OnValidateInput m_OnValidateInput;
         [NonSerialized] private bool m_AllowInput;
-        [NonSerialized] private string m_OriginalText = "";
-        [NonSerialized] private bool m_WasCanceled;
         // Selection inside the text: anchor and focus, as string indexes.
         [NonSerialized] private int m_StringPosition;
         [NonSerialized] private int m_StringSelectPosition;
@@ -139,15 +117,9 @@ namespace TMPro
                 EnforceContentType();
             }
         }
-
-        public bool multiLine
-        {
-            get { return m_LineType == LineType.MultiLineNewline || m_LineType == LineType.MultiLineSubmit; }
-        }
-
         #endregion
-        #region Text
 
+        #region Text
         private void SetText(string value, bool sendCallback = true)
         {
             if (text == value)
@@ -199,44 +171,17 @@ namespace TMPro
                     m_InputType = InputType.Standard;
                     m_CharacterValidation = CharacterValidation.None;
                     break;
-                case ContentType.Autocorrected:
-                    m_InputType = InputType.AutoCorrect;
-                    m_CharacterValidation = CharacterValidation.None;
-                    break;
                 case ContentType.IntegerNumber:
-                    m_LineType = LineType.SingleLine;
                     m_InputType = InputType.Standard;
                     m_CharacterValidation = CharacterValidation.Integer;
                     break;
                 case ContentType.DecimalNumber:
-                    m_LineType = LineType.SingleLine;
                     m_InputType = InputType.Standard;
                     m_CharacterValidation = CharacterValidation.Decimal;
                     break;
-                case ContentType.Alphanumeric:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Alphanumeric;
-                    break;
-                case ContentType.Name:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.Name;
-                    break;
-                case ContentType.EmailAddress:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Standard;
-                    m_CharacterValidation = CharacterValidation.EmailAddress;
-                    break;
                 case ContentType.Password:
-                    m_LineType = LineType.SingleLine;
                     m_InputType = InputType.Password;
                     m_CharacterValidation = CharacterValidation.None;
-                    break;
-                case ContentType.Pin:
-                    m_LineType = LineType.SingleLine;
-                    m_InputType = InputType.Password;
-                    m_CharacterValidation = CharacterValidation.Digit;
                     break;
             }
             UpdateLabel();
@@ -280,22 +225,13 @@ namespace TMPro
             {
                 return;
             }
-            if (m_OnFocusSelectAll)
-            {
-                m_StringPosition = m_Text.Length;
-                m_StringSelectPosition = 0;
-            }
-            else
-            {
-                m_StringPosition = m_StringSelectPosition = m_Text.Length;
-            }
+            m_StringPosition = m_Text.Length;
+            m_StringSelectPosition = 0;
             m_AllowInput = true;
-            m_OriginalText = text;
-            m_WasCanceled = false;
             UpdateLabel();
         }
 
-        /// <summary>Ends the edit: the text of a cancelled edit comes back, then onEndEdit fires.</summary>
+        /// <summary>Ends the edit.</summary>
         public void DeactivateInputField(bool clearSelection = false)
         {
             if (!m_AllowInput)
@@ -307,21 +243,12 @@ namespace TMPro
             {
                 m_Placeholder.enabled = string.IsNullOrEmpty(m_Text);
             }
-            if (IsInteractable())
-            {
-                if (m_WasCanceled && m_RestoreOriginalTextOnEscape)
-                {
-                    text = m_OriginalText;
-                }
-                SendOnEndEdit();
-            }
             m_StringPosition = m_StringSelectPosition = m_Text.Length;
         }
 
         public override void OnSelect(BaseEventData eventData)
         {
             base.OnSelect(eventData);
-            SendOnFocus();
             ActivateInputField();
         }
 
@@ -362,7 +289,7 @@ namespace TMPro
 
         private void DeleteSelection()
         {
-            if (m_ReadOnly || !hasTextSelection)
+            if (!hasTextSelection)
             {
                 return;
             }
@@ -375,7 +302,7 @@ namespace TMPro
         /// <summary>The Backspace key.</summary>
         public void Backspace()
         {
-            if (m_ReadOnly || !m_AllowInput)
+            if (!m_AllowInput)
             {
                 return;
             }
@@ -395,23 +322,15 @@ namespace TMPro
         /// <summary>A typed character: validated, then it replaces the selection or is inserted at the caret.</summary>
         public void Append(char input)
         {
-            if (m_ReadOnly || !m_AllowInput)
+            if (!m_AllowInput)
             {
                 return;
             }
-            if (!multiLine && (input == '\t' || input == '\r' || input == '\n'))
+            if (input == '\t' || input == '\r' || input == '\n')
             {
                 return;
             }
-            if (input == '\r')
-            {
-                input = '\n';
-            }
-            if (m_OnValidateInput != null)
-            {
-                input = m_OnValidateInput(text, m_StringPosition, input);
-            }
-            else if (m_CharacterValidation != CharacterValidation.None)
+            if (m_CharacterValidation != CharacterValidation.None)
             {
                 input = Validate(text, Math.Min(m_StringPosition, m_StringSelectPosition), input);
             }
@@ -437,16 +356,12 @@ namespace TMPro
             {
                 return ch;
             }
-            return ValidateChar(m_CharacterValidation, m_RegexValue, text, pos, ch, m_StringPosition, m_StringSelectPosition);
+            return ValidateChar(m_CharacterValidation, text, pos, ch, m_StringPosition, m_StringSelectPosition);
         }
 
-        /// <summary>TextMesh Pro's character validation, shared with the legacy InputField.</summary>
-        internal static char ValidateChar(CharacterValidation validation, string regex, string text, int pos, char ch, int anchor, int focus)
+        /// <summary>TextMesh Pro's character validation.</summary>
+        internal static char ValidateChar(CharacterValidation validation, string text, int pos, char ch, int anchor, int focus)
         {
-            if (validation == CharacterValidation.None)
-            {
-                return ch;
-            }
             if (validation == CharacterValidation.Integer || validation == CharacterValidation.Decimal)
             {
                 bool cursorBeforeDash = pos == 0 && text.Length > 0 && text[0] == '-';
@@ -465,76 +380,6 @@ namespace TMPro
                     {
                         return ch;
                     }
-                }
-            }
-            else if (validation == CharacterValidation.Digit)
-            {
-                if (ch >= '0' && ch <= '9')
-                {
-                    return ch;
-                }
-            }
-            else if (validation == CharacterValidation.Alphanumeric)
-            {
-                if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-                {
-                    return ch;
-                }
-            }
-            else if (validation == CharacterValidation.Name)
-            {
-                char before = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
-                char after = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
-                if (char.IsLetter(ch))
-                {
-                    if (char.IsLower(ch) && before == ' ')
-                    {
-                        return char.ToUpper(ch);
-                    }
-                    if (char.IsUpper(ch) && before != ' ' && before != '\'')
-                    {
-                        return char.ToLower(ch);
-                    }
-                    return ch;
-                }
-                if (ch == '\'' && before != ' ' && before != '\'' && after != '\'' && !text.Contains("'"))
-                {
-                    return ch;
-                }
-                if (ch == ' ' && before != ' ' && before != '\'' && after != ' ' && after != '\'')
-                {
-                    return ch;
-                }
-            }
-            else if (validation == CharacterValidation.EmailAddress)
-            {
-                if ((ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch >= '0' && ch <= '9'))
-                {
-                    return ch;
-                }
-                if (ch == '@' && text.IndexOf('@') == -1)
-                {
-                    return ch;
-                }
-                if ("!#$%&'*+-/=?^_`{|}~".IndexOf(ch) != -1)
-                {
-                    return ch;
-                }
-                if (ch == '.')
-                {
-                    char before = text.Length > 0 ? text[Mathf.Clamp(pos, 0, text.Length - 1)] : ' ';
-                    char after = text.Length > 0 ? text[Mathf.Clamp(pos + 1, 0, text.Length - 1)] : '\n';
-                    if (before != '.' && after != '.')
-                    {
-                        return ch;
-                    }
-                }
-            }
-            else if (validation == CharacterValidation.Regex)
-            {
-                if (Regex.IsMatch(ch.ToString(), regex))
-                {
-                    return ch;
                 }
             }
             return '\0';
@@ -576,30 +421,6 @@ namespace TMPro
             if (m_OnValueChanged != null)
             {
                 m_OnValueChanged.Invoke(text);
-            }
-        }
-
-        protected void SendOnEndEdit()
-        {
-            if (m_OnEndEdit != null)
-            {
-                m_OnEndEdit.Invoke(m_Text);
-            }
-        }
-
-        protected void SendOnSubmit()
-        {
-            if (m_OnSubmit != null)
-            {
-                m_OnSubmit.Invoke(m_Text);
-            }
-        }
-
-        protected void SendOnFocus()
-        {
-            if (m_OnSelect != null)
-            {
-                m_OnSelect.Invoke(m_Text);
             }
         }
 

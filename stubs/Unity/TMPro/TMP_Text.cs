@@ -1,20 +1,15 @@
-// Stand-in for TextMesh Pro's texts: TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_FontAsset and the alignment/style enums.
-using System;
+// Stand-in for TextMesh Pro's texts: TMP_Text, TextMeshProUGUI and TMP_FontAsset.
 using UnityEngine;
 using UnityEngine.UI;
 
 namespace TMPro
 {
-
     /// <summary>A TextMesh Pro font: an asset known by its name.</summary>
     public class TMP_FontAsset : ScriptableObject
     {
-        public TMP_FontAsset()
-        {
-        }
     }
 
-    /// <summary>A TextMesh Pro text: the string it shows and how (font, size, colour, alignment, style).</summary>
+    /// <summary>A TextMesh Pro text: the string it shows.</summary>
     public abstract class TMP_Text : MaskableGraphic
     {
         #region Fields

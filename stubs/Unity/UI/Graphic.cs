@@ -27,39 +27,17 @@ namespace UnityEngine.UI
             set { m_RaycastTarget = value; }
         }
 
-        public virtual Texture mainTexture
-        {
-            get { return null; }
-        }
-
         public RectTransform rectTransform
         {
             get { return transform as RectTransform; }
         }
 
-        /// <summary>
-        /// Whether the point hits this graphic once inside its rectangle: yes unless an enclosing
-        /// CanvasGroup does not block raycasts.
-        /// </summary>
+        /// <summary>Whether the point hits this graphic once inside its rectangle: yes while active and enabled.</summary>
         public virtual bool Raycast(Vector2 sp, Camera eventCamera)
         {
             if (!isActiveAndEnabled)
             {
                 return false;
-            }
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.blocksRaycasts)
-                    {
-                        return false;
-                    }
-                    if (group.enabled && group.ignoreParentGroups)
-                    {
-                        return true;
-                    }
-                }
             }
             return true;
         }
@@ -116,11 +94,6 @@ namespace UnityEngine.UI
         {
             get { return m_Texture; }
             set { m_Texture = value; }
-        }
-
-        public override Texture mainTexture
-        {
-            get { return m_Texture; }
         }
     }
 
@@ -179,12 +152,9 @@ namespace UnityEngine.UI
                 {
                     gameObject = g.gameObject,
                     module = this,
-                    distance = 0f,
                     index = resultAppendList.Count,
                     depth = i,
                     sortingOrder = c.sortingOrder,
-                    screenPosition = eventData.position,
-                    worldPosition = g.transform.position,
                 });
             }
         }

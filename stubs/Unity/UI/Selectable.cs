@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Selectable (interactable, selection, pointer state) and Button (onClick).
+// Stand-in for UnityEngine.UI.Selectable (interactable, selection) and Button (onClick).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -9,16 +9,11 @@ namespace UnityEngine.UI
     /// Base of the widgets the user can interact with. A click on an interactable Selectable selects
     /// it in the EventSystem; a non-interactable one ignores the user.
     /// </summary>
-    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
         #region Fields
         [SerializeField] private bool m_Interactable = true;
         [SerializeField] private Graphic m_TargetGraphic;
-
-        [NonSerialized] private bool m_IsPointerInside;
-        [NonSerialized] private bool m_IsPointerDown;
-        [NonSerialized] private bool m_HasSelection;
-
         #endregion
 
         /// <summary>
@@ -61,37 +56,9 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Interactable, and no enclosing CanvasGroup forbids interaction.</summary>
         public virtual bool IsInteractable()
         {
-            return m_Interactable && GroupsAllowInteraction(transform);
-        }
-
-        internal static bool GroupsAllowInteraction(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable)
-                    {
-                        return false;
-                    }
-                    if (group.enabled && group.ignoreParentGroups)
-                    {
-                        return true;
-                    }
-                }
-            }
-            return true;
-        }
-
-        protected override void OnDisable()
-        {
-            m_IsPointerInside = false;
-            m_IsPointerDown = false;
-            m_HasSelection = false;
-            base.OnDisable();
+            return m_Interactable;
         }
 
         /// <summary>Selects this widget in the EventSystem (deselecting the previous one).</summary>
@@ -114,36 +81,14 @@ namespace UnityEngine.UI
             {
                 EventSystem.current.SetSelectedGameObject(gameObject, eventData);
             }
-            m_IsPointerDown = true;
-        }
-
-        public virtual void OnPointerUp(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left)
-            {
-                return;
-            }
-            m_IsPointerDown = false;
-        }
-
-        public virtual void OnPointerEnter(PointerEventData eventData)
-        {
-            m_IsPointerInside = true;
-        }
-
-        public virtual void OnPointerExit(PointerEventData eventData)
-        {
-            m_IsPointerInside = false;
         }
 
         public virtual void OnSelect(BaseEventData eventData)
         {
-            m_HasSelection = true;
         }
 
         public virtual void OnDeselect(BaseEventData eventData)
         {
-            m_HasSelection = false;
         }
     }
 
@@ -151,7 +96,7 @@ namespace UnityEngine.UI
     /// A button: a left click or a submit (Return while selected) invokes onClick, only when it is
     /// active, enabled and interactable.
     /// </summary>
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent

@@ -1,7 +1,7 @@
-// Stand-in for UnityEngine.UI.Text (the legacy text) and its TextAnchor and FontStyle enums.
+// Stand-in for UnityEngine.UI.Text (the legacy text) and its TextAnchor enum.
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter, MiddleRight }
 }
 
 namespace UnityEngine.UI

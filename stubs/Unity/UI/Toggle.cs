@@ -8,22 +8,18 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     /// <summary>
-    /// A check box. A click (or submit) flips isOn when active, enabled and interactable; onValueChanged
+    /// A check box. A click flips isOn when active, enabled and interactable; onValueChanged
     /// fires on every set that changes the value, and on a click inside a group that keeps it on.
     /// In a ToggleGroup, turning one on turns the others off.
     /// </summary>
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
-        public enum ToggleTransition { None, Fade }
-
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
         {
         }
 
         #region Fields
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
-
         /// <summary>The check mark: shown (enabled) while the toggle is on.</summary>
         public Graphic graphic;
 

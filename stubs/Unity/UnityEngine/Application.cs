@@ -3,11 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-
     public static class Application
     {
         private static string sPersistentDataPath;
@@ -43,9 +41,6 @@ namespace UnityEngine
         /// <summary>Not Unity API: set by Quit(); the start program stops its loop when it is true.</summary>
         public static bool QuitRequested { get; set; }
 
-        /// <summary>Not Unity API: the exit code passed to Quit.</summary>
-        public static int QuitExitCode { get; private set; }
-
         /// <summary>Prints "OpenURL: url" on the console and records the URL in OpenedUrls; no browser is started.</summary>
         public static void OpenURL(string url)
         {
@@ -60,50 +55,28 @@ namespace UnityEngine
             Console.WriteLine("OpenURL: " + url);
         }
 
-        public static event Action quitting;
-        public static event Func<bool> wantsToQuit;
-
         public static void Quit()
         {
-            Quit(0);
-        }
-
-        public static void Quit(int exitCode)
-        {
-            if (wantsToQuit != null)
-            {
-                foreach (Func<bool> handler in wantsToQuit.GetInvocationList())
-                {
-                    if (!handler())
-                    {
-                        return;
-                    }
-                }
-            }
-            QuitExitCode = exitCode;
             QuitRequested = true;
             Console.WriteLine("Application.Quit");
-            quitting?.Invoke();
         }
     }
 
-    /// <summary>The window the program draws in: 1920x1080 unless the start program says otherwise.</summary>
+    /// <summary>The window the program draws in: 1920x1080.</summary>
     public static class Screen
     {
         private static int sWidth = 1920;
         private static int sHeight = 1080;
 
-        /// <summary>Pixels. Settable here (Unity: SetResolution) so the start program can choose the size.</summary>
+        /// <summary>Pixels.</summary>
         public static int width
         {
             get { return sWidth; }
-            set { sWidth = Math.Max(1, value); }
         }
 
         public static int height
         {
             get { return sHeight; }
-            set { sHeight = Math.Max(1, value); }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's script attributes (UnityEngine.CoreModule: SerializeField, Header, Tooltip, Range, ... and the Space enum).
+// Stand-in for Unity's script attributes (UnityEngine.CoreModule: SerializeField, Header, CreateAssetMenu).
 // The Inspector does not exist here; SerializeField and NonSerialized matter to JsonUtility and Instantiate.
 using System;
 
@@ -9,11 +9,6 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeReference : Attribute
-    {
-    }
-
     public abstract class PropertyAttribute : Attribute
     {
     }
@@ -21,11 +16,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
@@ -36,15 +28,4 @@ namespace UnityEngine
         public string fileName { get; set; }
         public int order { get; set; }
     }
-
-    /// <summary>Coordinate space for Transform operations (not the [Space] attribute).</summary>
-    public enum Space
-    {
-        World = 0,
-        Self = 1,
-    }
-}
-
-namespace UnityEngine.Serialization
-{
 }

@@ -1,20 +1,15 @@
 // Stand-in for Unity's Camera (UnityEngine.CoreModule): the projection between the screen and the world, from the
-// camera's transform, field of view and the screen (or target texture) size. Nothing is rendered.
+// camera's transform, field of view and the screen size. Nothing is rendered.
 using System;
 using System.Linq;
 
 namespace UnityEngine
 {
-
     public class Camera : Behaviour
     {
         [SerializeField] private float m_FieldOfView = 60f;
         [SerializeField] private float m_NearClipPlane = 0.3f;
-        [SerializeField] private bool m_Orthographic;
-        [SerializeField] private float m_OrthographicSize = 5f;
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        [SerializeField] private RenderTexture m_TargetTexture;
-        [NonSerialized] private float m_Aspect = -1f;
 
         /// <summary>
         /// As in Unity: the first enabled camera, on an active GameObject, tagged "MainCamera" (in creation order);
@@ -36,36 +31,25 @@ namespace UnityEngine
             set { m_FieldOfView = Mathf.Clamp(value, 0.00001f, 179f); }
         }
 
-        /// <summary>The rectangle in pixels of the screen (or of the target texture) the camera draws to.</summary>
+        /// <summary>The rectangle in pixels of the screen the camera draws to.</summary>
         public Rect pixelRect
         {
             get
             {
-                float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
-                float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
+                float w = Screen.width;
+                float h = Screen.height;
                 return new Rect(m_Rect.x * w, m_Rect.y * h, m_Rect.width * w, m_Rect.height * h);
-            }
-            set
-            {
-                float w = m_TargetTexture != null ? m_TargetTexture.width : Screen.width;
-                float h = m_TargetTexture != null ? m_TargetTexture.height : Screen.height;
-                m_Rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
             }
         }
 
-        /// <summary>Width over height of pixelRect, unless set.</summary>
+        /// <summary>Width over height of pixelRect.</summary>
         public float aspect
         {
             get
             {
-                if (m_Aspect > 0f)
-                {
-                    return m_Aspect;
-                }
                 Rect r = pixelRect;
                 return r.height > 0f ? r.width / r.height : 1f;
             }
-            set { m_Aspect = value; }
         }
 
         // ---------------------------------------------------------------- projections
@@ -87,10 +71,6 @@ namespace UnityEngine
         {
             float nx = vx * 2f - 1f;
             float ny = vy * 2f - 1f;
-            if (m_Orthographic)
-            {
-                return new Vector3(nx * m_OrthographicSize * aspect, ny * m_OrthographicSize, depth);
-            }
             float tan = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
             return new Vector3(nx * tan * aspect * depth, ny * tan * depth, depth);
         }
@@ -102,7 +82,7 @@ namespace UnityEngine
             Quaternion rot = t.rotation;
             Vector3 near = ViewportToCameraSpace(position.x, position.y, m_NearClipPlane);
             Vector3 origin = t.position + rot * near;
-            Vector3 direction = m_Orthographic ? rot * Vector3.forward : rot * near;
+            Vector3 direction = rot * near;
             return new Ray(origin, direction);
         }
 
@@ -118,18 +98,10 @@ namespace UnityEngine
             Transform t = transform;
             Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
             float nx, ny;
-            if (m_Orthographic)
-            {
-                nx = local.x / (m_OrthographicSize * aspect);
-                ny = local.y / m_OrthographicSize;
-            }
-            else
-            {
-                float tan = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
-                float z = Math.Abs(local.z) < 1e-7f ? 1e-7f : local.z;
-                nx = local.x / (z * tan * aspect);
-                ny = local.y / (z * tan);
-            }
+            float tan = (float)Math.Tan(m_FieldOfView * Mathf.Deg2Rad * 0.5f);
+            float z = Math.Abs(local.z) < 1e-7f ? 1e-7f : local.z;
+            nx = local.x / (z * tan * aspect);
+            ny = local.y / (z * tan);
             return new Vector3((nx + 1f) * 0.5f, (ny + 1f) * 0.5f, local.z);
         }
 

@@ -1,14 +1,12 @@
-// Stand-in for Unity's canvas objects (UnityEngine.UIModule: Canvas, CanvasGroup, CanvasRenderer, RenderMode,
+// Stand-in for Unity's canvas objects (UnityEngine.UIModule: Canvas, RenderMode,
 // RectTransformUtility). The UI widgets themselves are in UnityEngine.UI.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum RenderMode
     {
         ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
         WorldSpace = 2,
     }
 
@@ -25,7 +23,7 @@ namespace UnityEngine
             set { m_RenderMode = value; }
         }
 
-        /// <summary>The camera of a ScreenSpaceCamera or WorldSpace canvas; events on it use this camera.</summary>
+        /// <summary>The camera of a WorldSpace canvas; events on it use this camera.</summary>
         public Camera worldCamera
         {
             get { return m_Camera; }
@@ -36,32 +34,6 @@ namespace UnityEngine
         {
             get { return m_SortingOrder; }
             set { m_SortingOrder = value; }
-        }
-    }
-
-    /// <summary>Fades and blocks a group of widgets: interactable and blocksRaycasts apply to all below it.</summary>
-    public sealed class CanvasGroup : Behaviour
-    {
-        [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
-        [SerializeField] private bool m_IgnoreParentGroups;
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
-        }
-
-        public bool ignoreParentGroups
-        {
-            get { return m_IgnoreParentGroups; }
-            set { m_IgnoreParentGroups = value; }
         }
     }
 

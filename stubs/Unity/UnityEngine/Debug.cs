@@ -5,25 +5,14 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        /// <summary>
-        /// When false, plain Log messages are not printed (warnings and errors still are).
-        /// </summary>
-        public static bool Verbose = true;
-
         public static void Log(object message)
         {
-            if (Verbose)
-            {
-                Console.WriteLine(message);
-            }
+            Console.WriteLine(message);
         }
 
         public static void LogWarning(object message)
         {
-            if (Verbose)
-            {
-                Console.WriteLine("Warning: " + message);
-            }
+            Console.WriteLine("Warning: " + message);
         }
 
         public static void LogWarning(object message, Object context)

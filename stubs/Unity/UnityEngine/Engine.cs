@@ -21,11 +21,6 @@ namespace UnityEngine
         private const BindingFlags INSTANCE = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         #endregion
 
-        /// <summary>
-        /// Every exception raised by a script during the loop, in order (they are also logged).
-        /// </summary>
-        public static readonly List<Exception> Exceptions = new List<Exception>();
-
         #region Frame
         /// <summary>
         /// Runs one frame: Start for new behaviours, Update, coroutines, LateUpdate, then destroys.
@@ -106,7 +101,6 @@ namespace UnityEngine
             }
             sCoroutines.RemoveAll(c => c.mOwner.mDestroyed);
             sToDestroy.Clear();
-            Exceptions.Clear();
         }
         #endregion
 
@@ -311,7 +305,6 @@ namespace UnityEngine
 
         public static void Report(Exception e)
         {
-            Exceptions.Add(e);
             Debug.LogException(e);
         }
         #endregion
@@ -444,7 +437,6 @@ namespace UnityEngine
             GameObject go = new GameObject(t);
             go.name = source.name;
             go.tag = source.tag;
-            go.layer = source.layer;
             go.mActiveSelf = source.mActiveSelf;
             map[source] = go;
             map[source.transform] = t;
@@ -585,10 +577,6 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -632,21 +620,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; protected set; }
-        public virtual float progress { get { return isDone ? 1f : 0f; } }
-
-        public event Action<AsyncOperation> completed;
-
-        protected void RaiseCompleted()
-        {
-            completed?.Invoke(this);
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
     {
         #region Fields
         internal readonly MonoBehaviour mOwner;
-        internal readonly IEnumerator mRoot;
         internal readonly Stack<IEnumerator> mStack = new Stack<IEnumerator>();
         internal bool mDone;
         private object mWaitingFor;
@@ -657,7 +636,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             mOwner = owner;
-            mRoot = routine;
             mStack.Push(routine);
         }
 
@@ -676,7 +654,7 @@ namespace UnityEngine
         /// </summary>
         internal bool IsReady()
         {
-            if (Time.frameCount <= mFrame && !(mWaitingFor is WaitForEndOfFrame))
+            if (Time.frameCount <= mFrame)
             {
                 return false;
             }

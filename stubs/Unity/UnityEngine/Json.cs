@@ -21,11 +21,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
             {
                 return "";
@@ -39,8 +34,7 @@ namespace UnityEngine
             using (StringWriter sw = new StringWriter(CultureInfo.InvariantCulture))
             using (JsonTextWriter writer = new JsonTextWriter(sw))
             {
-                writer.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
-                writer.Indentation = 4;
+                writer.Formatting = Formatting.None;
                 writer.FloatFormatHandling = FloatFormatHandling.Symbol;
                 WriteObject(writer, obj, type, 0);
                 writer.Flush();
@@ -146,7 +140,7 @@ namespace UnityEngine
                             // auto-property backing fields
                             continue;
                         }
-                        bool serializeField = f.IsDefined(typeof(SerializeField), true) || f.IsDefined(typeof(SerializeReference), true);
+                        bool serializeField = f.IsDefined(typeof(SerializeField), true);
                         if (!f.IsPublic && !serializeField)
                         {
                             continue;

@@ -116,30 +116,14 @@ namespace UnityEngine
         #endregion
 
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
-        public GameObject(string name) : this(name, new Type[0])
-        {
-        }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             mTransform = new RectTransform();
             mTransform.mGameObject = this;
             mComponents.Add(mTransform);
             Engine.Register(this);
-            foreach (Type type in components)
-            {
-                if (!typeof(Transform).IsAssignableFrom(type))
-                {
-                    AddComponent(type);
-                }
-            }
         }
 
         /// <summary>
@@ -227,26 +211,21 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>()
         {
-            return GetComponentsInChildren<T>(false);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
             List<T> result = new List<T>();
-            CollectInChildren(this, includeInactive, result);
+            CollectInChildren(this, result);
             return result.ToArray();
         }
 
-        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
+        private static void CollectInChildren<T>(GameObject go, List<T> result)
         {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!go.activeInHierarchy)
             {
                 return;
             }
             result.AddRange(go.GetComponents<T>());
             foreach (Transform child in go.mTransform.mChildren.ToList())
             {
-                CollectInChildren(child.gameObject, includeInactive, result);
+                CollectInChildren(child.gameObject, result);
             }
         }
 
@@ -262,7 +241,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
         #endregion
     }
 
@@ -340,13 +318,8 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject instance = (ScriptableObject)Activator.CreateInstance(type, true);
-            instance.name = type.Name;
+            T instance = (T)Activator.CreateInstance(typeof(T), true);
+            instance.name = typeof(T).Name;
             return instance;
         }
     }

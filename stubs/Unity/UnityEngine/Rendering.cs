@@ -1,6 +1,6 @@
 // Stand-in for Unity's rendering objects (UnityEngine.CoreModule: Shader, Material, Renderer, MeshRenderer).
-// Nothing is drawn: materials keep their properties (textures, colours, numbers) so that the program and the
-// tests can read what a renderer would show.
+// Nothing is drawn: materials keep their textures so that the program and the tests can read what a renderer
+// would show.
 using System;
 using System.Collections.Generic;
 
@@ -36,23 +36,13 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        [SerializeField] private Shader m_Shader;
-        [SerializeField] private int m_RenderQueue = -1;
         [NonSerialized] private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-        [NonSerialized] private Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        [NonSerialized] private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        [NonSerialized] private Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
-        [NonSerialized] private Dictionary<string, Vector2> m_TextureScales = new Dictionary<string, Vector2>();
-        [NonSerialized] private Dictionary<string, Vector2> m_TextureOffsets = new Dictionary<string, Vector2>();
-        [NonSerialized] private HashSet<string> m_Keywords = new HashSet<string>();
         // The renderer that made this material as its own copy (Renderer.material), if any.
         [NonSerialized] internal Renderer mInstanceOwner;
 
         public Material(Shader shader)
         {
-            m_Shader = shader;
             name = "";
-            m_Colors["_Color"] = Color.white;
         }
 
         /// <summary>A copy of source, with its own property values.</summary>
@@ -74,15 +64,7 @@ namespace UnityEngine
 
         public void CopyPropertiesFromMaterial(Material mat)
         {
-            m_Shader = mat.m_Shader;
-            m_RenderQueue = mat.m_RenderQueue;
             m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
-            m_Colors = new Dictionary<string, Color>(mat.m_Colors);
-            m_Floats = new Dictionary<string, float>(mat.m_Floats);
-            m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
-            m_TextureScales = new Dictionary<string, Vector2>(mat.m_TextureScales);
-            m_TextureOffsets = new Dictionary<string, Vector2>(mat.m_TextureOffsets);
-            m_Keywords = new HashSet<string>(mat.m_Keywords);
         }
 
         public void SetTexture(string name, Texture value)

@@ -13,15 +13,6 @@ namespace UnityEngine
     {
         [SerializeField] private byte[] m_Bytes = new byte[0];
 
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            m_Bytes = Encoding.UTF8.GetBytes(text ?? "");
-        }
-
         internal static TextAsset FromBytes(byte[] bytes, string name)
         {
             TextAsset asset = new TextAsset();
@@ -54,13 +45,11 @@ namespace UnityEngine
             ".txt", ".json", ".xml", ".csv", ".html", ".htm", ".yaml", ".yml", ".bytes", ".fnt", ".md",
         };
 
-        private static readonly string[] sImageExtensions = { ".png", ".jpg", ".jpeg" };
-
         // Loaded assets are kept, so that loading twice gives the same object, as in Unity.
         private static readonly Dictionary<(string, Type), Object> sCache = new Dictionary<(string, Type), Object>();
 
-        /// <summary>The folder the assets are read from: &lt;program folder&gt;/Resources unless set.</summary>
-        public static string RootFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        /// <summary>The folder the assets are read from: &lt;program folder&gt;/Resources.</summary>
+        public static string RootFolder { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object
         {
@@ -69,7 +58,7 @@ namespace UnityEngine
 
         /// <summary>
         /// The asset at path (relative to the Resources folder, without extension, '/' separated) of the type asked:
-        /// TextAsset for text files, Texture2D or Sprite for PNG/JPEG images. Null when there is none.
+        /// TextAsset for text files. Null when there is none.
         /// </summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -109,29 +98,8 @@ namespace UnityEngine
             {
                 string ext = Path.GetExtension(file).ToLowerInvariant();
                 string name = Path.GetFileNameWithoutExtension(file);
-                bool isImage = sImageExtensions.Contains(ext);
                 bool isText = sTextExtensions.Contains(ext);
-                if (isImage && (type == typeof(Texture2D) || type == typeof(Texture) || type == typeof(Object)))
-                {
-                    Texture2D tex = new Texture2D(2, 2);
-                    if (tex.LoadImage(File.ReadAllBytes(file)))
-                    {
-                        tex.name = name;
-                        return tex;
-                    }
-                }
-                else if (isImage && type == typeof(Sprite))
-                {
-                    Texture2D tex = new Texture2D(2, 2);
-                    if (tex.LoadImage(File.ReadAllBytes(file)))
-                    {
-                        tex.name = name;
-                        Sprite sprite = Sprite.Create(tex, new Rect(0f, 0f, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-                        sprite.name = name;
-                        return sprite;
-                    }
-                }
-                else if (isText && (type == typeof(TextAsset) || type == typeof(Object)))
+                if (isText && (type == typeof(TextAsset) || type == typeof(Object)))
                 {
                     return TextAsset.FromBytes(File.ReadAllBytes(file), name);
                 }

@@ -1,79 +1,21 @@
 // Stand-in for Unity's textures (UnityEngine.CoreModule / ImageConversionModule: Texture, Texture2D, RenderTexture,
-// TextureFormat, Sprite, Graphics.Blit, GL.Clear). Pixels are kept in memory as RGBA bytes, rows from the bottom
+// TextureFormat, Sprite, GL.Clear). Pixels are kept in memory as RGBA bytes, rows from the bottom
 // up as in Unity; images are decoded and encoded by ImageMagick (Magick.NET).
 using System;
-using System.Collections.Generic;
 using ImageMagick;
 
 namespace UnityEngine
 {
     public enum TextureFormat
     {
-        Alpha8 = 1,
-        ARGB4444 = 2,
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
-        RGB565 = 7,
-        R16 = 9,
-        DXT1 = 10,
-        DXT5 = 12,
-        RGBA4444 = 13,
-        BGRA32 = 14,
-        RHalf = 15,
-        RGHalf = 16,
-        RGBAHalf = 17,
-        RFloat = 18,
-        RGFloat = 19,
-        RGBAFloat = 20,
-        RG16 = 62,
-        R8 = 63,
     }
 
     public enum RenderTextureFormat
     {
         ARGB32 = 0,
-        Depth = 1,
-        ARGBHalf = 2,
-        Shadowmap = 3,
-        RGB565 = 4,
-        ARGB4444 = 5,
-        ARGB1555 = 6,
         Default = 7,
-        ARGB2101010 = 8,
-        DefaultHDR = 9,
-        ARGBFloat = 11,
-        RGFloat = 12,
-        RGHalf = 13,
-        RFloat = 14,
-        RHalf = 15,
-        R8 = 16,
-        BGRA32 = 20,
-    }
-
-    public enum TextureWrapMode
-    {
-        Repeat = 0,
-        Clamp = 1,
-        Mirror = 2,
-        MirrorOnce = 3,
-    }
-
-    public enum SpriteMeshType
-    {
-        FullRect = 0,
-        Tight = 1,
-    }
-
-    public class UnityException : Exception
-    {
-        public UnityException()
-        {
-        }
-
-        public UnityException(string message) : base(message)
-        {
-        }
     }
 
     /// <summary>Base of all textures. Pixels: RGBA bytes, width*height*4, row 0 at the bottom.</summary>
@@ -88,21 +30,15 @@ namespace UnityEngine
             name = "";
         }
 
-        public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-
-        public virtual int width
+        public int width
         {
             get { return m_Width; }
-            set { throw new NotImplementedException("Texture.width can only be set on a RenderTexture."); }
         }
 
-        public virtual int height
+        public int height
         {
             get { return m_Height; }
-            set { throw new NotImplementedException("Texture.height can only be set on a RenderTexture."); }
         }
-
-        public virtual int mipmapCount { get { return 1; } }
 
         /// <summary>Resizes the pixel store; the new contents are transparent black.</summary>
         internal void AllocatePixels(int w, int h)
@@ -152,33 +88,13 @@ namespace UnityEngine
             d[i + 3] = c.a;
         }
 
-        internal static int WrapCoordinate(int value, int size, TextureWrapMode mode)
+        /// <summary>Texture coordinates wrap around (Unity's default wrap mode, Repeat).</summary>
+        internal static int WrapCoordinate(int value, int size)
         {
-            if (size <= 0)
-            {
-                return 0;
-            }
-            switch (mode)
-            {
-                case TextureWrapMode.Clamp:
-                    return value < 0 ? 0 : (value >= size ? size - 1 : value);
-                case TextureWrapMode.Mirror:
-                {
-                    int period = size * 2;
-                    int m = ((value % period) + period) % period;
-                    return m < size ? m : period - 1 - m;
-                }
-                case TextureWrapMode.MirrorOnce:
-                {
-                    int m = value < 0 ? -value - 1 : value;
-                    return m >= size ? size - 1 : m;
-                }
-                default:
-                    return ((value % size) + size) % size;
-            }
+            return ((value % size) + size) % size;
         }
 
-        /// <summary>Bilinear sample at normalised (u, v), texel centres at (i + 0.5) / size, wrapping by wrapMode.</summary>
+        /// <summary>Bilinear sample at normalised (u, v), texel centres at (i + 0.5) / size, wrapping around.</summary>
         internal Color SampleBilinear(float u, float v)
         {
             if (m_Width <= 0 || m_Height <= 0)
@@ -191,10 +107,10 @@ namespace UnityEngine
             int y0 = (int)Math.Floor(fy);
             float tx = fx - x0;
             float ty = fy - y0;
-            int xa = WrapCoordinate(x0, m_Width, wrapMode);
-            int xb = WrapCoordinate(x0 + 1, m_Width, wrapMode);
-            int ya = WrapCoordinate(y0, m_Height, wrapMode);
-            int yb = WrapCoordinate(y0 + 1, m_Height, wrapMode);
+            int xa = WrapCoordinate(x0, m_Width);
+            int xb = WrapCoordinate(x0 + 1, m_Width);
+            int ya = WrapCoordinate(y0, m_Height);
+            int yb = WrapCoordinate(y0 + 1, m_Height);
             Color c00 = ReadTexel(xa, ya);
             Color c10 = ReadTexel(xb, ya);
             Color c01 = ReadTexel(xa, yb);
@@ -208,48 +124,20 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         [SerializeField] private TextureFormat m_Format;
-        [SerializeField] private bool m_MipChain;
-        [SerializeField] private bool m_IsReadable = true;
-        [SerializeField] private bool m_Linear;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false)
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {
         }
 
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
-        {
-        }
-
-        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             m_Format = textureFormat;
-            m_MipChain = mipChain;
-            m_Linear = linear;
             AllocatePixels(width, height);
             // A new Unity texture is not blank: its pixels read back as (205, 205, 205, 205).
             Fill(new Color32(205, 205, 205, 205));
         }
 
         public TextureFormat format { get { return m_Format; } }
-
-        public override int mipmapCount
-        {
-            get
-            {
-                if (!m_MipChain)
-                {
-                    return 1;
-                }
-                int count = 1;
-                int size = Math.Max(m_Width, m_Height);
-                while (size > 1)
-                {
-                    size >>= 1;
-                    count++;
-                }
-                return count;
-            }
-        }
 
         private void Fill(Color32 c)
         {
@@ -268,26 +156,9 @@ namespace UnityEngine
             switch (f)
             {
                 case TextureFormat.RGB24:
-                case TextureFormat.RGB565:
-                case TextureFormat.R16:
-                case TextureFormat.R8:
-                case TextureFormat.RG16:
-                case TextureFormat.DXT1:
-                case TextureFormat.RHalf:
-                case TextureFormat.RGHalf:
-                case TextureFormat.RFloat:
-                case TextureFormat.RGFloat:
                     return false;
                 default:
                     return true;
-            }
-        }
-
-        private void CheckReadable()
-        {
-            if (!m_IsReadable)
-            {
-                throw new UnityException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts. You can make the texture readable in the Texture Import Settings.");
             }
         }
 
@@ -345,7 +216,6 @@ namespace UnityEngine
                                 m_Data[i] = 255;
                             }
                         }
-                        m_IsReadable = !markNonReadable;
                         return true;
                     }
                 }
@@ -355,7 +225,6 @@ namespace UnityEngine
                 }
             }
             SetMissingImage();
-            m_IsReadable = !markNonReadable;
             return false;
         }
 
@@ -398,7 +267,6 @@ namespace UnityEngine
 
         private byte[] Encode(MagickFormat magickFormat, int quality)
         {
-            CheckReadable();
             if (m_Width <= 0 || m_Height <= 0)
             {
                 return null;
@@ -443,31 +311,28 @@ namespace UnityEngine
         /// <summary>JPEG bytes of the pixels; quality 1..100, 75 by default as in Unity.</summary>
         public byte[] EncodeToJPG()
         {
-            return EncodeToJPG(75);
+            return Encode(MagickFormat.Jpeg, 75);
         }
 
-        public byte[] EncodeToJPG(int quality)
-        {
-            return Encode(MagickFormat.Jpeg, quality);
-        }
+        // ---------------------------------------------------------------- pixels
 
-        /// <summary>Bilinear sample at (u, v) in [0, 1], v = 0 at the bottom; outside, the texture wraps by wrapMode.</summary>
+        /// <summary>Bilinear sample at (u, v) in [0, 1], v = 0 at the bottom; outside, the texture wraps around.</summary>
         public Color GetPixelBilinear(float u, float v)
         {
-            CheckReadable();
             return SampleBilinear(u, v);
         }
 
-        /// <summary>Left to right, bottom to top. Levels above 0 are the box-filtered mipmaps.</summary>
+        /// <summary>Left to right, bottom to top. Only level 0 is kept here.</summary>
         public Color[] GetPixels(int miplevel)
         {
-            CheckReadable();
-            int w, h;
-            Color32[] src = MipPixels(miplevel, out w, out h);
-            Color[] result = new Color[src.Length];
-            for (int i = 0; i < src.Length; i++)
+            if (miplevel != 0)
             {
-                result[i] = src[i];
+                throw new ArgumentException("Invalid mip level " + miplevel);
+            }
+            Color[] result = new Color[m_Width * m_Height];
+            for (int i = 0; i < result.Length; i++)
+            {
+                result[i] = ReadTexel(i % m_Width, i / m_Width);
             }
             return result;
         }
@@ -475,7 +340,6 @@ namespace UnityEngine
         /// <summary>Level 0 only holds pixels here; the mipmaps are computed from it when read.</summary>
         public void SetPixels(Color[] colors, int miplevel)
         {
-            CheckReadable();
             if (colors == null)
             {
                 throw new ArgumentNullException(nameof(colors));
@@ -494,65 +358,9 @@ namespace UnityEngine
             }
         }
 
-        private Color32[] MipPixels(int miplevel, out int w, out int h)
-        {
-            if (miplevel < 0 || miplevel >= mipmapCount)
-            {
-                throw new ArgumentException("Invalid mip level " + miplevel);
-            }
-            w = m_Width;
-            h = m_Height;
-            Color32[] level = new Color32[w * h];
-            for (int i = 0; i < level.Length; i++)
-            {
-                level[i] = ReadTexel(i % Math.Max(1, w), i / Math.Max(1, w));
-            }
-            for (int m = 0; m < miplevel; m++)
-            {
-                int nw = Math.Max(1, w / 2);
-                int nh = Math.Max(1, h / 2);
-                Color32[] next = new Color32[nw * nh];
-                for (int y = 0; y < nh; y++)
-                {
-                    for (int x = 0; x < nw; x++)
-                    {
-                        int r = 0, g = 0, b = 0, a = 0, n = 0;
-                        for (int dy = 0; dy < 2; dy++)
-                        {
-                            for (int dx = 0; dx < 2; dx++)
-                            {
-                                int sx = Math.Min(w - 1, x * 2 + dx);
-                                int sy = Math.Min(h - 1, y * 2 + dy);
-                                Color32 c = level[sy * w + sx];
-                                r += c.r;
-                                g += c.g;
-                                b += c.b;
-                                a += c.a;
-                                n++;
-                            }
-                        }
-                        next[y * nw + x] = new Color32((byte)(r / n), (byte)(g / n), (byte)(b / n), (byte)(a / n));
-                    }
-                }
-                level = next;
-                w = nw;
-                h = nh;
-            }
-            return level;
-        }
-
         /// <summary>Uploads to the GPU in Unity; here the pixels are already where they are read from.</summary>
         public void Apply()
         {
-            Apply(true, false);
-        }
-
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
-        {
-            if (makeNoLongerReadable)
-            {
-                m_IsReadable = false;
-            }
         }
 
         /// <summary>
@@ -561,12 +369,6 @@ namespace UnityEngine
         /// </summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            ReadPixels(source, destX, destY, true);
-        }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
-        {
-            CheckReadable();
             RenderTexture active = RenderTexture.active;
             int srcW = active != null ? active.width : Screen.width;
             int srcH = active != null ? active.height : Screen.height;
@@ -603,14 +405,10 @@ namespace UnityEngine
 
     /// <summary>
     /// A texture cameras and video players draw into. Its pixels (RGBA bytes, bottom row first) live in memory:
-    /// the video stand-in writes frames into them (internal PixelData or SetPixels32), GL.Clear fills them,
-    /// Texture2D.ReadPixels reads them.
+    /// GL.Clear fills them, Texture2D.ReadPixels reads them.
     /// </summary>
     public class RenderTexture : Texture
     {
-        [SerializeField] private int m_Depth;
-        [SerializeField] private RenderTextureFormat m_Format;
-
         private static RenderTexture sActive;
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default)
@@ -619,8 +417,6 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            m_Depth = depth;
-            m_Format = format;
             AllocatePixels(width, height);
         }
 
@@ -629,30 +425,6 @@ namespace UnityEngine
         {
             get { return sActive != null ? sActive : null; }
             set { sActive = value; }
-        }
-
-        public override int width
-        {
-            get { return m_Width; }
-            set
-            {
-                if (value != m_Width)
-                {
-                    AllocatePixels(value, m_Height);
-                }
-            }
-        }
-
-        public override int height
-        {
-            get { return m_Height; }
-            set
-            {
-                if (value != m_Height)
-                {
-                    AllocatePixels(m_Width, value);
-                }
-            }
         }
 
         /// <summary>Not Unity API: fills every pixel with one colour.</summary>
@@ -674,23 +446,14 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         [SerializeField] private Texture2D m_Texture;
-        [SerializeField] private Rect m_Rect;
-        [SerializeField] private Vector2 m_Pivot;
-        [SerializeField] private float m_PixelsPerUnit = 100f;
-        [SerializeField] private Vector4 m_Border;
 
         private Sprite()
         {
             name = "";
         }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero, false);
-        }
-
         /// <summary>The rectangle must lie inside the texture, as Unity checks; otherwise an error is logged and null returned.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, bool generateFallbackPhysicsShape)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             if (texture == null)
             {
@@ -701,17 +464,8 @@ namespace UnityEngine
                 Debug.LogError("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ") from a " + texture.width + "x" + texture.height + " texture.");
                 return null;
             }
-            if (pixelsPerUnit <= 0f)
-            {
-                Debug.LogError("Sprite.Create: pixelsPerUnit must be greater than 0.");
-                return null;
-            }
             Sprite sprite = new Sprite();
             sprite.m_Texture = texture;
-            sprite.m_Rect = rect;
-            sprite.m_Pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-            sprite.m_PixelsPerUnit = pixelsPerUnit;
-            sprite.m_Border = border;
             return sprite;
         }
 
@@ -722,11 +476,6 @@ namespace UnityEngine
     {
         /// <summary>Clears RenderTexture.active to backgroundColor when clearColor is set (the screen is not kept here).</summary>
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
-        {
-            Clear(clearDepth, clearColor, backgroundColor, 1f);
-        }
-
-        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
         {
             RenderTexture target = RenderTexture.active;
             if (clearColor && target != null)

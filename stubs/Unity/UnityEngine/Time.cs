@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get { return time; } }
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)

@@ -16,8 +16,6 @@ namespace UnityEngine
         [NonSerialized] internal List<Transform> mChildren = new List<Transform>();
         #endregion
 
-        public bool hasChanged { get; set; }
-
         #region Hierarchy
         public Transform parent
         {
@@ -111,19 +109,19 @@ namespace UnityEngine
         public Vector3 localPosition
         {
             get { return mLocalPosition; }
-            set { mLocalPosition = value; hasChanged = true; }
+            set { mLocalPosition = value; }
         }
 
         public Quaternion localRotation
         {
             get { return mLocalRotation; }
-            set { mLocalRotation = value; hasChanged = true; }
+            set { mLocalRotation = value; }
         }
 
         public Vector3 localScale
         {
             get { return mLocalScale; }
-            set { mLocalScale = value; hasChanged = true; }
+            set { mLocalScale = value; }
         }
 
         public Vector3 localEulerAngles
@@ -175,32 +173,17 @@ namespace UnityEngine
             return rotation * d;
         }
 
+        /// <summary>Moves along the transform's own axes (Space.Self).</summary>
         public void Translate(Vector3 translation)
         {
-            Translate(translation, Space.Self);
+            position += TransformDirection(translation);
         }
 
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
+        /// <summary>Rotates around an axis of the transform's own space (Space.Self).</summary>
         public void Rotate(Vector3 axis, float angle)
         {
-            Rotate(axis, angle, Space.Self);
-        }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = mLocalRotation * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
+            localRotation = mLocalRotation * q;
         }
 
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -212,15 +195,10 @@ namespace UnityEngine
 
         public void LookAt(Transform target)
         {
-            LookAt(target.position, Vector3.up);
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 direction = worldPosition - position;
+            Vector3 direction = target.position - position;
             if (direction != Vector3.zero)
             {
-                rotation = Quaternion.LookRotation(direction, worldUp);
+                rotation = Quaternion.LookRotation(direction, Vector3.up);
             }
         }
         #endregion

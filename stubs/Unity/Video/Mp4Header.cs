@@ -15,7 +15,6 @@ namespace UnityEngine.Video
         public ulong FrameCount;
         public float FrameRate;
         public bool HasVideo;
-        public ushort AudioTrackCount;
 
         /// <summary>
         /// Reads the top-level boxes of a stream up to and including moov; mdat and the other
@@ -206,10 +205,6 @@ namespace UnityEngine.Video
                         }
                     }
                 }
-            }
-            if (handler == "soun")
-            {
-                info.AudioTrackCount++;
             }
             if (handler != "vide" || info.HasVideo)
             {
