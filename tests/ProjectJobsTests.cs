@@ -246,6 +246,7 @@ public class ProjectJobsTests
         Assert.Contains("Publish: \"Publié\"", screen);
         Assert.Contains("PrivateIcon: \"Privé\"", screen);
         Assert.Contains("IconAr: \"AR\"", screen);
+        Assert.True(UserActions.Until(() => !PopupCanvas.Get.IsOpen));
         Assert.Equal("Musee\t1\t1\tsecret\t1\t322", Sql("select name, isPublish, private, key_access, isAr, id_Media_Ar from project"));
 
         EditorHarness.Do("click SettingBtn");
