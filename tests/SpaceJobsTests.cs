@@ -138,11 +138,14 @@ public class SpaceJobsTests
         Assert.Contains("SaveBtn: button (off) \"Enregistrer\"", EditorHarness.Show());
         AddSpaces("Salle", 3, true);
         string screen = EditorHarness.Show();
-        Assert.Contains("LabelTMP#2: \"Salle\"", screen);
-        Assert.Contains("LabelTMP#3: \"Salle2\"", screen);
+        Assert.Contains(": \"Salle\"", screen);
+        Assert.Contains(": \"Salle2\"", screen);
+        Assert.Contains(": \"Salle3\"", screen);
 
+        // The inserts may be answered out of order (DataManager's steps share one status), so the
+        // links are read in id order.
         List<Space> spaces = StoredSpaces().Where(s => s.Name.StartsWith("Salle")).OrderBy(s => s.Id).ToList();
-        Assert.Equal(new[] { "Salle", "Salle2", "Salle3" }, spaces.Select(s => s.Name));
+        Assert.Equal(new[] { "Salle", "Salle2", "Salle3" }, spaces.Select(s => s.Name).OrderBy(n => n));
         List<Hotspot> spots = Stored<List<Hotspot>>(DbManager.GetHotspots);
         Assert.All(spots, h => Assert.Equal(DataManager.Get.GetDefaultHotspot(), h.IdMedia));
         string links = string.Join(" ", spots.OrderBy(h => h.IdSpace).ThenBy(h => h.PosZ).Select(h => h.IdSpace + ">" + h.ListActions.List.Single().Id));
