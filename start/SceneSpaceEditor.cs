@@ -78,13 +78,13 @@ public static class SceneSpaceEditor
         panel.Picker = BuildColorPicker(t, general);
 
         // The editor's space settings (SettingSpace_Click): saving edits the open space.
-        UINewSpace settings = BuildNewSpace(scene, t, "NewSpaceSettings", "Paramètres de l'espace");
+        UINewSpace settings = SceneSpaces.BuildNewSpace(scene, t, "NewSpaceSettings", "Paramètres de l'espace");
         Ui.Wire(settings.SaveBtn, settings.Update_Click);
         panel.NewSpace = settings;
 
         // A new space made from the transition target list or the action editor: both set
         // SaveAction_Callback before showing it.
-        UINewSpace newSpace = BuildNewSpace(scene, t, "NewSpacePanel", "Nouvel espace");
+        UINewSpace newSpace = SceneSpaces.BuildNewSpace(scene, t, "NewSpacePanel", "Nouvel espace");
         Ui.Wire(newSpace.SaveBtn, newSpace.Save_Click);
         goTo.NewSpacePanel = newSpace;
         actionPanel.NewSpace = newSpace;
@@ -422,46 +422,6 @@ public static class SceneSpaceEditor
     #endregion
 
     #region Space form
-    /// <summary>
-    /// A UINewSpace form with its overlay, laid out as the space list's one (SceneSpaces); the
-    /// caller wires SaveBtn (Save_Click or Update_Click). The Spaces dropdown (space opened when
-    /// the video ends) is kept only for a video, so it sits in VideoPanel.
-    /// </summary>
-    private static UINewSpace BuildNewSpace(Scene scene, Transform parent, string name, string title)
-    {
-        GameObject overlay = Ui.Node(parent, "Overlay", false);
-        UINewSpace form = Ui.Panel<UINewSpace>(parent, name);
-        Transform t = form.transform;
-        form.Overlay = overlay;
-        Ui.Label(t, "Title", title);
-        form.Name = Ui.Input(t, "Name", "Nom de l'espace");
-
-        form.ImageBtn = Ui.Button(t, "ImageBtn", "Image 360", form.SelectImage);
-        form.VideoBtn = Ui.Button(t, "VideoBtn", "Vidéo 360", form.SelectVideo);
-
-        form.ImagePanel = Ui.Node(t, "ImagePanel", false);
-        form.NameMediaImage = Ui.Label(form.ImagePanel.transform, "NameMediaImage");
-
-        form.VideoPanel = Ui.Node(t, "VideoPanel", false);
-        form.NameMediaVideo = Ui.Label(form.VideoPanel.transform, "NameMediaVideo");
-        Ui.Label(form.VideoPanel.transform, "SpacesLabel", "À la fin de la vidéo");
-        form.Spaces = Ui.Dropdown(form.VideoPanel.transform, "Spaces");
-
-        Ui.Label(t, "ListAudioNameLabel", "Son d'ambiance");
-        form.ListAudioName = Ui.Dropdown(t, "ListAudioName");
-
-        UIPreviewMedia preview = Ui.Add<UIPreviewMedia>(t, "Preview");
-        preview.Icon = Ui.RawImage(preview.transform, "Icon");
-        preview.Icon.enabled = false;
-        preview.Name = Ui.Label(preview.transform, "Name");
-        preview.Loading = Ui.Node(preview.transform, "Loading", false);
-        form.Preview = preview;
-        form.MediaPanel = scene.MediaPicker;
-
-        form.SaveBtn = Ui.Button(t, "SaveBtn", "Enregistrer");
-        Ui.Button(t, "CancelBtn", "Annuler", form.Hide);
-        return form;
-    }
     #endregion
 
     #region Widgets

@@ -60,7 +60,8 @@ public static class SceneSpaces
         panel.Content = Ui.Node(root, "Content");
         panel.PrefabSpace = BuildNodeTree(scene);
 
-        panel.NewSpacePanel = BuildNewSpace(scene, root);
+        panel.NewSpacePanel = BuildNewSpace(scene, root, "NewSpace", "Nouvel espace");
+        Ui.Wire(panel.NewSpacePanel.SaveBtn, panel.NewSpacePanel.Save_Click);
         panel.MultipleSpacePanel = BuildNewMultipleSpace(root);
 
         // The quizzes listed are the open project's, so their panel hangs in the project's view,
@@ -102,16 +103,17 @@ public static class SceneSpaces
     }
 
     /// <summary>
-    /// The new-space form. The Spaces dropdown (space to open when the video ends) is kept only
-    /// for a video, so it sits in VideoPanel.
+    /// A new-space form with its overlay; the caller wires SaveBtn (Save_Click, or Update_Click
+    /// for the editor's space settings). The Spaces dropdown (space to open when the video ends)
+    /// is kept only for a video, so it sits in VideoPanel.
     /// </summary>
-    private static UINewSpace BuildNewSpace(Scene scene, Transform parent)
+    public static UINewSpace BuildNewSpace(Scene scene, Transform parent, string name, string title)
     {
         GameObject overlay = Ui.Node(parent, "Overlay", false);
-        UINewSpace form = Ui.Panel<UINewSpace>(parent, "NewSpace");
+        UINewSpace form = Ui.Panel<UINewSpace>(parent, name);
         Transform root = form.transform;
         form.Overlay = overlay;
-        Ui.Label(root, "Title", "Nouvel espace");
+        Ui.Label(root, "Title", title);
         form.Name = Ui.Input(root, "Name", "Nom de l'espace");
 
         form.ImageBtn = Ui.Button(root, "ImageBtn", "Image 360", form.SelectImage);
@@ -128,10 +130,10 @@ public static class SceneSpaces
         Ui.Label(root, "ListAudioNameLabel", "Son d'ambiance");
         form.ListAudioName = Ui.Dropdown(root, "ListAudioName");
 
-        form.Preview = BuildPreview(root);
+        form.Preview = SceneProjects.Preview(root);
         form.MediaPanel = scene.MediaPicker;
 
-        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", form.Save_Click);
+        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer");
         Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
         return form;
     }
@@ -150,25 +152,13 @@ public static class SceneSpaces
         form.Number = Ui.Input(root, "Number", "Nombre");
         form.Number.contentType = TMP_InputField.ContentType.IntegerNumber;
         form.ListImageName = Ui.Dropdown(root, "ListImageName");
-        form.Preview = BuildPreview(root);
+        form.Preview = SceneProjects.Preview(root);
         form.WithHotspot = Ui.Toggle(root, "WithHotspot", "Relier les espaces par des hotspots");
         form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", form.Save_Click);
         Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
         return form;
     }
 
-    /// <summary>
-    /// UIPreviewMedia: the media's thumbnail, its name and a spinner.
-    /// </summary>
-    private static UIPreviewMedia BuildPreview(Transform parent)
-    {
-        UIPreviewMedia preview = Ui.Add<UIPreviewMedia>(parent, "Preview");
-        preview.Icon = Ui.RawImage(preview.transform, "Icon");
-        preview.Icon.enabled = false;
-        preview.Name = Ui.Label(preview.transform, "Name");
-        preview.Loading = Ui.Node(preview.transform, "Loading", false);
-        return preview;
-    }
     #endregion
 
     #region Folder sync (VraySync)
