@@ -13,8 +13,11 @@ using UnityEngine.UI;
 /// </summary>
 public static class ScreenReport
 {
+    private static Dictionary<GameObject, string> sAddresses;
+
     public static string Text()
     {
+        sAddresses = Widgets.Addresses();
         StringBuilder sb = new StringBuilder();
         foreach (GameObject root in Widgets.Roots())
         {
@@ -70,7 +73,7 @@ public static class ScreenReport
 
     private static string Describe(GameObject go)
     {
-        string address = Widgets.Address(go);
+        string address = sAddresses[go];
         TMP_InputField input = go.GetComponent<TMP_InputField>();
         if (input != null)
         {
@@ -163,7 +166,7 @@ public static class ScreenReport
             DataSql.Media media = DataManager.Get.GetMedia(h.IdMedia);
             string content = h.IsText ? "text \"" + h.Text + "\"" + TextLook(slot.MediaText.Txt) : "media " + (media != null ? media.Name : "none") + VideoLook(slot.MediaVideo.Player);
             Vector2 size = slot.GetSize();
-            sb.AppendLine("  marker " + Widgets.Address(slot.gameObject) + ": \"" + h.Name + "\" " + content +
+            sb.AppendLine("  marker " + sAddresses[slot.gameObject] + ": \"" + h.Name + "\" " + content +
                 " at " + Triple(slot.GetPosition()) + " rot " + Triple(Signed(slot.GetRotation())) + " size " + size.x + "x" + size.y +
                 " scale " + Triple(slot.GetScale()) + (slot.Visible ? "" : " hidden") +
                 (slot.Highlight != null && slot.Highlight.activeSelf ? " highlighted" : "") + Gizmo(slot));

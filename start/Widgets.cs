@@ -46,8 +46,24 @@ public static class Widgets
     /// </summary>
     public static string Address(GameObject go)
     {
-        List<GameObject> same = Visible().Where(g => g.name == go.name).ToList();
-        return same.Count > 1 ? go.name + "#" + (same.IndexOf(go) + 1) : go.name;
+        return Addresses()[go];
+    }
+
+    /// <summary>
+    /// The addresses of every visible object, in one walk of the scene.
+    /// </summary>
+    public static Dictionary<GameObject, string> Addresses()
+    {
+        Dictionary<GameObject, string> addresses = new Dictionary<GameObject, string>();
+        foreach (IGrouping<string, GameObject> same in Visible().GroupBy(g => g.name))
+        {
+            int n = 0;
+            foreach (GameObject go in same)
+            {
+                addresses[go] = same.Count() > 1 ? go.name + "#" + ++n : go.name;
+            }
+        }
+        return addresses;
     }
 
     public static GameObject Find(string address)

@@ -13,6 +13,9 @@ namespace UnityEngine.Networking
         // Written by the transfer thread; read on the main thread only once the request is done.
         private string mContentType;
         private bool mDone;
+        private readonly MemoryStream mStaging = new MemoryStream();
+        // The body received, published on the main thread.
+        protected byte[] mData;
         #endregion
 
         internal DownloadHandler()
@@ -29,7 +32,7 @@ namespace UnityEngine.Networking
 
         protected virtual byte[] GetData()
         {
-            return null;
+            return mData;
         }
 
         protected virtual string GetText()
@@ -99,9 +102,10 @@ namespace UnityEngine.Networking
             mContentType = contentType;
         }
 
-        /// <summary>Transfer thread: a piece of the body.</summary>
+        /// <summary>Transfer thread: a piece of the body, kept in memory.</summary>
         internal virtual void Receive(byte[] buffer, int count)
         {
+            mStaging.Write(buffer, 0, count);
         }
 
         /// <summary>Transfer thread: the body is complete (or the transfer stopped).</summary>
@@ -112,6 +116,7 @@ namespace UnityEngine.Networking
         /// <summary>Main thread: the request is seen done; what was received becomes visible.</summary>
         internal virtual void Publish()
         {
+            mData = mStaging.ToArray();
             mDone = true;
         }
         #endregion
@@ -119,27 +124,8 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        private MemoryStream mStaging = new MemoryStream();
-        private byte[] mData;
-
         public DownloadHandlerBuffer()
         {
-        }
-
-        protected override byte[] GetData()
-        {
-            return mData;
-        }
-
-        internal override void Receive(byte[] buffer, int count)
-        {
-            mStaging.Write(buffer, 0, count);
-        }
-
-        internal override void Publish()
-        {
-            mData = mStaging.ToArray();
-            base.Publish();
         }
 
         public override void Dispose()
@@ -203,8 +189,6 @@ namespace UnityEngine.Networking
     {
         private readonly string mUrl;
         private readonly AudioType mAudioType;
-        private MemoryStream mStaging = new MemoryStream();
-        private byte[] mData;
         private AudioClip mClip;
         private bool mClipMade;
 
@@ -229,22 +213,6 @@ namespace UnityEngine.Networking
                 }
                 return mClip;
             }
-        }
-
-        protected override byte[] GetData()
-        {
-            return mData;
-        }
-
-        internal override void Receive(byte[] buffer, int count)
-        {
-            mStaging.Write(buffer, 0, count);
-        }
-
-        internal override void Publish()
-        {
-            mData = mStaging.ToArray();
-            base.Publish();
         }
 
         private string ClipName()

@@ -78,6 +78,18 @@ namespace UnityEngine
             return new Color32(d[i], d[i + 1], d[i + 2], d[i + 3]);
         }
 
+        internal void FillPixels(Color32 c)
+        {
+            byte[] d = PixelData;
+            for (int i = 0; i < d.Length; i += 4)
+            {
+                d[i] = c.r;
+                d[i + 1] = c.g;
+                d[i + 2] = c.b;
+                d[i + 3] = c.a;
+            }
+        }
+
         internal void WriteTexel(int x, int y, Color32 c)
         {
             byte[] d = PixelData;
@@ -134,22 +146,10 @@ namespace UnityEngine
             m_Format = textureFormat;
             AllocatePixels(width, height);
             // A new Unity texture is not blank: its pixels read back as (205, 205, 205, 205).
-            Fill(new Color32(205, 205, 205, 205));
+            FillPixels(new Color32(205, 205, 205, 205));
         }
 
         public TextureFormat format { get { return m_Format; } }
-
-        private void Fill(Color32 c)
-        {
-            byte[] d = PixelData;
-            for (int i = 0; i < d.Length; i += 4)
-            {
-                d[i] = c.r;
-                d[i + 1] = c.g;
-                d[i + 2] = c.b;
-                d[i + 3] = c.a;
-            }
-        }
 
         private static bool HasAlpha(TextureFormat f)
         {
@@ -430,15 +430,7 @@ namespace UnityEngine
         /// <summary>Not Unity API: fills every pixel with one colour.</summary>
         public void Fill(Color color)
         {
-            Color32 c = color;
-            byte[] d = PixelData;
-            for (int i = 0; i < d.Length; i += 4)
-            {
-                d[i] = c.r;
-                d[i + 1] = c.g;
-                d[i + 2] = c.b;
-                d[i + 3] = c.a;
-            }
+            FillPixels(color);
         }
     }
 
