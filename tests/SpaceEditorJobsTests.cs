@@ -315,8 +315,10 @@ public class SpaceEditorJobsTests
         Do("click ListProjectBtn", "click SettingBtn", "click ArBtn", "tick IsRa on", "pick RaDropdown Marker", "click ValidateArBtn");
         Idle();
         Do("click OpenBtn");
-        Idle();
-        Do("click UpdateBtn", "click SelectBtn", "tick GeneralPanel/IsRa on");
+        WaitFor("UpdateBtn");
+        Do("click UpdateBtn");
+        WaitFor("SelectBtn");
+        Do("click SelectBtn", "tick GeneralPanel/IsRa on");
         Assert.Contains("RaName: \"Veuillez sélectionner un marqueur\"", EditorHarness.Show());
         Do("click MediaRaBtn");
         Pick("Marker", "ValidateArBtn");
