@@ -203,7 +203,11 @@ public class ActionJobsTests
         // A rename and a new action, after an add saved the list, are dropped by "No".
         Do("click SelectBtn#1", "type GeneralPanel/Name Renomme");
         AddAction("OpenUrlToggle", "type UrlText example.org", "OnClickToggle");
-        Do("click ListSpaceBtn", "click NoBtn", "click UpdateBtn", "click SelectBtn#1");
+        Do("click ListSpaceBtn", "click NoBtn");
+        WaitFor("UpdateBtn");
+        Do("click UpdateBtn");
+        WaitFor("SelectBtn");
+        Do("click SelectBtn#1");
         string screen = EditorHarness.Show();
         Assert.Contains("Name: field \"Spot\"", screen);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<UILineAction>());
