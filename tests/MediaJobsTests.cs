@@ -90,6 +90,7 @@ public class MediaJobsTests
     private static void Import(string path)
     {
         Do("click ImportBtn");
+        Assert.True(UserActions.Until(() => DataManager.Get.IsRefreshCompleted()));
         Do("files " + path);
     }
 

@@ -76,6 +76,9 @@ public class SpaceEditorJobsTests
     public static void Import(string panel, string file)
     {
         Do("click " + panel + "/ImportBtn");
+        // The periodic refresh's end closes the save's waiting popup early: the file is chosen
+        // when none runs, and the open popup keeps the next one from starting.
+        Assert.True(UserActions.Until(() => DataManager.Get.IsRefreshCompleted()));
         Do("files " + Path.Combine(Data, file));
         WaitFor("button \"" + Path.GetFileNameWithoutExtension(file) + "\"");
     }
