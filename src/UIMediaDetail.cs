@@ -28,6 +28,7 @@ public class UIMediaDetail : MonoBehaviour
     public Button ValidateImageBtn;
     public Button ValidateVideoBtn;
     public Button ValidateAudioBtn;
+    public Button ValidateArBtn;
 
     public MediaItemHotspot PrefabMedia;
 
@@ -88,12 +89,14 @@ public class UIMediaDetail : MonoBehaviour
             ValidateImageBtn.interactable = false;
             ValidateVideoBtn.interactable = false;
             ValidateAudioBtn.interactable = false;
+            ValidateArBtn.interactable = false;
         }
         else
         {
             ValidateImageBtn.interactable = true;
             ValidateVideoBtn.interactable = true;
             ValidateAudioBtn.interactable = true;
+            ValidateArBtn.interactable = true;
         }
     }
 

@@ -62,11 +62,10 @@ public static class SceneMedia
         picker.ImportFile.Add(ImportButton(picker.ImagePanel.transform));
         picker.ValidateImageBtn = Ui.Button(picker.ImagePanel.transform, "ValidateImageBtn", "Valider", picker.Validate);
 
-        // AR has no upload (UIMediaDetail.UploadMedia), so no import button. Its Validate button
-        // is not one of the three fields that Update turns off while nothing is selected.
+        // AR has no upload (UIMediaDetail.UploadMedia), so no import button.
         picker.ArImagePanel = Ui.Node(root, "ArImagePanel", false);
         picker.ContentArImage = Ui.Node(picker.ArImagePanel.transform, "ContentArImage");
-        Ui.Button(picker.ArImagePanel.transform, "ValidateArBtn", "Valider", picker.Validate);
+        picker.ValidateArBtn = Ui.Button(picker.ArImagePanel.transform, "ValidateArBtn", "Valider", picker.Validate);
 
         picker.VideoPanel = Ui.Node(root, "VideoPanel", false);
         picker.ContentVideo = Ui.Node(picker.VideoPanel.transform, "ContentVideo");

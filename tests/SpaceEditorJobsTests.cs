@@ -324,6 +324,7 @@ public class SpaceEditorJobsTests
         Do("click SelectBtn", "tick GeneralPanel/IsRa on");
         Assert.Contains("RaName: \"Veuillez sélectionner un marqueur\"", EditorHarness.Show());
         Do("click MediaRaBtn");
+        Assert.Contains("ValidateArBtn: button (off)", EditorHarness.Show());
         Pick("Marker", "ValidateArBtn");
         Assert.Contains("RaName: \"Marker\"", EditorHarness.Show());
         Do("click SaveBtn");
