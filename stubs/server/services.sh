@@ -9,8 +9,9 @@
 # and tests read the same variables).
 #
 # Usage: stubs/server/services.sh start|stop|reset
-#   start  installs what is missing (apt-get), starts MariaDB if it is not running, recreates the
-#          database and the files root, starts FTP and HTTP, waits until they answer.
+#   start  installs what is missing (apt-get), starts MariaDB if it is not running, makes the
+#          database and the files root if the database is absent, starts FTP and HTTP, waits
+#          until they answer.
 #          When already started, stops FTP and HTTP first.
 #   stop   stops FTP and HTTP, and MariaDB if start started it.
 #   reset  reloads the database and empties the files root but the default library (for tests).
@@ -204,9 +205,13 @@ do_start() {
 
     install_missing
     start_mariadb
-    load_database
-
-    fresh_files
+    # The server keeps its data from one start to the next: the database and the files root are
+    # made only when absent (reset remakes both).
+    if [ -z "$(db_client --protocol=socket -u root -N -e "SHOW DATABASES LIKE '$DB_NAME'")" ]; then
+        load_database
+        fresh_files
+    fi
+    [ -d "$FILES/Default" ] || fresh_files
 
     log "starting FTP on 127.0.0.1:$FTP_PORT"
     nohup /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p "$FTP_PORT" -w -d "$FILES" -u "$FTP_USER" -P "$FTP_PASS" \
