@@ -314,7 +314,7 @@ public class SpaceEditorJobsTests
         Assert.DoesNotContain("IsRa", EditorHarness.Show());
 
         // An AR marker media, saved as the media picker saves one; then the project made AR in its settings.
-        DataManager.Get.SaveNewMedia(new DataSql.Media { Name = "Marker", Url = "Spot.png", IdMediaType = DataManager.Get.GetIdMediaType(DataSql.eMediaType.AR), IdLibrary = DataManager.Get.CurrentUser.Library.Id });
+        SpaceJobsTests.SeedMedia("Marker", "Spot.png", DataSql.eMediaType.AR);
         Do("click ListProjectBtn", "click SettingBtn", "click ArBtn", "tick IsRa on", "pick RaDropdown Marker", "click ValidateArBtn");
         Idle();
         Do("click OpenBtn");

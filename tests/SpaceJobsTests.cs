@@ -41,17 +41,25 @@ public class SpaceJobsTests
 
     /// <summary>
     /// Records a media of the admin's library, as the media picker's import does behind its popup
-    /// (which holds the background refresh off). The data manager's requests share one status, so
-    /// this starts once none has run for a few frames.
+    /// (which holds the background refresh off). The data manager's requests share one status, and
+    /// two state updates can be in flight while it reads done, so this starts once none has run
+    /// for half a second.
     /// </summary>
-    private static int SeedMedia(string name, string url, eMediaType type)
+    public static int SeedMedia(string name, string url, eMediaType type)
     {
         DataManager data = DataManager.Get;
         Media media = new Media { Name = name, Url = url, UrlThumb = "", Description = "", Options = "" };
         media.IdMediaType = data.GetIdMediaType(type);
         media.IdLibrary = data.CurrentUser.Library.Id;
-        int calm = 0;
-        Assert.True(UserActions.Until(() => (calm = data.IsRefreshCompleted() && (data.IsStepCompleted() || data.CurrentStatus == DataManager.eStatusData.REFRESH_IS_DONE) ? calm + 1 : 0) > 5));
+        System.Diagnostics.Stopwatch calm = System.Diagnostics.Stopwatch.StartNew();
+        Assert.True(UserActions.Until(() =>
+        {
+            if (!data.IsRefreshCompleted() || !(data.IsStepCompleted() || data.CurrentStatus == DataManager.eStatusData.REFRESH_IS_DONE))
+            {
+                calm.Restart();
+            }
+            return calm.Elapsed.TotalSeconds > 0.5;
+        }));
         PopupCanvas.Get.ShowWaiting("[SAVE_MEDIA]");
         data.SaveNewMedia(media);
         Assert.True(UserActions.Until(() => media.Id > 0));
