@@ -106,18 +106,7 @@ namespace UnityEngine.Video
             {
                 if (box.Type == "mvhd")
                 {
-                    int v = moov[box.Start];
-                    int at = box.Start + 4;
-                    if (v == 1)
-                    {
-                        movieTimescale = BigEndian32(moov, at + 16);
-                        movieDuration = BigEndian64(moov, at + 20);
-                    }
-                    else
-                    {
-                        movieTimescale = BigEndian32(moov, at + 8);
-                        movieDuration = BigEndian32(moov, at + 12);
-                    }
+                    ReadTimescaleAndDuration(moov, box, out movieTimescale, out movieDuration);
                     haveMvhd = true;
                 }
                 else if (box.Type == "trak")
@@ -182,18 +171,7 @@ namespace UnityEngine.Video
                         }
                         else if (m.Type == "mdhd")
                         {
-                            int v = d[m.Start];
-                            int at = m.Start + 4;
-                            if (v == 1)
-                            {
-                                mediaTimescale = BigEndian32(d, at + 16);
-                                mediaDuration = BigEndian64(d, at + 20);
-                            }
-                            else
-                            {
-                                mediaTimescale = BigEndian32(d, at + 8);
-                                mediaDuration = BigEndian32(d, at + 12);
-                            }
+                            ReadTimescaleAndDuration(d, m, out mediaTimescale, out mediaDuration);
                         }
                         else if (m.Type == "minf")
                         {
@@ -217,6 +195,25 @@ namespace UnityEngine.Video
             if (mediaTimescale > 0 && mediaDuration > 0 && info.FrameCount > 0)
             {
                 info.FrameRate = (float)(info.FrameCount / ((double)mediaDuration / mediaTimescale));
+            }
+        }
+
+        /// <summary>
+        /// The timescale and duration of an mvhd or mdhd box, which lay them out alike: after
+        /// version/flags, 64-bit times in version 1, 32-bit ones otherwise.
+        /// </summary>
+        private static void ReadTimescaleAndDuration(byte[] d, Box box, out ulong timescale, out ulong duration)
+        {
+            int at = box.Start + 4;
+            if (d[box.Start] == 1)
+            {
+                timescale = BigEndian32(d, at + 16);
+                duration = BigEndian64(d, at + 20);
+            }
+            else
+            {
+                timescale = BigEndian32(d, at + 8);
+                duration = BigEndian32(d, at + 12);
             }
         }
 
