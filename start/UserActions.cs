@@ -166,11 +166,18 @@ public static class UserActions
         {
             return "";
         }
-        // A marker on the sphere: the mouse goes where the camera sees it, then clicks.
+        // A marker on the sphere. While its canvas takes clicks (the VR preview), the click lands on
+        // the button drawn over its media (ClickBtn); otherwise the mouse goes where the camera sees
+        // it, then clicks.
         Camera camera = Camera.main;
         if (camera == null || target.GetComponent<Collider>() == null)
         {
-            return "nothing happens";
+            return "nothing happens: '" + target.name + "' holds nothing that takes a click";
+        }
+        Button over = EventSystem.IsReachable(target, out string why) ? target.GetComponentsInChildren<Button>().LastOrDefault() : null;
+        if (over != null)
+        {
+            return EventSystem.current.Click(over.gameObject) ? "" : "'" + over.name + "' cannot be clicked";
         }
         InputFeed.ClickMouse(0, camera.WorldToScreenPoint(target.transform.position));
         Frame();

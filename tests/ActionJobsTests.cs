@@ -134,11 +134,11 @@ public class ActionJobsTests
         Assert.DoesNotContain("Sounds playing", screen);
         Assert.DoesNotContain("highlighted", screen);
 
-        Do("click Spot/ClickBtn");
+        Do("click Spot");
         screen = EditorHarness.WaitFor("Sounds playing: (Spot (AudioSource), ");
         Assert.DoesNotMatch("marker Texte: .* hidden", screen);
         Assert.Contains("URLs opened: http://example.org", screen);
-        Do("click Next/ClickBtn");
+        Do("click Next");
         Assert.StartsWith("SpaceName: \"Salon\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: image BGWhite", EditorHarness.Show().Replace("\r", ""));
 
         Do("key Escape");

@@ -79,12 +79,21 @@ public static class EditorHarness
     }
 
     /// <summary>
-    /// Does the typed action and fails the test when the editor refuses it.
+    /// Does the typed action and fails the test when the editor refuses it. A widget not on screen
+    /// or not usable yet (a row built after a request, a button turned on after it) is waited for,
+    /// as a person waits to see it before acting.
     /// </summary>
     public static void Do(string line)
     {
         string answer = UserActions.Do(line);
+        UserActions.Until(() => !NotYet(answer) || (answer = UserActions.Do(line)) == "", 20f);
         Assert.True(answer == "", line + ": " + answer);
+    }
+
+    private static bool NotYet(string answer)
+    {
+        return answer.StartsWith("no visible widget") || answer.StartsWith("cannot pick") || answer == "no file dialog is open"
+            || answer.EndsWith("cannot be clicked") || answer.EndsWith("cannot be typed into") || answer.EndsWith("cannot be ticked");
     }
 
     public static string Show()

@@ -220,6 +220,8 @@ public class SpaceEditorJobsTests
         Do("click SelectBtn",
             "type GeneralPanel/Name Titre",
             "type GeneralPanel/PosX 1.5",
+            "type GeneralPanel/PosY -2",
+            "type GeneralPanel/PosY 2",
             "type GeneralPanel/RotY 270",
             "type GeneralPanel/Width 300",
             "type GeneralPanel/ScaleX 2",
@@ -230,7 +232,7 @@ public class SpaceEditorJobsTests
             "type Hex FF0000",
             "click ColorPicker/CloseBtn",
             "click AlignLeft");
-        Assert.Contains("marker Titre: \"Titre\" text \"Bonjour\" (40px #FF0000 MiddleLeft) at (1.5, 0, 5) rot (0, -90, 0) size 300x50 scale (2, 1, 1)", EditorHarness.Show());
+        Assert.Contains("marker Titre: \"Titre\" text \"Bonjour\" (40px #FF0000 MiddleLeft) at (1.5, 2, 5) rot (0, -90, 0) size 300x50 scale (2, 1, 1)", EditorHarness.Show());
 
         AddHotspot("ImageBtn", "Spot");
         Do("click SelectBtn#2",

@@ -332,7 +332,9 @@ namespace TMPro
             }
             if (m_CharacterValidation != CharacterValidation.None)
             {
-                input = Validate(text, Math.Min(m_StringPosition, m_StringSelectPosition), input);
+                // The character replaces the selection, so it is checked against the text without it.
+                int start = Math.Min(m_StringPosition, m_StringSelectPosition);
+                input = Validate(text.Remove(start, Math.Abs(m_StringPosition - m_StringSelectPosition)), start, input);
             }
             if (input == '\0')
             {
