@@ -1618,7 +1618,8 @@ public class DataManager : MonoBehaviour
         List<Request> requests = new List<Request>();
 
         Request request = GenerateSaveHotspot(hotspots);
-        requests.Add(request);
+        if (request != null)
+            requests.Add(request);
 
         CurrentStatus = eStatusData.SAVE_ALL_HOTSPOT;
         if (!DbManager.ExecMultiRequest(requests, SaveNewHotspots_Callback))
