@@ -747,6 +747,11 @@ namespace Archi
             {
                 FinishBtn.interactable = true;
             }
+
+            if (PopupCanvas.Get)
+            {
+                PopupCanvas.Get.HidePopup();
+            }
         }
 
         private void ErrorRefresh(string message)
@@ -762,6 +767,11 @@ namespace Archi
             if (FinishBtn)
             {
                 FinishBtn.interactable = true;
+            }
+
+            if (PopupCanvas.Get)
+            {
+                PopupCanvas.Get.HidePopup();
             }
         }
 
@@ -789,20 +799,10 @@ namespace Archi
             {
                 Debug.LogError(msg);
                 ErrorRefresh(msg);
-
-                if (PopupCanvas.Get)
-                {
-                    PopupCanvas.Get.HidePopup();
-                }
             }
             else
             {
                 RefreshCompleted();
-
-                if (PopupCanvas.Get)
-                {
-                    PopupCanvas.Get.HidePopup();
-                }
             }
         }
 
