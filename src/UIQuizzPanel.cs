@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Lists the quizzes of the open project, one QuizzItem row each, and deletes a quiz with its
-/// responses. The list is rebuilt each time the panel is enabled and on each synchronisation.
+/// responses. The list is rebuilt each time the panel is enabled and each time the quizzes or
+/// their responses change while it is shown.
 /// </summary>
 public class UIQuizzPanel : UIPanel
 {
@@ -26,7 +27,20 @@ public class UIQuizzPanel : UIPanel
             return;
         }
 
+        // The quizzes come in with the background refresh, so the list follows their changes
+        // while it is shown.
+        DataManager.Get.OnChangeQuizzsDictionary.AddListener(Refresh);
+        DataManager.Get.OnChangeQuizzResponsesDictionary.AddListener(Refresh);
         Refresh();
+    }
+
+    private void OnDisable()
+    {
+        if (DataManager.Get == null)
+            return;
+
+        DataManager.Get.OnChangeQuizzsDictionary.RemoveListener(Refresh);
+        DataManager.Get.OnChangeQuizzResponsesDictionary.RemoveListener(Refresh);
     }
 
     #endregion
