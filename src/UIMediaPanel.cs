@@ -53,7 +53,7 @@ public class UIMediaPanel : UIPanel
             current.UIMedia = this;
             if (current.Medias == null)
                 current.Medias = new List<MediaItem>();
-            current.Btn.onClick.AddListener(() => ShowTab(current));
+            current.Btn.onClick.AddListener(() => { ShowTab(current); HidePreview(); });
         }
 
         AllCategoryBtn.onClick.AddListener(() => ShowCategory(0, AllCategoryBtn));
@@ -94,7 +94,7 @@ public class UIMediaPanel : UIPanel
 
     /// <summary>
     /// Called after each periodic synchronisation: the rows are rebuilt, keeping the tab, the
-    /// category filter and the ticked media.
+    /// category filter, the ticked media and the hover preview.
     /// </summary>
     public override void RefreshPanel()
     {
@@ -239,7 +239,6 @@ public class UIMediaPanel : UIPanel
 
         tab.Display();
         tab.DisplayFiles(mCurrentCategory);
-        HidePreview();
     }
 
     private void GenerateRows(PanelMedia tab)

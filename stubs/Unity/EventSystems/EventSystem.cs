@@ -301,11 +301,16 @@ namespace UnityEngine.EventSystems
 
         /// <summary>
         /// The mouse leaves the object (onto its parent): pointer-exit on it and on what it holds
-        /// that was hovered.
+        /// that was hovered. When the object the pointer was on has been destroyed (a list rebuilt
+        /// under it), the pointer is on go, as Unity's input module enters it on the next frame.
         /// </summary>
         public void PointerExit(GameObject go)
         {
             PointerEventData data = pointerData;
+            if (go != null && !ReferenceEquals(data.pointerEnter, null) && data.pointerEnter == null)
+            {
+                PointerEnter(go);
+            }
             if (go == null || data.pointerEnter == null || !data.pointerEnter.transform.IsChildOf(go.transform))
             {
                 return;
