@@ -204,6 +204,11 @@ public class MediaJobsTests
         Do("click ImagesBtn");
         Do("hover MediaItem(Clone)#5");
         EditorHarness.WaitFor("Preview#2: image 64x32");
+        // The background refresh rebuilds the rows: the preview stays until the pointer leaves.
+        SyncJobsTests.WaitForRefresh();
+        Assert.Contains("Preview#2: image 64x32", EditorHarness.Show());
+        Do("leave MediaItem(Clone)#5");
+        Assert.DoesNotContain("image 64x32", EditorHarness.Show());
 
         Do("click AddCategoryBtn");
         Do("type CategoryPanel/Name Jardin");

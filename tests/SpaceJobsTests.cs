@@ -159,6 +159,10 @@ public class SpaceJobsTests
         string links = string.Join(" ", spots.OrderBy(h => h.IdSpace).ThenBy(h => h.PosZ).Select(h => h.IdSpace + ">" + h.ListActions.List.Single().Id));
         int a = spaces[0].Id, b = spaces[1].Id, c = spaces[2].Id;
         Assert.Equal($"{a}>{b} {b}>{a} {b}>{c} {c}>{b}", links);
+
+        // One space with hotspots ticked has no neighbour to link: its popup closes all the same.
+        AddSpaces("Hall", 1, true);
+        Assert.Equal(spots.Count, Stored<List<Hotspot>>(DbManager.GetHotspots).Count);
     }
 
     [Fact]

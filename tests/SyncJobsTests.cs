@@ -85,7 +85,7 @@ public class SyncJobsTests
     /// Lets the running refresh end, then waits for the next one, which starts within
     /// TimeToRefresh and so reads what was changed before.
     /// </summary>
-    private static void WaitForRefresh()
+    public static void WaitForRefresh()
     {
         Assert.True(UserActions.Until(() => DataManager.Get.IsRefreshCompleted(), 10f));
         float since = Time.time;
@@ -160,6 +160,13 @@ public class SyncJobsTests
         Assert.NotEqual(first.Id, second.Id);
         Assert.Equal(new[] { second.Url }, Directory.GetFiles(UserFolder).Select(Path.GetFileName));
         Assert.Equal(second.Id, DataManager.Get.Spaces.Values.Single().IdMedia);
+
+        // With every file gone there is nothing to build: the sync ends with its popup closed.
+        File.Delete(Path.Combine(folder, "a.png"));
+        EditorHarness.Do("click RefreshBtn");
+        Assert.DoesNotContain("Synchronisation en cours", EditorHarness.WaitFor("Synchronisation terminée", 60f));
+        EditorHarness.Do("click BackBtn");
+        EditorHarness.WaitFor("StartBtn");
     }
     #endregion
 
@@ -223,11 +230,12 @@ public class SyncJobsTests
     {
         SignInToNewProject("Projet A");
         int idProject = DataManager.Get.CurrentUser.CurrentProject.Id;
+        // The panel is open before the quizzes come in: it fills with the next refresh.
+        EditorHarness.Do("click QuizzBtn");
         int couleurs = NewQuizz("Couleurs", idProject, ("Rouge", true), ("Vert", false), ("Bleu", true));
         NewQuizz("Autre", idProject, ("Oui", true));
         WaitForRefresh();
 
-        EditorHarness.Do("click QuizzBtn");
         // Without the widgets' #n, a row reads: title, question, information, then each answer
         // with its mark when it is a correct one.
         string screen = Regex.Replace(EditorHarness.Show(), "#[0-9]+", "");
