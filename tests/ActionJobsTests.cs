@@ -68,8 +68,7 @@ public class ActionJobsTests
         Pick("BGWhite", "ValidateImageBtn");
         Do("click NewSpacePanel/SaveBtn");
         Idle();
-        string screen = EditorHarness.Show();
-        Assert.Contains("Spaces: dropdown [Aucun | Scene 1 | >Salon]", screen);
+        string screen = EditorHarness.WaitFor("Spaces: dropdown [Aucun | Scene 1 | >Salon]");
         Assert.Contains("OnClickToggle: toggle off", screen);
         Assert.DoesNotContain("OnStartToggle", screen);
         Assert.Contains("ValidateBtn: button (off) \"Valider\"", screen);
@@ -139,7 +138,7 @@ public class ActionJobsTests
         Assert.DoesNotMatch("marker Texte: .* hidden", screen);
         Assert.Contains("URLs opened: http://example.org", screen);
         Do("click Next");
-        Assert.StartsWith("SpaceName: \"Salon\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: image BGWhite", EditorHarness.Show().Replace("\r", ""));
+        Assert.StartsWith("SpaceName: \"Salon\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: image BGWhite", EditorHarness.WaitFor("Sphere: image BGWhite").Replace("\r", ""));
 
         Do("key Escape");
         screen = EditorHarness.Show();
@@ -150,11 +149,11 @@ public class ActionJobsTests
 
         // From the space list (the project's default space) and from a space row.
         Do("click ListSpaceBtn", "click NoBtn", "click DisplayPreviewBtn");
-        Assert.StartsWith("SpaceName: \"Scene 1\"", EditorHarness.Show());
+        Assert.StartsWith("SpaceName: \"Scene 1\"", EditorHarness.WaitFor("SpaceName: \"Scene 1\""));
         Do("key Escape", "click PreviewBtn#2");
-        Assert.StartsWith("SpaceName: \"Salon\"", EditorHarness.Show());
+        Assert.StartsWith("SpaceName: \"Salon\"", EditorHarness.WaitFor("SpaceName: \"Salon\""));
         Do("key Escape");
-        Assert.Contains("[ListSpacesPanel]", EditorHarness.Show());
+        EditorHarness.WaitFor("[ListSpacesPanel]");
     }
 
     [Fact]
@@ -175,7 +174,7 @@ public class ActionJobsTests
         Idle();
 
         Do("click PreviewBtn#3");
-        Assert.StartsWith("SpaceName: \"Film\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: video ", EditorHarness.Show().Replace("\r", ""));
+        Assert.StartsWith("SpaceName: \"Film\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: video ", EditorHarness.WaitFor("Sphere: video ").Replace("\r", ""));
         WaitFor("SpaceName: \"Salon\"");
         WaitFor("SpaceName: \"Scene 1\"");
     }
@@ -198,7 +197,7 @@ public class ActionJobsTests
         // Text hotspots have no actions.
         AddHotspot("TextBtn");
         Do("click SelectBtn#2");
-        Assert.Contains("Pas d'action pour ce hotspot", EditorHarness.Show());
+        EditorHarness.WaitFor("Pas d'action pour ce hotspot");
 
         // A rename and a new action, after an add saved the list, are dropped by "No".
         Do("click SelectBtn#1", "type GeneralPanel/Name Renomme");

@@ -206,7 +206,7 @@ public class MediaJobsTests
         EditorHarness.WaitFor("Preview#2: image 64x32");
         // The background refresh rebuilds the rows: the preview stays until the pointer leaves.
         SyncJobsTests.WaitForRefresh();
-        Assert.Contains("Preview#2: image 64x32", EditorHarness.Show());
+        EditorHarness.WaitFor("Preview#2: image 64x32");
         Do("leave MediaItem(Clone)#5");
         Assert.DoesNotContain("image 64x32", EditorHarness.Show());
 

@@ -106,7 +106,7 @@ public class ProjectJobsTests
         Assert.Contains("ListProjectBtn: button (off)", screen);
 
         EditorHarness.Do("hover AddBtn");
-        Assert.Contains("VraySyncBtn: button \"Synchronisation de dossier\"", EditorHarness.Show());
+        EditorHarness.WaitFor("VraySyncBtn: button \"Synchronisation de dossier\"");
 
         EditorHarness.Do("click TemplateBtn");
         screen = EditorHarness.Show();
@@ -131,7 +131,7 @@ public class ProjectJobsTests
         EditorHarness.Do("click ImageBtn");
         EditorHarness.Do("click MediaItemHotspot(Clone)#2");
         EditorHarness.Do("click ValidateImageBtn");
-        Assert.Contains("NameMedia: \"BGWhite\"", EditorHarness.Show());
+        EditorHarness.WaitFor("NameMedia: \"BGWhite\"");
         EditorHarness.WaitFor("SaveBtn: button \"Créer\"");
         EditorHarness.Do("click SaveBtn");
 
@@ -170,10 +170,10 @@ public class ProjectJobsTests
         SignInWithProject("Visite");
         ToList();
         EditorHarness.Do("click DeleteBtn");
-        Assert.Contains("Voulez-vous vraiment supprimer le projet « Visite » ?", EditorHarness.Show());
+        EditorHarness.WaitFor("Voulez-vous vraiment supprimer le projet « Visite » ?");
         EditorHarness.Do("click NoBtn");
         UserActions.Wait(1f);
-        Assert.Contains("OpenBtn: button \"Visite\"", EditorHarness.Show());
+        EditorHarness.WaitFor("OpenBtn: button \"Visite\"");
         Assert.Equal("1", Sql("select count(*) from project"));
 
         EditorHarness.Do("click DeleteBtn");
@@ -205,7 +205,7 @@ public class ProjectJobsTests
             return false;
         }));
         Assert.True(popupUp);
-        Assert.Contains("LabelTMP#3", EditorHarness.Show());
+        EditorHarness.WaitFor("LabelTMP#3");
         Assert.Equal(2, DataManager.Get.CurrentUser.CurrentProject.Id);
 
         Assert.Equal("Visite\t4", Sql("select name, id_Space from project where id = 2"));
@@ -229,7 +229,7 @@ public class ProjectJobsTests
         ToList();
 
         EditorHarness.Do("click SettingBtn");
-        Assert.Contains("IsPrivate: toggle off (off)", EditorHarness.Show());
+        EditorHarness.WaitFor("IsPrivate: toggle off (off)");
         EditorHarness.Do("type ProjectSetting/Name Musee");
         EditorHarness.Do("tick IsPublish on");
         EditorHarness.Do("tick IsPrivate on");
@@ -239,7 +239,7 @@ public class ProjectJobsTests
         EditorHarness.WaitFor("ValidateBtn: button \"Valider\"");
         EditorHarness.Do("click ArBtn");
         EditorHarness.Do("tick IsRa on");
-        Assert.Contains("PreviewName: \"Marker\"", EditorHarness.Show());
+        EditorHarness.WaitFor("PreviewName: \"Marker\"");
         EditorHarness.Do("click ValidateArBtn");
 
         string screen = EditorHarness.WaitFor("OpenBtn: button \"Musee\"");
@@ -281,7 +281,7 @@ public class ProjectJobsTests
         Assert.Contains("IsPublish: toggle on \"Publié\"", screen);
         Assert.Contains("IsPrivate: toggle off (off)", screen);
         EditorHarness.Do("tick IsPublish off");
-        Assert.Contains("IsPublic: toggle on (off)", EditorHarness.Show());
+        EditorHarness.WaitFor("IsPublic: toggle on (off)");
     }
 
     [Fact]

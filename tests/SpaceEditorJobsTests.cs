@@ -119,7 +119,7 @@ public class SpaceEditorJobsTests
     public void J15_OpenSetTheStartViewSaveAndLeave()
     {
         OpenSpace();
-        Assert.Contains("Sphere: image BGBlack", EditorHarness.Show());
+        EditorHarness.WaitFor("Sphere: image BGBlack");
         Do("click SettingBtn",
             "type NewSpaceSettings/Name Entrée du hall",
             "click NewSpaceSettings/ImageBtn");
@@ -127,15 +127,14 @@ public class SpaceEditorJobsTests
         Do("click NewSpaceSettings/SaveBtn");
         Idle();
         AddHotspot("TextBtn");
-        string screen = EditorHarness.Show();
+        string screen = EditorHarness.WaitFor("Sphere: image BGWhite");
         Assert.Contains("SpaceName: \"Entree du hall\"", screen);
-        Assert.Contains("Sphere: image BGWhite", screen);
         Assert.Single(Markers(screen));
 
         Do("type StartView/RotX 10",
             "type StartView/RotY 90",
             "type StartView/Fov 30");
-        Assert.Contains("Fov: field \"50\"", EditorHarness.Show());
+        EditorHarness.WaitFor("Fov: field \"50\"");
         Do("click SaveBtn");
         Idle();
         Assert.Equal(new[] { "Entrée du hall|10|90|50" }, Rows("space", "name,rotX,rotY,fov"));
@@ -145,22 +144,22 @@ public class SpaceEditorJobsTests
             "click UpdateBtn",
             "type StartView/RotY 0",
             "click SetCurrentViewBtn");
-        Assert.Contains("RotY: field \"90\"", EditorHarness.Show());
+        EditorHarness.WaitFor("RotY: field \"90\"");
 
         Do("type StartView/RotX 20",
             "click ListSpaceBtn");
-        Assert.Contains("Msg: \"Voulez-vous enregistrer les modifications avant de quitter l'espace ?\"", EditorHarness.Show());
+        EditorHarness.WaitFor("Msg: \"Voulez-vous enregistrer les modifications avant de quitter l'espace ?\"");
         Do("click NoBtn");
         WaitFor("[ListSpacesPanel]");
         Assert.Equal(new[] { "10" }, Rows("space", "rotX"));
 
         Do("click UpdateBtn");
-        Assert.Contains("RotX: field \"10\"", EditorHarness.Show());
+        EditorHarness.WaitFor("RotX: field \"10\"");
         Do("type StartView/RotX 20",
             "click ListSpaceBtn",
             "click YesBtn");
         Idle();
-        Assert.Contains("[ListSpacesPanel]", EditorHarness.Show());
+        EditorHarness.WaitFor("[ListSpacesPanel]");
         Assert.Equal(new[] { "20" }, Rows("space", "rotX"));
     }
 
@@ -232,7 +231,7 @@ public class SpaceEditorJobsTests
             "type Hex FF0000",
             "click ColorPicker/CloseBtn",
             "click AlignLeft");
-        Assert.Contains("marker Titre: \"Titre\" text \"Bonjour\" (40px #FF0000 MiddleLeft) at (1.5, 2, 5) rot (0, -90, 0) size 300x50 scale (2, 1, 1)", EditorHarness.Show());
+        EditorHarness.WaitFor("marker Titre: \"Titre\" text \"Bonjour\" (40px #FF0000 MiddleLeft) at (1.5, 2, 5) rot (0, -90, 0) size 300x50 scale (2, 1, 1)");
 
         AddHotspot("ImageBtn", "Spot");
         Do("click SelectBtn#2",
@@ -244,7 +243,7 @@ public class SpaceEditorJobsTests
         Pick("clip", "ValidateVideoBtn");
         Idle();
         Do("click SelectBtn#3");
-        Assert.Contains("media clip loop at", EditorHarness.Show());
+        EditorHarness.WaitFor("media clip loop at");
         Do("tick Autoplay off",
             "tick Loop off");
         string screen = EditorHarness.Show();
@@ -266,7 +265,7 @@ public class SpaceEditorJobsTests
         AddHotspot("ImageBtn", "Spot");
         Do("click SelectBtn#1",
             "type GeneralPanel/PosX 3");
-        Assert.Contains("marker Texte: \"Texte\" text \"Nouveau texte\" (30px #000000 MiddleCenter) at (3, 0, 5) rot (0, 0, 0) size 200x50 scale (1, 1, 1) highlighted gizmo Move", EditorHarness.Show());
+        EditorHarness.WaitFor("marker Texte: \"Texte\" text \"Nouveau texte\" (30px #000000 MiddleCenter) at (3, 0, 5) rot (0, 0, 0) size 200x50 scale (1, 1, 1) highlighted gizmo Move");
 
         // A click on the other marker selects its row.
         Do("click Spot");
@@ -297,7 +296,7 @@ public class SpaceEditorJobsTests
         Assert.Equal(new[] { "Texte|1|0|1", "Spot|0|1|2" }, Rows("hotspot", "name,layer,visible,scaleX"));
 
         Do("click DeleteBtn#1");
-        Assert.Contains("Msg: \"Voulez-vous vraiment supprimer ce hotspot ?\"", EditorHarness.Show());
+        EditorHarness.WaitFor("Msg: \"Voulez-vous vraiment supprimer ce hotspot ?\"");
         Do("click NoBtn");
         Assert.Equal(2, Markers(EditorHarness.Show()).Count);
         Do("click DeleteBtn#1",
@@ -324,11 +323,11 @@ public class SpaceEditorJobsTests
         Do("click UpdateBtn");
         WaitFor("SelectBtn");
         Do("click SelectBtn", "tick GeneralPanel/IsRa on");
-        Assert.Contains("RaName: \"Veuillez sélectionner un marqueur\"", EditorHarness.Show());
+        EditorHarness.WaitFor("RaName: \"Veuillez sélectionner un marqueur\"");
         Do("click MediaRaBtn");
-        Assert.Contains("ValidateArBtn: button (off)", EditorHarness.Show());
+        EditorHarness.WaitFor("ValidateArBtn: button (off)");
         Pick("Marker", "ValidateArBtn");
-        Assert.Contains("RaName: \"Marker\"", EditorHarness.Show());
+        EditorHarness.WaitFor("RaName: \"Marker\"");
         Do("click SaveBtn");
         Idle();
         int marker = DataManager.Get.Medias.Values.First(m => m.Name == "Marker").Id;
@@ -348,11 +347,10 @@ public class SpaceEditorJobsTests
 
         // A second record of this session, as two state updates sent before the first answer leave.
         SeedUserState(new DataSql.UserState(mine.Guid, 0, inSpace, System.DateTime.Now));
-        Assert.Contains("SaveBtn: button \"Enregistrer\"", EditorHarness.Show());
+        EditorHarness.WaitFor("SaveBtn: button \"Enregistrer\"");
 
         SeedUserState(new DataSql.UserState(System.Guid.NewGuid().ToString(), 0, inSpace, System.DateTime.Now));
-        string screen = EditorHarness.Show();
-        Assert.Contains("SaveBtn: button (off) \"Enregistrer\"", screen);
+        string screen = EditorHarness.WaitFor("SaveBtn: button (off) \"Enregistrer\"");
         Assert.Contains("RotX: field \"0\" (locked)", screen);
     }
 

@@ -107,11 +107,11 @@ public class SpaceJobsTests
 
         AddMenu("OneSpaceBtn");
         Act("type Name Tour");
-        Assert.Contains("SaveBtn: button (off) \"Enregistrer\"", EditorHarness.Show());
+        EditorHarness.WaitFor("SaveBtn: button (off) \"Enregistrer\"");
         Act("click VideoBtn", "click MediaItemHotspot(Clone)", "click ValidateVideoBtn", "pick Spaces Scene 1", "pick ListAudioName ambiance");
-        Assert.Contains("NameMediaVideo: \"tour\"", EditorHarness.Show());
+        EditorHarness.WaitFor("NameMediaVideo: \"tour\"");
         Act("type Name  ");
-        Assert.Contains("SaveBtn: button (off) \"Enregistrer\"", EditorHarness.Show());
+        EditorHarness.WaitFor("SaveBtn: button (off) \"Enregistrer\"");
         Act("type Name Tour", "click SaveBtn");
         EditorHarness.WaitFor("LabelTMP#2: \"Tour\"");
 
@@ -143,7 +143,7 @@ public class SpaceJobsTests
         OpenNewProject();
         AddMenu("MultipleSpaceBtn");
         Act("type Number  ");
-        Assert.Contains("SaveBtn: button (off) \"Enregistrer\"", EditorHarness.Show());
+        EditorHarness.WaitFor("SaveBtn: button (off) \"Enregistrer\"");
         AddSpaces("Salle", 3, true);
         string screen = EditorHarness.Show();
         Assert.Contains(": \"Salle\"", screen);
@@ -198,7 +198,7 @@ public class SpaceJobsTests
         Act("click WebPreviewBtn");
         string draft = player + "draft=" + Utils.Base64Encode("projectId=1&userId=0");
         string spaceDraft = player + "draft=" + Utils.Base64Encode("projectId=1&userId=0&spaceName=Scene 1");
-        Assert.Contains("URLs opened: " + draft + " " + spaceDraft + " " + spaceDraft, EditorHarness.Show());
+        EditorHarness.WaitFor("URLs opened: " + draft + " " + spaceDraft + " " + spaceDraft);
 
         Application.OpenedUrls.Clear();
         Act("click ListProjectBtn", "click SettingBtn", "tick IsPublish on", "click ValidateBtn");

@@ -178,7 +178,7 @@ public class SyncJobsTests
         Project a = DataManager.Get.CurrentUser.CurrentProject;
         OtherClient(done => DbManager.NewSpace(new Space { Name = "Ajout", IdProject = a.Id, IdMedia = a.IdMedia }, (id, e) => done()));
         WaitForRefresh();
-        Assert.Contains("LabelTMP#2: \"Ajout\"", EditorHarness.Show());
+        EditorHarness.WaitFor("LabelTMP#2: \"Ajout\"");
 
         EditorHarness.Do("click ListProjectBtn");
         EditorHarness.Do("hover AddBtn");
@@ -189,7 +189,7 @@ public class SyncJobsTests
         EditorHarness.Do("click ListProjectBtn");
         OtherClient(done => DbManager.UpdateProject(new Project(a) { Name = "Projet A2" }, e => done()));
         WaitForRefresh();
-        Assert.Contains("OpenBtn#1: button \"Projet A2\"", EditorHarness.Show());
+        EditorHarness.WaitFor("OpenBtn#1: button \"Projet A2\"");
     }
 
     [Fact]
@@ -244,10 +244,10 @@ public class SyncJobsTests
         Assert.Contains("Title: \"Autre\"\n        UIQuestion: \"Question Autre\"\n        Information: \"Info Autre\"\n        Correct: image Correct\n        Text: \"Oui\"\n        UpdateBtn", screen);
 
         EditorHarness.Do("click QuizzItem(Clone)#1/DeleteBtn");
-        Assert.Contains("Msg: \"Voulez-vous vraiment supprimer le quiz « Couleurs » ?\"", EditorHarness.Show());
+        EditorHarness.WaitFor("Msg: \"Voulez-vous vraiment supprimer le quiz « Couleurs » ?\"");
         EditorHarness.Do("click YesBtn");
         Assert.True(UserActions.Until(() => !EditorHarness.Show().Contains("Couleurs")));
-        Assert.Contains("\"Autre\"", EditorHarness.Show());
+        EditorHarness.WaitFor("\"Autre\"");
         WaitForRefresh();
         Assert.Equal(new[] { "Autre" }, DataManager.Get.GetQuizzs().Select(q => q.Title));
         Assert.DoesNotContain(DataManager.Get.QuizzResponses.Values, r => r.IdQuizz == couleurs);
