@@ -43,13 +43,13 @@ public static class SceneMedia
     {
         UIMediaDetail picker = Ui.Panel<UIMediaDetail>(scene.Canvas, "MediaPicker");
         Transform root = picker.transform;
-        Ui.Label(root, "Title", "Médiathèque");
+        Ui.Label(root, "Title", "[MEDIA_LIBRARY]");
 
         // Categories
         Transform categories = Ui.Node(root, "Categories").transform;
-        picker.AllFilesBtn = Ui.Button(categories, "AllFilesBtn", "Tous les fichiers");
+        picker.AllFilesBtn = Ui.Button(categories, "AllFilesBtn", "[ALL_FILES]");
         Ui.Wire<Button>(picker.AllFilesBtn, picker.DisplayAllFiles, picker.AllFilesBtn);
-        Button noCategory = Ui.Button(categories, "NoCategoryBtn", "Sans catégorie");
+        Button noCategory = Ui.Button(categories, "NoCategoryBtn", "[NO_CATEGORY]");
         Ui.Wire<Button>(noCategory, picker.DisplayDefaultFile, noCategory);
         picker.CategoryContent = Ui.Node(categories, "CategoryContent").transform;
         picker.PrefabCategory = BuildCategoryItem(scene, false);
@@ -60,24 +60,24 @@ public static class SceneMedia
         picker.ImagePanel = Ui.Node(root, "ImagePanel", false);
         picker.ContentImage = Ui.Node(picker.ImagePanel.transform, "ContentImage");
         picker.ImportFile.Add(ImportButton(picker.ImagePanel.transform));
-        picker.ValidateImageBtn = Ui.Button(picker.ImagePanel.transform, "ValidateImageBtn", "Valider", picker.Validate);
+        picker.ValidateImageBtn = Ui.Button(picker.ImagePanel.transform, "ValidateImageBtn", "[VALIDATE]", picker.Validate);
 
         // AR has no upload (UIMediaDetail.UploadMedia), so no import button.
         picker.ArImagePanel = Ui.Node(root, "ArImagePanel", false);
         picker.ContentArImage = Ui.Node(picker.ArImagePanel.transform, "ContentArImage");
-        picker.ValidateArBtn = Ui.Button(picker.ArImagePanel.transform, "ValidateArBtn", "Valider", picker.Validate);
+        picker.ValidateArBtn = Ui.Button(picker.ArImagePanel.transform, "ValidateArBtn", "[VALIDATE]", picker.Validate);
 
         picker.VideoPanel = Ui.Node(root, "VideoPanel", false);
         picker.ContentVideo = Ui.Node(picker.VideoPanel.transform, "ContentVideo");
         picker.ImportFile.Add(ImportButton(picker.VideoPanel.transform));
-        picker.ValidateVideoBtn = Ui.Button(picker.VideoPanel.transform, "ValidateVideoBtn", "Valider", picker.Validate);
+        picker.ValidateVideoBtn = Ui.Button(picker.VideoPanel.transform, "ValidateVideoBtn", "[VALIDATE]", picker.Validate);
 
         picker.AudioPanel = Ui.Node(root, "AudioPanel", false);
         picker.ContentAudio = Ui.Node(picker.AudioPanel.transform, "ContentAudio");
         picker.ImportFile.Add(ImportButton(picker.AudioPanel.transform));
-        picker.ValidateAudioBtn = Ui.Button(picker.AudioPanel.transform, "ValidateAudioBtn", "Valider", picker.Validate);
+        picker.ValidateAudioBtn = Ui.Button(picker.AudioPanel.transform, "ValidateAudioBtn", "[VALIDATE]", picker.Validate);
 
-        Ui.Button(root, "CancelBtn", "Annuler", picker.Cancel);
+        Ui.Button(root, "CancelBtn", "[CANCEL]", picker.Cancel);
 
         picker.PrefabMedia = BuildMediaItemHotspot(scene);
         return picker;
@@ -88,7 +88,7 @@ public static class SceneMedia
     /// </summary>
     private static ImportBtn ImportButton(Transform parent)
     {
-        Button button = Ui.Button(parent, "ImportBtn", "Importer un fichier");
+        Button button = Ui.Button(parent, "ImportBtn", "[IMPORT_FILE]");
         ImportBtn import = button.gameObject.AddComponent<ImportBtn>();
         import.Btn = button;
         return import;
@@ -125,9 +125,9 @@ public static class SceneMedia
         Transform row = item.transform;
         item.ShowBtn = Ui.Button(row, "ShowBtn", null, item.DisplayCategory);
         item.Title = Ui.Label(item.ShowBtn.transform, "Title");
-        item.UpdateBtn = Ui.Button(row, "UpdateBtn", "Renommer", item.Modify);
-        item.DeleteBtn = Ui.Button(row, "DeleteBtn", "Supprimer", item.Delete);
-        item.AddBtn = Ui.Button(row, "AddBtn", "Ajouter la sélection", item.AddCategoryBtn);
+        item.UpdateBtn = Ui.Button(row, "UpdateBtn", "[RENAME]", item.Modify);
+        item.DeleteBtn = Ui.Button(row, "DeleteBtn", "[DELETE]", item.Delete);
+        item.AddBtn = Ui.Button(row, "AddBtn", "[ADD_SELECTION]", item.AddCategoryBtn);
         if (!editable)
         {
             item.UpdateBtn.gameObject.SetActive(false);
@@ -147,23 +147,23 @@ public static class SceneMedia
     {
         UIMediaPanel panel = Ui.Panel<UIMediaPanel>(scene.Canvas, "MediasPanel");
         Transform root = panel.transform;
-        Ui.Label(root, "Title", "Médias");
+        Ui.Label(root, "Title", "[MEDIAS]");
 
         // Tabs: one per group of media types; a tab's panel is shown by PanelMedia.Display.
         Transform tabs = Ui.Node(root, "Tabs").transform;
         panel.Tabs = new List<PanelMedia>
         {
-            Tab(root, tabs, "Images", "Images", eMediaType.IMAGE, eMediaType.IMAGE360),
-            Tab(root, tabs, "Videos", "Vidéos", eMediaType.VIDEO, eMediaType.VIDEO360),
-            Tab(root, tabs, "Audios", "Sons", eMediaType.AUDIO),
-            Tab(root, tabs, "Ar", "Images AR", eMediaType.AR),
+            Tab(root, tabs, "Images", "[IMAGES]", eMediaType.IMAGE, eMediaType.IMAGE360),
+            Tab(root, tabs, "Videos", "[VIDEOS]", eMediaType.VIDEO, eMediaType.VIDEO360),
+            Tab(root, tabs, "Audios", "[SOUNDS]", eMediaType.AUDIO),
+            Tab(root, tabs, "Ar", "[AR_IMAGES]", eMediaType.AR),
         };
         panel.PrefabMedia = BuildMediaItem(scene);
 
         // Categories
         Transform categories = Ui.Node(root, "Categories").transform;
-        panel.AllCategoryBtn = Ui.Button(categories, "AllCategoryBtn", "Toutes les catégories");
-        panel.AddCategoryBtn = Ui.Button(categories, "AddCategoryBtn", "Nouvelle catégorie");
+        panel.AllCategoryBtn = Ui.Button(categories, "AllCategoryBtn", "[ALL_CATEGORIES]");
+        panel.AddCategoryBtn = Ui.Button(categories, "AddCategoryBtn", "[NEW_CATEGORY]");
         panel.CategoryContent = Ui.Node(categories, "CategoryContent").transform;
         panel.PrefabCategory = BuildCategoryItem(scene, true);
         panel.CategoryPanel = BuildCategoryPanel(root);
@@ -175,10 +175,10 @@ public static class SceneMedia
 
         // Rename form
         panel.MediaForm = Ui.Node(root, "MediaForm", false);
-        Ui.Label(panel.MediaForm.transform, "Title", "Renommer le média");
-        panel.MediaName = Ui.Input(panel.MediaForm.transform, "MediaName", "Nom du média");
-        panel.MediaSaveBtn = Ui.Button(panel.MediaForm.transform, "MediaSaveBtn", "Enregistrer");
-        panel.MediaCancelBtn = Ui.Button(panel.MediaForm.transform, "MediaCancelBtn", "Annuler");
+        Ui.Label(panel.MediaForm.transform, "Title", "[RENAME_MEDIA]");
+        panel.MediaName = Ui.Input(panel.MediaForm.transform, "MediaName", "[MEDIA_NAME]");
+        panel.MediaSaveBtn = Ui.Button(panel.MediaForm.transform, "MediaSaveBtn", "[SAVE]");
+        panel.MediaCancelBtn = Ui.Button(panel.MediaForm.transform, "MediaCancelBtn", "[CANCEL]");
         return panel;
     }
 
@@ -207,8 +207,8 @@ public static class SceneMedia
         item.Name = Ui.Label(row, "Name");
         item.FileName = Ui.Label(row, "FileName");
         item.CheckBox = Ui.Toggle(row, "CheckBox");
-        item.UpdateBtn = Ui.Button(row, "UpdateBtn", "Modifier", item.UpdateMedia);
-        item.DeleteBtn = Ui.Button(row, "DeleteBtn", "Supprimer", item.DeleteMedia);
+        item.UpdateBtn = Ui.Button(row, "UpdateBtn", "[EDIT]", item.UpdateMedia);
+        item.DeleteBtn = Ui.Button(row, "DeleteBtn", "[DELETE]", item.DeleteMedia);
         item.IconMedias = new List<IconMedia>();
         foreach (eMediaType type in new[] { eMediaType.IMAGE, eMediaType.IMAGE360, eMediaType.VIDEO, eMediaType.VIDEO360, eMediaType.AUDIO, eMediaType.AR })
         {
@@ -226,9 +226,9 @@ public static class SceneMedia
         CategoryPanel dialog = Ui.Panel<CategoryPanel>(parent, "CategoryPanel");
         Transform root = dialog.transform;
         dialog.Title = Ui.Label(root, "Title");
-        dialog.Name = Ui.Input(root, "Name", "Nom de la catégorie");
-        dialog.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", dialog.Save);
-        Button close = Ui.Button(root, "CloseBtn", "Annuler");
+        dialog.Name = Ui.Input(root, "Name", "[CATEGORY_NAME]");
+        dialog.SaveBtn = Ui.Button(root, "SaveBtn", "[SAVE]", dialog.Save);
+        Button close = Ui.Button(root, "CloseBtn", "[CANCEL]");
         Ui.Wire<bool>(close, dialog.gameObject.SetActive, false);
         return dialog;
     }
@@ -243,10 +243,10 @@ public static class SceneMedia
     {
         UIQuizzPanel panel = Ui.Panel<UIQuizzPanel>(scene.Canvas, "QuizzPanel");
         Transform root = panel.transform;
-        Ui.Label(root, "Title", "Quiz du projet");
+        Ui.Label(root, "Title", "[PROJECT_QUIZZES]");
         panel.Content = Ui.Node(root, "Content").transform;
         panel.PrefabQuizz = BuildQuizzItem(scene);
-        Ui.Button(root, "CloseBtn", "Fermer", panel.Hide);
+        Ui.Button(root, "CloseBtn", "[CLOSE]", panel.Hide);
         return panel;
     }
 
@@ -271,8 +271,8 @@ public static class SceneMedia
             response.Text = Ui.Label(slot, "Text");
             item.UIResponses.Add(response);
         }
-        Ui.Button(row, "UpdateBtn", "Modifier", item.UpdateQuizz);
-        Ui.Button(row, "DeleteBtn", "Supprimer", item.DeleteQuizz);
+        Ui.Button(row, "UpdateBtn", "[EDIT]", item.UpdateQuizz);
+        Ui.Button(row, "DeleteBtn", "[DELETE]", item.DeleteQuizz);
         return item;
     }
     #endregion

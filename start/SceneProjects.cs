@@ -14,10 +14,10 @@ public static class SceneProjects
 
         UIListProject list = Ui.Panel<UIListProject>(canvas, "ListProject");
         list.NoProject = Ui.Node(list.transform, "NoProject");
-        Ui.Label(list.NoProject.transform, "Text", "Aucun projet");
+        Ui.Label(list.NoProject.transform, "Text", "[NO_PROJECT]");
         list.ProjectsPanel = Ui.Node(list.transform, "ProjectsPanel");
-        list.MyProjectBtn = Ui.Button(list.ProjectsPanel.transform, "MyProjectBtn", "Mes projets", list.ShowMyProject);
-        list.TemplateBtn = Ui.Button(list.ProjectsPanel.transform, "TemplateBtn", "Modèles", list.ShowTemplate);
+        list.MyProjectBtn = Ui.Button(list.ProjectsPanel.transform, "MyProjectBtn", "[MY_PROJECTS]", list.ShowMyProject);
+        list.TemplateBtn = Ui.Button(list.ProjectsPanel.transform, "TemplateBtn", "[TEMPLATES]", list.ShowTemplate);
         list.ListMyProject = Ui.Node(list.ProjectsPanel.transform, "ListMyProject");
         list.Content = Ui.Node(list.ListMyProject.transform, "Content");
         list.ListTemplate = Ui.Node(list.ProjectsPanel.transform, "ListTemplate");
@@ -28,25 +28,25 @@ public static class SceneProjects
         // entering the group opens the menu and it stays open while the pointer is over the group,
         // so an entry can be clicked (as the space list's add menu).
         Image group = Ui.Image(list.transform, "AddGroup");
-        Button addBtn = Ui.Button(group.transform, "AddBtn", "Nouveau");
+        Button addBtn = Ui.Button(group.transform, "AddBtn", "[NEW]");
         list.DisplayBtn = group.gameObject.AddComponent<DisplayOnSelect>();
         list.DisplayBtn.AddBtn = addBtn;
         list.DisplayBtn.Obj = Ui.Node(group.transform, "AddMenu");
-        Ui.Button(list.DisplayBtn.Obj.transform, "NewProjectBtn", "Nouveau projet", list.NewProject);
-        list.VraySyncBtn = Ui.Button(list.DisplayBtn.Obj.transform, "VraySyncBtn", "Synchronisation de dossier", list.NewProjectGalery);
+        Ui.Button(list.DisplayBtn.Obj.transform, "NewProjectBtn", "[NEW_PROJECT]", list.NewProject);
+        list.VraySyncBtn = Ui.Button(list.DisplayBtn.Obj.transform, "VraySyncBtn", "[FOLDER_SYNC]", list.NewProjectGalery);
 
         list.PrefabProject = ProjectPrefab(scene.Prefabs);
         list.ProjectPanel = Settings(list.transform, scene);
         scene.ListProject = list;
 
         UINewProject newProject = Ui.Panel<UINewProject>(canvas, "NewProject");
-        newProject.Name = Ui.Input(newProject.transform, "Name", "Nom du projet");
+        newProject.Name = Ui.Input(newProject.transform, "Name", "[PROJECT_NAME]");
         newProject.NameMedia = Ui.Label(newProject.transform, "NameMedia");
         newProject.Preview = Preview(newProject.transform);
-        newProject.ImageBtn = Ui.Button(newProject.transform, "ImageBtn", "Choisir une image 360", newProject.SelectImage);
-        newProject.DefaultImageBtn = Ui.Button(newProject.transform, "DefaultImageBtn", "Fond par défaut", newProject.SelectDefaultImage);
-        newProject.SaveBtn = Ui.Button(newProject.transform, "SaveBtn", "Créer", newProject.Save_Click);
-        Ui.Button(newProject.transform, "CancelBtn", "Annuler", newProject.Cancel_Click);
+        newProject.ImageBtn = Ui.Button(newProject.transform, "ImageBtn", "[CHOOSE_IMAGE_360]", newProject.SelectImage);
+        newProject.DefaultImageBtn = Ui.Button(newProject.transform, "DefaultImageBtn", "[DEFAULT_BACKGROUND]", newProject.SelectDefaultImage);
+        newProject.SaveBtn = Ui.Button(newProject.transform, "SaveBtn", "[CREATE]", newProject.Save_Click);
+        Ui.Button(newProject.transform, "CancelBtn", "[CANCEL]", newProject.Cancel_Click);
         newProject.MediaPanel = scene.MediaPicker;
         scene.NewProject = newProject;
     }
@@ -79,12 +79,12 @@ public static class SceneProjects
         item.IconAr = Ui.Label(go.transform, "IconAr", "AR").gameObject;
         item.StateGroup = Ui.Node(go.transform, "StateGroup");
         item.Publish = Ui.Label(item.StateGroup.transform, "Publish");
-        item.PrivateIcon = Ui.Label(item.StateGroup.transform, "PrivateIcon", "Privé").gameObject;
+        item.PrivateIcon = Ui.Label(item.StateGroup.transform, "PrivateIcon", "[PRIVATE]").gameObject;
         item.NbUser = Ui.Node(go.transform, "NbUser");
         item.NbUserTxt = Ui.Label(item.NbUser.transform, "NbUserTxt");
-        item.DupplicateBtn = Ui.Button(go.transform, "DupplicateBtn", "Dupliquer", item.DupplicateProject);
-        item.SettingBtn = Ui.Button(go.transform, "SettingBtn", "Paramètres", item.ShowSetting);
-        item.DeleteBtn = Ui.Button(go.transform, "DeleteBtn", "Supprimer", item.DeleteProject);
+        item.DupplicateBtn = Ui.Button(go.transform, "DupplicateBtn", "[DUPLICATE]", item.DupplicateProject);
+        item.SettingBtn = Ui.Button(go.transform, "SettingBtn", "[SETTINGS]", item.ShowSetting);
+        item.DeleteBtn = Ui.Button(go.transform, "DeleteBtn", "[DELETE]", item.DeleteProject);
         return item;
     }
 
@@ -93,31 +93,31 @@ public static class SceneProjects
         UIProjectSetting setting = Ui.Panel<UIProjectSetting>(parent, "ProjectSetting");
         Transform t = setting.transform;
         setting.Overlay = Ui.Image(t, "Overlay").gameObject;
-        setting.GeneralBtn = Ui.Button(t, "GeneralBtn", "Général", setting.ShowGeneralPanel);
-        setting.ArBtn = Ui.Button(t, "ArBtn", "RA", setting.ShowArPanel);
+        setting.GeneralBtn = Ui.Button(t, "GeneralBtn", "[GENERAL]", setting.ShowGeneralPanel);
+        setting.ArBtn = Ui.Button(t, "ArBtn", "[AR]", setting.ShowArPanel);
 
         setting.GeneralPanel = Ui.Node(t, "GeneralPanel");
         Transform general = setting.GeneralPanel.transform;
-        setting.Name = Ui.Input(general, "Name", "Nom du projet");
-        setting.IsPublish = Ui.Toggle(general, "IsPublish", "Publié", null, setting.IsPublish_OnValueChanged);
+        setting.Name = Ui.Input(general, "Name", "[PROJECT_NAME]");
+        setting.IsPublish = Ui.Toggle(general, "IsPublish", "[PROJECT_PUBLISH]", null, setting.IsPublish_OnValueChanged);
         ToggleGroup access = general.gameObject.AddComponent<ToggleGroup>();
-        setting.IsPublic = Ui.Toggle(general, "IsPublic", "Public", access, setting.IsPublic_OnValueChanged);
-        setting.IsPrivate = Ui.Toggle(general, "IsPrivate", "Privé", access, setting.IsPrivate_OnValueChanged);
-        setting.ProtectWithPwd = Ui.Toggle(general, "ProtectWithPwd", "Protégé par mot de passe", null, setting.ProtectWithPwd_OnValueChanged);
-        setting.Password = Ui.Input(general, "Password", "Mot de passe");
+        setting.IsPublic = Ui.Toggle(general, "IsPublic", "[PUBLIC]", access, setting.IsPublic_OnValueChanged);
+        setting.IsPrivate = Ui.Toggle(general, "IsPrivate", "[PRIVATE]", access, setting.IsPrivate_OnValueChanged);
+        setting.ProtectWithPwd = Ui.Toggle(general, "ProtectWithPwd", "[PASSWORD_PROTECTED]", null, setting.ProtectWithPwd_OnValueChanged);
+        setting.Password = Ui.Input(general, "Password", "[PASSWORD]");
 
         setting.ArPanel = Ui.Node(t, "ArPanel", false);
         Transform ar = setting.ArPanel.transform;
-        setting.IsRa = Ui.Toggle(ar, "IsRa", "Réalité augmentée", null, setting.IsRa_OnValueChanged);
+        setting.IsRa = Ui.Toggle(ar, "IsRa", "[AUGMENTED_REALITY]", null, setting.IsRa_OnValueChanged);
         setting.RaDropdown = Ui.Dropdown(ar, "RaDropdown");
         setting.PreviewRa = Preview(ar);
 
         setting.ValidateBtn = new List<Button>
         {
-            Ui.Button(general, "ValidateBtn", "Valider", setting.Save),
-            Ui.Button(ar, "ValidateArBtn", "Valider", setting.Save),
+            Ui.Button(general, "ValidateBtn", "[VALIDATE]", setting.Save),
+            Ui.Button(ar, "ValidateArBtn", "[VALIDATE]", setting.Save),
         };
-        Ui.Button(t, "CloseBtn", "Fermer", setting.Hide);
+        Ui.Button(t, "CloseBtn", "[CLOSE]", setting.Hide);
         return setting;
     }
 }

@@ -39,22 +39,22 @@ public static class SceneSpaceEditor
 
         // Top bar
         panel.SpaceName = Ui.Label(t, "SpaceName");
-        panel.SaveBtn = Ui.Button(t, "SaveBtn", "Enregistrer", panel.Save_Click);
+        panel.SaveBtn = Ui.Button(t, "SaveBtn", "[SAVE]", panel.Save_Click);
         panel.AnimSaveBtn = panel.SaveBtn.gameObject.AddComponent<UIAnimScale>();
-        panel.SettingBtn = Ui.Button(t, "SettingBtn", "Paramètres", panel.SettingSpace_Click);
-        Ui.Button(t, "PreviewBtn", "Aperçu", panel.DisplayPreviewBtn_Click);
-        Ui.Button(t, "WebPreviewBtn", "Aperçu web", panel.DisplayPreviewWebVrBtn_Click);
-        panel.CallBtn = Ui.Button(t, "CallBtn", "Appel vidéo", panel.OpenCall_Click);
-        Ui.Button(t, "FullscreenBtn", "Plein écran", panel.Fullscreen_Click);
+        panel.SettingBtn = Ui.Button(t, "SettingBtn", "[SETTINGS]", panel.SettingSpace_Click);
+        Ui.Button(t, "PreviewBtn", "[VR_PREVIEW]", panel.DisplayPreviewBtn_Click);
+        Ui.Button(t, "WebPreviewBtn", "[WEB_PREVIEW]", panel.DisplayPreviewWebVrBtn_Click);
+        panel.CallBtn = Ui.Button(t, "CallBtn", "[VIDEO_CALL]", panel.OpenCall_Click);
+        Ui.Button(t, "FullscreenBtn", "[FULLSCREEN]", panel.Fullscreen_Click);
 
         // Start view of the space (the fields apply on deselect: UISpacePanel.Start)
         Transform view = Ui.Node(t, "StartView").transform;
-        Ui.Label(view, "Title", "Vue de départ");
+        Ui.Label(view, "Title", "[START_VIEW]");
         panel.RotX = NumberInput(view, "RotX", "X", false);
         panel.RotY = NumberInput(view, "RotY", "Y", false);
         panel.RotZ = NumberInput(view, "RotZ", "Z", false);
         panel.Fov = NumberInput(view, "Fov", "FOV", false);
-        panel.SetCurrentViewBtn = Ui.Button(view, "SetCurrentViewBtn", "Vue actuelle", panel.SaveCurrentView);
+        panel.SetCurrentViewBtn = Ui.Button(view, "SetCurrentViewBtn", "[CURRENT_VIEW]", panel.SaveCurrentView);
 
         panel.RTGManager = BuildRTGManager(t, panel);
 
@@ -78,13 +78,13 @@ public static class SceneSpaceEditor
         panel.Picker = BuildColorPicker(t, general);
 
         // The editor's space settings (SettingSpace_Click): saving edits the open space.
-        UINewSpace settings = SceneSpaces.BuildNewSpace(scene, t, "NewSpaceSettings", "Paramètres de l'espace");
+        UINewSpace settings = SceneSpaces.BuildNewSpace(scene, t, "NewSpaceSettings", "[SPACE_SETTINGS]");
         Ui.Wire(settings.SaveBtn, settings.Update_Click);
         panel.NewSpace = settings;
 
         // A new space made from the transition target list or the action editor: both set
         // SaveAction_Callback before showing it.
-        UINewSpace newSpace = SceneSpaces.BuildNewSpace(scene, t, "NewSpacePanel", "Nouvel espace");
+        UINewSpace newSpace = SceneSpaces.BuildNewSpace(scene, t, "NewSpacePanel", "[NEW_SPACE]");
         Ui.Wire(newSpace.SaveBtn, newSpace.Save_Click);
         goTo.NewSpacePanel = newSpace;
         actionPanel.NewSpace = newSpace;
@@ -101,9 +101,9 @@ public static class SceneSpaceEditor
     private static RTGManager BuildRTGManager(Transform parent, UISpacePanel panel)
     {
         RTGManager rtg = Ui.Add<RTGManager>(parent, "RTGManager");
-        rtg.MoveToolBtn = Ui.Button(rtg.transform, "MoveToolBtn", "Déplacer");
-        rtg.RotateToolBtn = Ui.Button(rtg.transform, "RotateToolBtn", "Tourner");
-        rtg.ScaleToolBtn = Ui.Button(rtg.transform, "ScaleToolBtn", "Échelle");
+        rtg.MoveToolBtn = Ui.Button(rtg.transform, "MoveToolBtn", "[MOVE]");
+        rtg.RotateToolBtn = Ui.Button(rtg.transform, "RotateToolBtn", "[ROTATE]");
+        rtg.ScaleToolBtn = Ui.Button(rtg.transform, "ScaleToolBtn", "[SCALE]");
         rtg.SpacePanel = panel;
         return rtg;
     }
@@ -114,16 +114,16 @@ public static class SceneSpaceEditor
     {
         UIListHotspot list = Ui.Add<UIListHotspot>(parent, "ListHotspot");
         Transform t = list.transform;
-        Ui.Label(t, "Title", "Hotspots");
-        panel.AddAssetBtn = Ui.Button(t, "AddAssetBtn", "Ajouter", list.ShowNewtHotspotPanel);
+        Ui.Label(t, "Title", "[HOTSPOTS]");
+        panel.AddAssetBtn = Ui.Button(t, "AddAssetBtn", "[ADD]", list.ShowNewtHotspotPanel);
 
         GameObject newHotspot = Ui.Node(t, "NewHotspotPanel", false);
-        Ui.Button(newHotspot.transform, "ImageBtn", "Image", list.AddNewImageHotspot_Click);
-        Ui.Button(newHotspot.transform, "TransitionBtn", "Transition", list.AddNewGoToHotspot_Click);
+        Ui.Button(newHotspot.transform, "ImageBtn", "[IMAGE]", list.AddNewImageHotspot_Click);
+        Ui.Button(newHotspot.transform, "TransitionBtn", "[TRANSITION]", list.AddNewGoToHotspot_Click);
         // Shown only when the role allows video (UISpacePanel.SetVideoBtnState).
-        panel.VideoBtn = Ui.Button(newHotspot.transform, "VideoBtn", "Vidéo", list.AddNewVideoHotspot_Click);
-        Ui.Button(newHotspot.transform, "AudioBtn", "Son", list.AddNewAudioHotspot_Click);
-        Ui.Button(newHotspot.transform, "TextBtn", "Texte", list.AddNewText_Click);
+        panel.VideoBtn = Ui.Button(newHotspot.transform, "VideoBtn", "[VIDEO]", list.AddNewVideoHotspot_Click);
+        Ui.Button(newHotspot.transform, "AudioBtn", "[SOUND]", list.AddNewAudioHotspot_Click);
+        Ui.Button(newHotspot.transform, "TextBtn", "[TEXT]", list.AddNewText_Click);
         list.NewHotspotPanel = newHotspot;
 
         list.Content = Ui.Node(t, "Content");
@@ -148,13 +148,13 @@ public static class SceneSpaceEditor
         // The button's label is that of the image shown: "Visible" or "Caché".
         line.VisibleBtn = Ui.Button(t, "VisibleBtn", null, line.Visible_Click);
         line.VisibleImg = Ui.Image(line.VisibleBtn.transform, "VisibleImg").gameObject;
-        Ui.Label(line.VisibleImg.transform, "Text", "Visible");
+        Ui.Label(line.VisibleImg.transform, "Text", "[VISIBLE]");
         line.NotVisibleImg = Ui.Image(line.VisibleBtn.transform, "NotVisibleImg").gameObject;
-        Ui.Label(line.NotVisibleImg.transform, "Text", "Caché");
+        Ui.Label(line.NotVisibleImg.transform, "Text", "[HIDDEN]");
         line.NotVisibleImg.SetActive(false);
-        line.DeleteBtn = Ui.Button(t, "DeleteBtn", "Supprimer", line.Delete_Click);
-        line.UpLayer = Ui.Button(t, "UpLayer", "Monter", line.UpLayer_Click);
-        line.DownLayer = Ui.Button(t, "DownLayer", "Descendre", line.DownLayer_Click);
+        line.DeleteBtn = Ui.Button(t, "DeleteBtn", "[DELETE]", line.Delete_Click);
+        line.UpLayer = Ui.Button(t, "UpLayer", "[MOVE_UP]", line.UpLayer_Click);
+        line.DownLayer = Ui.Button(t, "DownLayer", "[MOVE_DOWN]", line.DownLayer_Click);
 
         line.SpriteImage = Ui.BlankSprite("IconImage");
         line.SpriteText = Ui.BlankSprite("IconText");
@@ -172,11 +172,11 @@ public static class SceneSpaceEditor
     {
         UIListSpaceGoTo goTo = Ui.Panel<UIListSpaceGoTo>(parent, "SpaceGoTo");
         Transform t = goTo.transform;
-        Ui.Label(t, "Title", "Espace de destination");
+        Ui.Label(t, "Title", "[TARGET_SPACE]");
         goTo.Spaces = Ui.Dropdown(t, "Spaces");
-        goTo.ValidateBtn = Ui.Button(t, "ValidateBtn", "Valider", goTo.Validate);
-        Ui.Button(t, "NewSpaceBtn", "Nouvel espace", goTo.NewSpaceBtn);
-        Button close = Ui.Button(t, "CloseBtn", "Annuler");
+        goTo.ValidateBtn = Ui.Button(t, "ValidateBtn", "[VALIDATE]", goTo.Validate);
+        Ui.Button(t, "NewSpaceBtn", "[NEW_SPACE]", goTo.NewSpaceBtn);
+        Button close = Ui.Button(t, "CloseBtn", "[CANCEL]");
         Ui.Wire(close, goTo.gameObject.SetActive, false);
         return goTo;
     }
@@ -189,7 +189,7 @@ public static class SceneSpaceEditor
         Transform t = properties.transform;
 
         GameObject hide = Ui.Node(t, "HidePanel");
-        Ui.Label(hide.transform, "Title", "Aucun hotspot sélectionné");
+        Ui.Label(hide.transform, "Title", "[NO_HOTSPOT_SELECTED]");
         properties.HidePanel = hide;
 
         general = BuildGeneralProperties(t, scene);
@@ -206,49 +206,49 @@ public static class SceneSpaceEditor
         general.MediaPanel = scene.MediaPicker;
 
         // General (the listeners are added in Start)
-        general.Name = Ui.Input(t, "Name", "Nom");
+        general.Name = Ui.Input(t, "Name", "[NAME]");
         general.PosX = NumberInput(t, "PosX", "Pos X", true);
         general.PosY = NumberInput(t, "PosY", "Pos Y", true);
         general.PosZ = NumberInput(t, "PosZ", "Pos Z", true);
         general.RotX = NumberInput(t, "RotX", "Rot X", false);
         general.RotY = NumberInput(t, "RotY", "Rot Y", false);
         general.RotZ = NumberInput(t, "RotZ", "Rot Z", false);
-        general.Width = NumberInput(t, "Width", "Largeur", false);
-        general.Height = NumberInput(t, "Height", "Hauteur", false);
-        general.ScaleX = NumberInput(t, "ScaleX", "Échelle X", true);
-        general.ScaleY = NumberInput(t, "ScaleY", "Échelle Y", true);
+        general.Width = NumberInput(t, "Width", "[WIDTH]", false);
+        general.Height = NumberInput(t, "Height", "[HEIGHT]", false);
+        general.ScaleX = NumberInput(t, "ScaleX", "[SCALE_X]", true);
+        general.ScaleY = NumberInput(t, "ScaleY", "[SCALE_Y]", true);
 
         // Text hotspots
         GameObject textRow = Ui.Node(t, "TextRow");
-        general.Text = Ui.Input(textRow.transform, "Text", "Texte");
+        general.Text = Ui.Input(textRow.transform, "Text", "[TEXT]");
         GameObject fontRow = Ui.Node(t, "FontRow");
-        general.FontSize = NumberInput(fontRow.transform, "FontSize", "Taille", false);
+        general.FontSize = NumberInput(fontRow.transform, "FontSize", "[SIZE]", false);
         // Options: MainManager.FontList (filled on the first Setup).
         general.FontListDropdown = Ui.Dropdown(fontRow.transform, "FontListDropdown");
-        general.ColorFont = Ui.Button(fontRow.transform, "ColorFont", "Couleur");
+        general.ColorFont = Ui.Button(fontRow.transform, "ColorFont", "[COLOR]");
         GameObject alignRow = Ui.Node(t, "AlignRow");
-        general.AlignLeft = Ui.Button(alignRow.transform, "AlignLeft", "Gauche", general.SetLeftAlignement);
-        general.AlignCenter = Ui.Button(alignRow.transform, "AlignCenter", "Centre", general.SetCenterAlignement);
-        general.AlignRight = Ui.Button(alignRow.transform, "AlignRight", "Droite", general.SetRightAlignement);
+        general.AlignLeft = Ui.Button(alignRow.transform, "AlignLeft", "[LEFT]", general.SetLeftAlignement);
+        general.AlignCenter = Ui.Button(alignRow.transform, "AlignCenter", "[CENTER]", general.SetCenterAlignement);
+        general.AlignRight = Ui.Button(alignRow.transform, "AlignRight", "[RIGHT]", general.SetRightAlignement);
         general.FontGroup = new List<GameObject> { textRow, fontRow, alignRow };
 
         // Media hotspots; the video rows are inside the group so that they hide with it.
         GameObject mediaRow = Ui.Node(t, "MediaRow");
         general.MediaName = Ui.Label(mediaRow.transform, "MediaName");
-        general.MediaBtn = Ui.Button(mediaRow.transform, "MediaBtn", "Changer", general.UpdateImage_btn);
+        general.MediaBtn = Ui.Button(mediaRow.transform, "MediaBtn", "[CHANGE]", general.UpdateImage_btn);
         GameObject videoRow = Ui.Node(t, "VideoRow");
         GameObject autoplayRow = Ui.Node(videoRow.transform, "AutoplayRow");
-        general.Autoplay = Ui.Toggle(autoplayRow.transform, "Autoplay", "Lecture automatique", null, general.Autoplay_OnValueChanged);
+        general.Autoplay = Ui.Toggle(autoplayRow.transform, "Autoplay", "[AUTOPLAY]", null, general.Autoplay_OnValueChanged);
         GameObject loopRow = Ui.Node(videoRow.transform, "LoopRow");
-        general.Loop = Ui.Toggle(loopRow.transform, "Loop", "En boucle", null, general.Loop_OnValueChanged);
+        general.Loop = Ui.Toggle(loopRow.transform, "Loop", "[LOOP]", null, general.Loop_OnValueChanged);
         general.MediaGroup = new List<GameObject> { mediaRow, videoRow };
 
         // AR (only for an AR project)
         GameObject raRow = Ui.Node(t, "RaRow");
-        general.IsRa = Ui.Toggle(raRow.transform, "IsRa", "Réalité augmentée", null, general.IsRa_OnValueChanged);
+        general.IsRa = Ui.Toggle(raRow.transform, "IsRa", "[AUGMENTED_REALITY]", null, general.IsRa_OnValueChanged);
         GameObject raMedia = Ui.Node(t, "RaMediaGroup");
         general.RaName = Ui.Label(raMedia.transform, "RaName");
-        general.MediaRaBtn = Ui.Button(raMedia.transform, "MediaRaBtn", "Marqueur", general.UpdateImageRa_btn);
+        general.MediaRaBtn = Ui.Button(raMedia.transform, "MediaRaBtn", "[MARKER]", general.UpdateImageRa_btn);
         general.RaMediaGroup = raMedia;
         general.RaGroup = new List<GameObject> { raMedia };
         return general;
@@ -261,7 +261,7 @@ public static class SceneSpaceEditor
     {
         ColorPicker picker = Ui.Panel<ColorPicker>(parent, "ColorPicker");
         picker.Panel = picker.gameObject;
-        Ui.Label(picker.transform, "Title", "Couleur du texte");
+        Ui.Label(picker.transform, "Title", "[TEXT_COLOR]");
         picker.ColorBtn = general.ColorFont;
         picker.Properties = general;
         picker.DefaultPicker = Ui.Add<HSVPicker.ColorPicker>(picker.transform, "Picker");
@@ -277,7 +277,7 @@ public static class SceneSpaceEditor
                 hsv.CurrentColor = color;
             }
         });
-        Button close = Ui.Button(picker.transform, "CloseBtn", "Fermer");
+        Button close = Ui.Button(picker.transform, "CloseBtn", "[CLOSE]");
         Ui.Wire(close, picker.gameObject.SetActive, false);
         Ui.Wire(general.ColorFont, picker.ShowPicker);
         return picker;
@@ -292,12 +292,12 @@ public static class SceneSpaceEditor
         list.SpacePanel = panel;
 
         GameObject none = Ui.Node(t, "PanelNoAction", false);
-        Ui.Label(none.transform, "Title", "Pas d'action pour ce hotspot");
+        Ui.Label(none.transform, "Title", "[NO_ACTION]");
         list.PanelNoAction = none;
 
         GameObject actions = Ui.Node(t, "PanelListActions", false);
-        Ui.Label(actions.transform, "Title", "Actions");
-        list.AddActionBtn = Ui.Button(actions.transform, "AddActionBtn", "Ajouter une action", list.AddNewAction_Click);
+        Ui.Label(actions.transform, "Title", "[ACTIONS]");
+        list.AddActionBtn = Ui.Button(actions.transform, "AddActionBtn", "[ADD_ACTION]", list.AddNewAction_Click);
         list.Content = Ui.Node(actions.transform, "Content");
         list.PanelListActions = actions;
 
@@ -314,8 +314,8 @@ public static class SceneSpaceEditor
         line.Valid = Ui.Image(t, "Valid").gameObject;
         line.Error = Ui.Image(t, "Error").gameObject;
         line.Error.SetActive(false);
-        line.UpdateBtn = Ui.Button(t, "UpdateBtn", "Modifier", line.ModifyAction_Click);
-        line.DeleteBtn = Ui.Button(t, "DeleteBtn", "Supprimer", line.DeleteAction_Click);
+        line.UpdateBtn = Ui.Button(t, "UpdateBtn", "[EDIT]", line.ModifyAction_Click);
+        line.DeleteBtn = Ui.Button(t, "DeleteBtn", "[DELETE]", line.DeleteAction_Click);
         line.IconEvent = new List<IconEvent>
         {
             new IconEvent { Type = eEventAction.ON_CLICK, Sprite = Ui.BlankSprite("IconOnClick") },
@@ -333,7 +333,7 @@ public static class SceneSpaceEditor
     {
         UIActionPanel action = Ui.Panel<UIActionPanel>(parent, "ActionPanel");
         Transform t = action.transform;
-        Ui.Label(t, "Title", "Action du hotspot");
+        Ui.Label(t, "Title", "[HOTSPOT_ACTION]");
 
         // What: each toggle shows its target list (the others' lists hide as they switch off).
         ToggleGroup actionGroup = Ui.Add<ToggleGroup>(t, "ActionToggles");
@@ -341,28 +341,28 @@ public static class SceneSpaceEditor
         action.ActionToggleGroup = actionGroup;
         action.ActionToggles = new List<ActionToggle>
         {
-            ActionToggle(actionGroup, "ShowHideToggle", "Afficher/Cacher", eActionHotspot.SHOW_HIDE_HOTSPOT, action.DisplayListHotspot),
-            ActionToggle(actionGroup, "ShowToggle", "Afficher", eActionHotspot.SHOW_HOTSPOT, action.DisplayListHotspot),
-            ActionToggle(actionGroup, "HideToggle", "Cacher", eActionHotspot.HIDE_HOTSPOT, action.DisplayListHotspot),
-            ActionToggle(actionGroup, "GoToSpaceToggle", "Transition", eActionHotspot.GO_TO_SPACE, action.DisplayListSpace),
-            ActionToggle(actionGroup, "PlaySoundToggle", "Jouer un son", eActionHotspot.PLAY_SOUND, action.DisplayListAudio),
-            ActionToggle(actionGroup, "OpenUrlToggle", "Ouvrir une url", eActionHotspot.OPEN_URL, action.DisplayUrlPanel),
+            ActionToggle(actionGroup, "ShowHideToggle", "[SHOW_HIDE]", eActionHotspot.SHOW_HIDE_HOTSPOT, action.DisplayListHotspot),
+            ActionToggle(actionGroup, "ShowToggle", "[SHOW]", eActionHotspot.SHOW_HOTSPOT, action.DisplayListHotspot),
+            ActionToggle(actionGroup, "HideToggle", "[HIDE]", eActionHotspot.HIDE_HOTSPOT, action.DisplayListHotspot),
+            ActionToggle(actionGroup, "GoToSpaceToggle", "[TRANSITION]", eActionHotspot.GO_TO_SPACE, action.DisplayListSpace),
+            ActionToggle(actionGroup, "PlaySoundToggle", "[PLAY_SOUND]", eActionHotspot.PLAY_SOUND, action.DisplayListAudio),
+            ActionToggle(actionGroup, "OpenUrlToggle", "[OPEN_URL]", eActionHotspot.OPEN_URL, action.DisplayUrlPanel),
         };
 
         // Targets (the dropdown and URL listeners are added in Start)
         GameObject listHotspot = Ui.Node(t, "ListHotspot", false);
-        Ui.Label(listHotspot.transform, "Title", "Hotspot");
+        Ui.Label(listHotspot.transform, "Title", "[HOTSPOT]");
         action.Hotspots = Ui.Dropdown(listHotspot.transform, "Hotspots");
         action.ListHotspot = listHotspot;
 
         GameObject listSpace = Ui.Node(t, "ListSpace", false);
-        Ui.Label(listSpace.transform, "Title", "Espace");
+        Ui.Label(listSpace.transform, "Title", "[SPACE]");
         action.Spaces = Ui.Dropdown(listSpace.transform, "Spaces");
-        Ui.Button(listSpace.transform, "NewSpaceBtn", "Nouvel espace", action.AddNewSpace);
+        Ui.Button(listSpace.transform, "NewSpaceBtn", "[NEW_SPACE]", action.AddNewSpace);
         action.ListSpace = listSpace;
 
         GameObject listAudio = Ui.Node(t, "ListAudio", false);
-        Ui.Label(listAudio.transform, "Title", "Son");
+        Ui.Label(listAudio.transform, "Title", "[SOUND]");
         action.Audios = Ui.Dropdown(listAudio.transform, "Audios");
         action.ListAudio = listAudio;
 
@@ -372,15 +372,15 @@ public static class SceneSpaceEditor
 
         // When
         GameObject listEvent = Ui.Node(t, "ListEvent", false);
-        Ui.Label(listEvent.transform, "Title", "Déclenchement");
+        Ui.Label(listEvent.transform, "Title", "[TRIGGER]");
         ToggleGroup eventGroup = Ui.Add<ToggleGroup>(listEvent.transform, "EventToggles");
         eventGroup.allowSwitchOff = true;
         action.EventToggleGroup = eventGroup;
         action.EventToggles = new List<EventToggle>
         {
-            EventToggle(eventGroup, "OnClickToggle", "Au clic", eEventAction.ON_CLICK, null),
-            EventToggle(eventGroup, "OnStartToggle", "Au démarrage", eEventAction.ON_START, null),
-            EventToggle(eventGroup, "TimerToggle", "Après un délai", eEventAction.TIMER, action.DisplayTimerInput),
+            EventToggle(eventGroup, "OnClickToggle", "[ON_CLICK]", eEventAction.ON_CLICK, null),
+            EventToggle(eventGroup, "OnStartToggle", "[ON_START]", eEventAction.ON_START, null),
+            EventToggle(eventGroup, "TimerToggle", "[AFTER_DELAY]", eEventAction.TIMER, action.DisplayTimerInput),
         };
         action.SpaceTimer = Timer(listEvent.transform, "SpaceTimer", "SpaceTimerInput", out action.SpaceTimerInput);
         action.HotspotTimer = Timer(listEvent.transform, "HotspotTimer", "HotspotTimerInput", out action.HotspotTimerInput);
@@ -388,8 +388,8 @@ public static class SceneSpaceEditor
         action.UrlTimer = Timer(listEvent.transform, "UrlTimer", "UrlTimerInput", out action.UrlTimerInput);
         action.ListEvent = listEvent;
 
-        action.ValidateBtn = Ui.Button(t, "ValidateBtn", "Valider", action.Validate_click);
-        Ui.Button(t, "CloseBtn", "Annuler", action.Close);
+        action.ValidateBtn = Ui.Button(t, "ValidateBtn", "[VALIDATE]", action.Validate_click);
+        Ui.Button(t, "CloseBtn", "[CANCEL]", action.Close);
         return action;
     }
 
@@ -415,7 +415,7 @@ public static class SceneSpaceEditor
     private static GameObject Timer(Transform parent, string name, string inputName, out TMP_InputField input)
     {
         GameObject timer = Ui.Node(parent, name, false);
-        Ui.Label(timer.transform, "TimerLabel", "Délai (s)");
+        Ui.Label(timer.transform, "TimerLabel", "[DELAY_S]");
         input = NumberInput(timer.transform, inputName, "1", false);
         return timer;
     }

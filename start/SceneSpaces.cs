@@ -36,7 +36,7 @@ public static class SceneSpaces
     {
         UIListSpacePanel panel = Ui.Panel<UIListSpacePanel>(scene.Canvas, "ListSpacesPanel");
         Transform root = panel.transform;
-        Ui.Label(root, "Title", "Espaces du projet");
+        Ui.Label(root, "Title", "[PROJECT_SPACES]");
         panel.NbSpace = Ui.Label(root, "NbSpace");
 
         // The add menu: DisplayOnSelect sits on a group holding the add button and its menu; the
@@ -45,22 +45,22 @@ public static class SceneSpaces
         // add button's own click also opens the menu (GameObject.SetActive(true)), so a click
         // without hovering works too.
         Image group = Ui.Image(root, "NewSpaceGroup");
-        panel.NewSpaceBtn = Ui.Button(group.transform, "NewSpaceBtn", "Ajouter");
+        panel.NewSpaceBtn = Ui.Button(group.transform, "NewSpaceBtn", "[ADD]");
         GameObject menu = Ui.Node(group.transform, "NewSpaceMenu", false);
-        Ui.Button(menu.transform, "OneSpaceBtn", "Nouvel espace", panel.ShowNewSpace);
-        Ui.Button(menu.transform, "MultipleSpaceBtn", "Plusieurs espaces", panel.ShowTemplateMultipleSpace);
+        Ui.Button(menu.transform, "OneSpaceBtn", "[NEW_SPACE]", panel.ShowNewSpace);
+        Ui.Button(menu.transform, "MultipleSpaceBtn", "[SEVERAL_SPACES]", panel.ShowTemplateMultipleSpace);
         Ui.Wire<bool>(panel.NewSpaceBtn, menu.SetActive, true);
         panel.DisplayBtn = group.gameObject.AddComponent<DisplayOnSelect>();
         panel.DisplayBtn.Obj = menu;
         panel.DisplayBtn.AddBtn = panel.NewSpaceBtn;
 
-        Ui.Button(root, "DisplayPreviewBtn", "Prévisualiser le projet", panel.DisplayPreviewBtn_Click);
-        Ui.Button(root, "LaunchWebVrBtn", "Voir le projet dans le navigateur", panel.LaunchWebVr);
+        Ui.Button(root, "DisplayPreviewBtn", "[PREVIEW_PROJECT]", panel.DisplayPreviewBtn_Click);
+        Ui.Button(root, "LaunchWebVrBtn", "[VIEW_PROJECT_IN_BROWSER]", panel.LaunchWebVr);
 
         panel.Content = Ui.Node(root, "Content");
         panel.PrefabSpace = BuildNodeTree(scene);
 
-        panel.NewSpacePanel = BuildNewSpace(scene, root, "NewSpace", "Nouvel espace");
+        panel.NewSpacePanel = BuildNewSpace(scene, root, "NewSpace", "[NEW_SPACE]");
         Ui.Wire(panel.NewSpacePanel.SaveBtn, panel.NewSpacePanel.Save_Click);
         panel.MultipleSpacePanel = BuildNewMultipleSpace(root);
 
@@ -68,7 +68,7 @@ public static class SceneSpaces
         // opened by a button and closed by its own CloseBtn.
         if (scene.QuizzPanel != null)
         {
-            Ui.Button(root, "QuizzBtn", "Quiz", scene.QuizzPanel.Show);
+            Ui.Button(root, "QuizzBtn", "[QUIZ]", scene.QuizzPanel.Show);
             scene.QuizzPanel.transform.SetParent(root, false);
         }
         return panel;
@@ -94,11 +94,11 @@ public static class SceneSpaces
         node.NbUser = Ui.Node(row, "NbUser", false);
         Ui.Image(node.NbUser.transform, "Icon").sprite = Ui.BlankSprite("NbUser");
         node.NbUserTxt = Ui.Label(node.NbUser.transform, "NbUserTxt");
-        Ui.Button(row, "UpdateBtn", "Modifier", node.UpdateBtn_Click);
-        Ui.Button(row, "PreviewBtn", "Prévisualiser", node.DisplayPreviewBtn_Click);
-        Ui.Button(row, "WebVrBtn", "Voir dans le navigateur", node.DisplayPreviewWebVrBtn_Click);
-        node.DefaultSpaceBtn = Ui.Button(row, "DefaultSpaceBtn", "Espace de départ", node.DefaultSpaceBtn_Click);
-        node.DeleteBtn = Ui.Button(row, "DeleteBtn", "Supprimer", node.DeleteBtn_Click);
+        Ui.Button(row, "UpdateBtn", "[EDIT]", node.UpdateBtn_Click);
+        Ui.Button(row, "PreviewBtn", "[PREVIEW]", node.DisplayPreviewBtn_Click);
+        Ui.Button(row, "WebVrBtn", "[VIEW_IN_BROWSER]", node.DisplayPreviewWebVrBtn_Click);
+        node.DefaultSpaceBtn = Ui.Button(row, "DefaultSpaceBtn", "[START_SPACE]", node.DefaultSpaceBtn_Click);
+        node.DeleteBtn = Ui.Button(row, "DeleteBtn", "[DELETE]", node.DeleteBtn_Click);
         return node;
     }
 
@@ -114,27 +114,27 @@ public static class SceneSpaces
         Transform root = form.transform;
         form.Overlay = overlay;
         Ui.Label(root, "Title", title);
-        form.Name = Ui.Input(root, "Name", "Nom de l'espace");
+        form.Name = Ui.Input(root, "Name", "[SPACE_NAME]");
 
-        form.ImageBtn = Ui.Button(root, "ImageBtn", "Image 360", form.SelectImage);
-        form.VideoBtn = Ui.Button(root, "VideoBtn", "Vidéo 360", form.SelectVideo);
+        form.ImageBtn = Ui.Button(root, "ImageBtn", "[IMAGE_360]", form.SelectImage);
+        form.VideoBtn = Ui.Button(root, "VideoBtn", "[VIDEO_360]", form.SelectVideo);
 
         form.ImagePanel = Ui.Node(root, "ImagePanel", false);
         form.NameMediaImage = Ui.Label(form.ImagePanel.transform, "NameMediaImage");
 
         form.VideoPanel = Ui.Node(root, "VideoPanel", false);
         form.NameMediaVideo = Ui.Label(form.VideoPanel.transform, "NameMediaVideo");
-        Ui.Label(form.VideoPanel.transform, "SpacesLabel", "À la fin de la vidéo");
+        Ui.Label(form.VideoPanel.transform, "SpacesLabel", "[AT_VIDEO_END]");
         form.Spaces = Ui.Dropdown(form.VideoPanel.transform, "Spaces");
 
-        Ui.Label(root, "ListAudioNameLabel", "Son d'ambiance");
+        Ui.Label(root, "ListAudioNameLabel", "[AMBIENT_SOUND]");
         form.ListAudioName = Ui.Dropdown(root, "ListAudioName");
 
         form.Preview = SceneProjects.Preview(root);
         form.MediaPanel = scene.MediaPicker;
 
-        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer");
-        Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
+        form.SaveBtn = Ui.Button(root, "SaveBtn", "[SAVE]");
+        Ui.Button(root, "CancelBtn", "[CANCEL]", form.Hide);
         return form;
     }
 
@@ -147,15 +147,15 @@ public static class SceneSpaces
         UINewMultipleSpace form = Ui.Panel<UINewMultipleSpace>(parent, "NewMultipleSpace");
         Transform root = form.transform;
         form.Overlay = overlay;
-        Ui.Label(root, "Title", "Plusieurs espaces");
-        form.Name = Ui.Input(root, "Name", "Nom des espaces");
-        form.Number = Ui.Input(root, "Number", "Nombre");
+        Ui.Label(root, "Title", "[SEVERAL_SPACES]");
+        form.Name = Ui.Input(root, "Name", "[SPACES_NAME]");
+        form.Number = Ui.Input(root, "Number", "[NUMBER]");
         form.Number.contentType = TMP_InputField.ContentType.IntegerNumber;
         form.ListImageName = Ui.Dropdown(root, "ListImageName");
         form.Preview = SceneProjects.Preview(root);
-        form.WithHotspot = Ui.Toggle(root, "WithHotspot", "Relier les espaces par des hotspots");
-        form.SaveBtn = Ui.Button(root, "SaveBtn", "Enregistrer", form.Save_Click);
-        Ui.Button(root, "CancelBtn", "Annuler", form.Hide);
+        form.WithHotspot = Ui.Toggle(root, "WithHotspot", "[LINK_SPACES_WITH_HOTSPOTS]");
+        form.SaveBtn = Ui.Button(root, "SaveBtn", "[SAVE]", form.Save_Click);
+        Ui.Button(root, "CancelBtn", "[CANCEL]", form.Hide);
         return form;
     }
 
@@ -175,25 +175,25 @@ public static class SceneSpaces
         Archi.UploadAppli sync = panel.gameObject.AddComponent<Archi.UploadAppli>();
         Transform root = panel.transform;
         sync.TimerRefresh = 60;
-        Ui.Label(root, "Title", "Synchronisation d'un dossier");
+        Ui.Label(root, "Title", "[FOLDER_SYNC_TITLE]");
 
         // Step 1: the folder and the project's name.
         sync.FirstPanel = Ui.Node(root, "FirstPanel", false);
         Transform first = sync.FirstPanel.transform;
-        sync.FolderBtn = Ui.Button(first, "FolderBtn", "Choisir un dossier", sync.GetFolderBtn);
+        sync.FolderBtn = Ui.Button(first, "FolderBtn", "[CHOOSE_FOLDER]", sync.GetFolderBtn);
         sync.FolderName = Ui.Label(first, "FolderName");
-        sync.ProjectNameInput = Ui.Input(first, "ProjectNameInput", "Nom du projet");
-        sync.StartBtn = Ui.Button(first, "StartBtn", "Démarrer", sync.StartSynchroBtn);
+        sync.ProjectNameInput = Ui.Input(first, "ProjectNameInput", "[PROJECT_NAME]");
+        sync.StartBtn = Ui.Button(first, "StartBtn", "[START]", sync.StartSynchroBtn);
 
         // Step 2: the sync running, refreshed every TimerRefresh seconds.
         sync.SecondPanel = Ui.Node(root, "SecondPanel", false);
         Transform second = sync.SecondPanel.transform;
         sync.Text = Ui.Label(second, "Text");
         sync.TimerText = Ui.Label(second, "TimerText");
-        sync.RefreshBtn = Ui.Button(second, "RefreshBtn", "Rafraîchir", sync.RefreshBtnAction);
-        sync.PreviewBtn = Ui.Button(second, "PreviewBtn", "Prévisualiser", sync.PreviewWebVR);
-        sync.FinishBtn = Ui.Button(second, "FinishBtn", "Voir le projet", sync.ShowProject);
-        sync.BackBtn = Ui.Button(second, "BackBtn", "Retour", sync.BackBtnAction);
+        sync.RefreshBtn = Ui.Button(second, "RefreshBtn", "[REFRESH]", sync.RefreshBtnAction);
+        sync.PreviewBtn = Ui.Button(second, "PreviewBtn", "[PREVIEW]", sync.PreviewWebVR);
+        sync.FinishBtn = Ui.Button(second, "FinishBtn", "[VIEW_PROJECT]", sync.ShowProject);
+        sync.BackBtn = Ui.Button(second, "BackBtn", "[BACK]", sync.BackBtnAction);
         return panel;
     }
     #endregion

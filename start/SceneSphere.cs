@@ -104,7 +104,7 @@ public static class SceneSphere
         // "Loading : name" and the read error, shown in front of the camera with the video.
         manager.Title = Ui.LegacyLabel(go.transform, "Title");
         manager.Title.gameObject.SetActive(false);
-        manager.BackBtn = Ui.Button(go.transform, "BackBtn", "Arrêter");
+        manager.BackBtn = Ui.Button(go.transform, "BackBtn", "[STOP]");
         return manager;
     }
 
@@ -255,7 +255,7 @@ public static class SceneSphere
         preview.CanvasVR = canvasVR;
         preview.SpaceName = Ui.Label(canvasVR.transform, "SpaceName");
         // Escape also leaves (PreviewVR.Update).
-        Ui.Button(canvasVR.transform, "QuitBtn", "Quitter l'aperçu", preview.QuitVRMode);
+        Ui.Button(canvasVR.transform, "QuitBtn", "[QUIT_PREVIEW]", preview.QuitVRMode);
         preview.Raycasters = new List<GraphicRaycaster>
         {
             canvasVR.GetComponent<GraphicRaycaster>(),
