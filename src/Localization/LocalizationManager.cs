@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,9 +10,8 @@ namespace Localization
     /// Gives the UI texts of the current language from their keys ("[WRONG_PWD]"). The tables are
     /// the TextAssets Resources/Localization/fr and Resources/Localization/eng.
     /// Texts already on screen follow a switch: every TMP_Text and Text of the scene (active or
-    /// not) whose text is a key, or a text this manager gave in a language loaded before, is
-    /// rewritten in the new language. Texts built from a format key ("{0} / {1} ...") are matched
-    /// too and rebuilt with the same values.
+    /// not) whose text is a key, or a text this manager gave (the very string, see Translate), is
+    /// rewritten in the new language. Any other text (a name, a typed value) is left as it is.
     /// </summary>
     public class LocalizationManager : MonoBehaviour
     {
@@ -30,17 +28,6 @@ namespace Localization
             public List<LocalizationEntry> Entries;
         }
 
-        /// <summary>
-        /// A format value ("{0} / {1} espaces") turned into a pattern that finds its values back in
-        /// a text built from it.
-        /// </summary>
-        class FormatPattern
-        {
-            public Regex Pattern;
-            public string Key;
-            public int NbArgs;
-        }
-
         const string DEFAULT_LANGUAGE = "fr";
         const string RESOURCES_FOLDER = "Localization/";
 
@@ -51,13 +38,15 @@ namespace Localization
         /// </summary>
         Dictionary<string, string> mValues = new Dictionary<string, string>();
         /// <summary>
-        /// Text to key, for every language loaded so far: finds the key of a text already shown.
+        /// The tables of the languages loaded so far, so that a language loaded again gives the
+        /// same strings.
         /// </summary>
-        Dictionary<string, string> mKeysByValue = new Dictionary<string, string>();
+        Dictionary<string, Dictionary<string, string>> mTables = new Dictionary<string, Dictionary<string, string>>();
         /// <summary>
-        /// Format values of every language loaded so far, by their text.
+        /// Text to key, for every language loaded so far: finds the key of a text already shown.
+        /// Compared by reference, not by content: see Translate.
         /// </summary>
-        Dictionary<string, FormatPattern> mFormats = new Dictionary<string, FormatPattern>();
+        Dictionary<string, string> mKeysByValue = new Dictionary<string, string>(ReferenceEqualityComparer.Instance);
 
         #region static
         private static LocalizationManager mInstance;
@@ -136,6 +125,14 @@ namespace Localization
 
         bool LoadLanguage(string lang)
         {
+            Dictionary<string, string> table;
+            if (mTables.TryGetValue(lang, out table))
+            {
+                mValues = table;
+                CurrentLanguage = lang;
+                return true;
+            }
+
             TextAsset asset = Resources.Load<TextAsset>(RESOURCES_FOLDER + lang);
             if (asset == null)
             {
@@ -164,36 +161,11 @@ namespace Localization
                 mValues[entry.Key] = entry.Value;
                 if (!mKeysByValue.ContainsKey(entry.Value))
                     mKeysByValue.Add(entry.Value, entry.Key);
-                AddFormat(entry.Key, entry.Value);
             }
 
+            mTables[lang] = mValues;
             CurrentLanguage = lang;
             return true;
-        }
-
-        /// <summary>
-        /// "{0} / {1} espaces" gives ^(?&lt;a0&gt;.*?)\ /\ (?&lt;a1&gt;.*?)\ espaces$. A value with
-        /// no fixed text around its placeholders would match anything, so it is left out.
-        /// </summary>
-        void AddFormat(string key, string value)
-        {
-            if (mFormats.ContainsKey(value) || !Regex.IsMatch(value, @"\{\d+\}"))
-                return;
-            if (Regex.Replace(value, @"\{\d+\}", "").Trim().Length == 0)
-                return;
-
-            int nbArgs = 0;
-            foreach (Match match in Regex.Matches(value, @"\{(\d+)\}"))
-                nbArgs = Math.Max(nbArgs, int.Parse(match.Groups[1].Value) + 1);
-
-            // Regex.Escape turns "{" into "\{" and leaves "}" as it is.
-            string pattern = Regex.Replace(Regex.Escape(value), @"\\\{(\d+)}", "(?<a$1>.*?)");
-            mFormats.Add(value, new FormatPattern
-            {
-                Pattern = new Regex("^" + pattern + "$", RegexOptions.Singleline),
-                Key = key,
-                NbArgs = nbArgs
-            });
         }
 
         void TranslateTexts()
@@ -214,8 +186,13 @@ namespace Localization
         }
 
         /// <summary>
-        /// A key, or a text of a language loaded before, gives the current language's text; any
-        /// other text (a name, a typed value) is left as it is.
+        /// A key, or a text this manager gave, gives the current language's text; any other text
+        /// is left as it is. A given text is known by reference, not by content: a label keeps the
+        /// very string of the table that GetValue or TranslateTexts gave it (Instantiate copies the
+        /// reference), whereas a name from the database or a typed value is another string even
+        /// when it reads the same ("Fermer"), so data is never rewritten. A text built from a
+        /// format value ("{0} / {1} espaces") is another string too: its owner builds it again when
+        /// its panel is shown or refreshed.
         /// </summary>
         string Translate(string text)
         {
@@ -228,18 +205,6 @@ namespace Localization
             string key;
             if (mKeysByValue.TryGetValue(text, out key))
                 return GetValue(key);
-
-            foreach (FormatPattern format in mFormats.Values)
-            {
-                Match match = format.Pattern.Match(text);
-                if (!match.Success)
-                    continue;
-
-                object[] args = new object[format.NbArgs];
-                for (int i = 0; i < format.NbArgs; i++)
-                    args[i] = match.Groups["a" + i].Value;
-                return string.Format(GetValue(format.Key), args);
-            }
 
             return text;
         }
