@@ -87,8 +87,12 @@ public class LoginTests
         EditorHarness.WaitFor("Error: \"Erreur de connexion au serveur\"");
     }
 
+    /// <summary>
+    /// The labels follow the switch, a project named like a label ("Fermer", "Close" in English)
+    /// keeps its name.
+    /// </summary>
     [Fact]
-    public void LanguageSwitchesTheTextsAndIsKeptForTheNextStart()
+    public void LanguageSwitchesTheLabelsNotTheNamesAndIsKeptForTheNextStart()
     {
         EditorHarness.Start();
         EditorHarness.Do("click OptionsBtn");
@@ -105,5 +109,23 @@ public class LoginTests
         EditorHarness.Restart();
         EditorHarness.SignIn("admin", "wrong");
         EditorHarness.WaitFor("Error: \"Wrong login or password\"");
+
+        EditorHarness.SignIn();
+        EditorHarness.WaitFor("[NewProject]");
+        EditorHarness.Do("type Name Fermer");
+        EditorHarness.WaitFor("SaveBtn: button \"Create\"");
+        EditorHarness.Do("click SaveBtn");
+        EditorHarness.WaitFor("[ListSpacesPanel]");
+        EditorHarness.Do("click ListProjectBtn");
+        EditorHarness.WaitFor("OpenBtn: button \"Fermer\"");
+        EditorHarness.Do("click TopOptionsBtn");
+        foreach (string[] texts in new[] { new[] { "FrenchBtn", "Mes projets", "Dupliquer" }, new[] { "EnglishBtn", "My projects", "Duplicate" } })
+        {
+            EditorHarness.Do("click " + texts[0]);
+            screen = EditorHarness.Show();
+            Assert.Contains("MyProjectBtn: button (off) \"" + texts[1] + "\"", screen);
+            Assert.Contains("DupplicateBtn: button \"" + texts[2] + "\"", screen);
+            Assert.Contains("OpenBtn: button \"Fermer\"", screen);
+        }
     }
 }
