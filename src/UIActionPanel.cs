@@ -445,7 +445,7 @@ public class UIActionPanel : MonoBehaviour
 
         mListIdSpace.Add(0);
         // The "Aucun" entry keeps option indices aligned with mListIdSpace.
-        listname.Add("Aucun");
+        listname.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
 
         foreach(var item in orderedSpaces)
         {
@@ -470,7 +470,7 @@ public class UIActionPanel : MonoBehaviour
         mListIdHotspot = new List<int>();
 
         mListIdHotspot.Add(0);
-        listname.Add("Aucun");
+        listname.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
 
         foreach (var item in hotspots)
         {
@@ -496,7 +496,7 @@ public class UIActionPanel : MonoBehaviour
         mListIdAudio = new List<int>();
 
         mListIdAudio.Add(0);
-        listname.Add("Aucun");
+        listname.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
 
         foreach (var item in orderedMedias)
         {

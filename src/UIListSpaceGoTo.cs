@@ -77,7 +77,7 @@ public class UIListSpaceGoTo : MonoBehaviour
         List<string> listName = new List<string>();
         mListIdSpace = new List<int>();
         mListIdSpace.Add(0);
-        listName.Add("Aucun");
+        listName.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
         foreach (var data in spaces)
         {
             if (data.Value.Id != mIdCurrentSpace)

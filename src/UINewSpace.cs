@@ -319,7 +319,7 @@ public class UINewSpace : UIPanel
 
         mListIdAudio.Add(0);
         // Sentinel first entry matching id 0 in mListIdAudio.
-        list.Add("Aucun");
+        list.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
         for (int i = 0; i < mediaList.Count; i++)
         {
             list.Add(mediaList[i].Name);
@@ -339,7 +339,7 @@ public class UINewSpace : UIPanel
         List<string> list = new List<string>();
         mListIdSpace = new List<int>();
         mListIdSpace.Add(0);
-        list.Add("Aucun");
+        list.Add(Localization.LocalizationManager.Get.GetValue("[NONE]"));
 
         // Dropdown order follows the dictionary's enumeration order, and mListIdSpace records the
         // same order.
