@@ -174,7 +174,7 @@ public static class UserActions
         {
             return "nothing happens: '" + target.name + "' holds nothing that takes a click";
         }
-        Button over = EventSystem.IsReachable(target, out string why) ? target.GetComponentsInChildren<Button>().LastOrDefault() : null;
+        Button over = EventSystem.IsReachable(target, out _) ? target.GetComponentsInChildren<Button>().LastOrDefault() : null;
         if (over != null)
         {
             return EventSystem.current.Click(over.gameObject) ? "" : "'" + over.name + "' cannot be clicked";
