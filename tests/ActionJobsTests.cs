@@ -122,18 +122,19 @@ public class ActionJobsTests
         Do("click SaveBtn");
         Idle();
 
-        // From the editor: the space as edited, its actions running.
-        Do("click SelectBtn#5", "type StartView/RotY 45", "click PreviewBtn");
-        string screen = EditorHarness.Show();
+        // From the editor: the space as edited, its actions running. The timed sound (2 s, then
+        // 3 s long) is read while it plays, so from the preview on no step waits on the server.
+        Do("click SelectBtn#5", "type StartView/RotY 45");
+        EditorHarness.Do("click PreviewBtn");
+        string screen = EditorHarness.WaitFor("marker clip: \"clip\" media clip loop playing at");
         Assert.StartsWith("SpaceName: \"Scene 1\"\nQuitBtn: button \"Quitter l'aperçu\"\nSphere: image BGBlack", screen.Replace("\r", ""));
         Assert.Contains("marker Texte: \"Texte\" text \"Nouveau texte\" (30px #000000 MiddleCenter) at (0, 0, 5) rot (0, 0, 0) size 200x50 scale (1, 1, 1) hidden", screen);
-        Assert.Contains("marker clip: \"clip\" media clip loop playing at", screen);
         Assert.Contains("marker beep: \"beep\" media beep at", screen);
         Assert.Contains("marker Spot: \"Spot\" media Spot at", screen);
         Assert.DoesNotContain("Sounds playing", screen);
         Assert.DoesNotContain("highlighted", screen);
 
-        Do("click Spot");
+        EditorHarness.Do("click Spot");
         screen = EditorHarness.WaitFor("Sounds playing: (Spot (AudioSource), ");
         Assert.DoesNotMatch("marker Texte: .* hidden", screen);
         Assert.Contains("URLs opened: http://example.org", screen);
