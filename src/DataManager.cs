@@ -299,10 +299,10 @@ public class DataManager : MonoBehaviour
     void Update()
     {
         // The periodic refresh starts only after login data and project loading have finished. It
-        // requires that no earlier refresh is running, that no popup is open, and that no project
-        // is being created. The timer is measured from mLastRefreshTimer, which successful loads
-        // and refreshes also reset.
-        if (this.IsInit && this.IsLoadingCompleted && AutoRefresh && mLastRefreshTimer + TimeToRefresh <= Time.time && mRefreshCompleted &&
+        // requires that no earlier refresh is running and no step waits for its answer, that no
+        // popup is open, and that no project is being created. The timer is measured from
+        // mLastRefreshTimer, which successful loads and refreshes also reset.
+        if (this.IsInit && this.IsLoadingCompleted && AutoRefresh && mLastRefreshTimer + TimeToRefresh <= Time.time && IsIdle() &&
             !PopupCanvas.Get.IsOpen && !CurrentlyCreateProject)
         {
             mRefreshCoroutine = StartCoroutine(RefreshData());
@@ -744,12 +744,12 @@ public class DataManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Waits for any refresh to finish first, because the user state call shares the status and
-    /// error flags.
+    /// Waits for any refresh and any step under way to finish first, because the user state call
+    /// shares the status and error flags.
     /// </summary>
     public IEnumerator UpdateUserState_Coroutine()
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         UpdateUserState();
         
@@ -2129,6 +2129,15 @@ public class DataManager : MonoBehaviour
     public bool IsRefreshCompleted()
     {
         return mRefreshCompleted;
+    }
+
+    /// <summary>
+    /// No refresh runs and no step waits for its answer: the status rests where the last step or
+    /// refresh left it.
+    /// </summary>
+    public bool IsIdle()
+    {
+        return mRefreshCompleted && (IsStepCompleted() || mCurrentStatus == eStatusData.REFRESH_IS_DONE);
     }
 
     /// <summary>

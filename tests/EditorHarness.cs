@@ -49,6 +49,12 @@ public static class EditorHarness
     {
         if (freshData)
         {
+            // The handler outlives the scene: the requests the last test sent end before its data
+            // is reset and its scene is gone, so none of them reaches the next test.
+            if (MySqlHandler.Get != null)
+            {
+                Assert.True(UserActions.Until(() => !Engine.Runs(MySqlHandler.Get)));
+            }
             Services("reset");
         }
         Engine.Reset(MySqlHandler.Get != null ? MySqlHandler.Get.gameObject : null);
@@ -94,6 +100,17 @@ public static class EditorHarness
     {
         return answer.StartsWith("no visible widget") || answer.StartsWith("cannot pick") || answer == "no file dialog is open"
             || answer.EndsWith("cannot be clicked") || answer.EndsWith("cannot be typed into") || answer.EndsWith("cannot be ticked");
+    }
+
+    /// <summary>
+    /// Hands the action to the data manager once no refresh runs and no step waits for its answer,
+    /// as the panels do behind their waiting popup: the action then runs at once, and its answer
+    /// is read under its own status.
+    /// </summary>
+    public static void WhenIdle(UnityEngine.Events.UnityAction action)
+    {
+        Assert.True(UserActions.Until(() => DataManager.Get.IsIdle()));
+        DataManager.Get.AddAction(action);
     }
 
     public static string Show()

@@ -129,10 +129,10 @@ public class MediaJobsTests
         Assert.Contains(DbMedias(), m => m.Url == media.Url && m.IdMediaType == DataManager.Get.GetIdMediaType(eMediaType.IMAGE360));
 
         Category garden = new Category("Jardin", 0);
-        DataManager.Get.AddAction(() => DataManager.Get.SaveNewCategory(garden));
+        EditorHarness.WhenIdle(() => DataManager.Get.SaveNewCategory(garden));
         Assert.True(UserActions.Until(() => DataManager.Get.CurrentUser.Categories.Contains(garden)));
         media.IdCategory = garden.Id;
-        DataManager.Get.AddAction(() => DataManager.Get.UpdateMedias(new List<Media> { media }));
+        EditorHarness.WhenIdle(() => DataManager.Get.UpdateMedias(new List<Media> { media }));
         Assert.True(UserActions.Until(() => DbMedias().Single(m => m.Id == media.Id).IdCategory == garden.Id));
 
         Do("click CancelBtn");

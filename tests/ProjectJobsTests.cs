@@ -15,7 +15,7 @@ public class ProjectJobsTests
     /// <summary>
     /// Runs SQL on the editor's database as the server's user; returns the rows, tab-separated.
     /// </summary>
-    private static string Sql(string query)
+    public static string Sql(string query)
     {
         ProcessStartInfo info = new ProcessStartInfo("mysql") { RedirectStandardOutput = true };
         foreach (string arg in new[] { "-h", "127.0.0.1", "-u", "vr", "-pvr-pass", "-N", "-B", Db, "-e", query })

@@ -210,6 +210,22 @@ public class SyncJobsTests
         WaitForRefresh();
         Assert.DoesNotContain("Projet C", EditorHarness.Show());
     }
+
+    /// <summary>
+    /// The answer of a step that takes longer than the refresh time is read under its own status:
+    /// no refresh starts while it is awaited.
+    /// </summary>
+    [Fact]
+    public void ARefreshWaitsForTheAnswerOfAStepUnderWay()
+    {
+        SignInToNewProject("Projet A");
+        ProjectJobsTests.Sql("create trigger slow_category before insert on category for each row set @wait = sleep(2)");
+        Category slow = new Category("Lente", 0);
+        float since = Time.time;
+        EditorHarness.WhenIdle(() => DataManager.Get.SaveNewCategory(slow));
+        Assert.True(UserActions.Until(() => DataManager.Get.CurrentUser.Categories.Contains(slow)));
+        Assert.True(Time.time - since > DataManager.Get.TimeToRefresh);
+    }
     #endregion
 
     #region J24 a project's quizzes

@@ -385,6 +385,14 @@ namespace UnityEngine
                 c.mDone = true;
             }
         }
+
+        /// <summary>
+        /// Whether a coroutine of the behaviour still runs, such as a request waiting for its answer.
+        /// </summary>
+        public static bool Runs(MonoBehaviour owner)
+        {
+            return sCoroutines.Any(c => c.mOwner == owner && !c.mDone);
+        }
         #endregion
 
         #region Instantiate
