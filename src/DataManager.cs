@@ -1024,7 +1024,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator SaveNewProjectGalery_coroutine(Project project, List<Space> spaces, UnityAction<int, string> callback)
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         // The project must be saved first so that project.Id exists before the spaces reference
         // it.
@@ -1309,7 +1309,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator SaveNewProject_coroutine(Project project, Space space, Media media, UnityAction<int, string> callback)
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         // The same media is used both as the project image and as the space's media.
         project.IdMedia = media.Id;
@@ -1369,7 +1369,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator DupplicateProject_coroutine(int idProject, UnityAction<int, string> callback)
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         //Get project
         mError = false;
@@ -1578,7 +1578,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator SaveNewSpaces_coroutine(List<Space> spaces, UnityAction<int, string> callback)
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         for (int i = 0; i < spaces.Count; i++)
         {
@@ -1613,7 +1613,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator SaveNewHotspots_coroutine(List<Hotspot> hotspots, List<Space> spaces, UnityAction<int, string> callback)
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         List<Request> requests = new List<Request>();
 
@@ -2598,7 +2598,7 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator LoadHotspot()
     {
-        yield return new WaitUntil(() => IsRefreshCompleted());
+        yield return new WaitUntil(() => IsIdle());
 
         mError = false;
         CurrentStatus = eStatusData.GET_HOTSPOT;
@@ -2778,9 +2778,9 @@ public class DataManager : MonoBehaviour
             case DbManager.ErrorDB.NO_RESULT:
                 CurrentStatus = eStatusData.NEXT_STEP;
                 break;
-            // NEXT_STEP is set before LoadHotspot starts. LoadHotspot waits for the refresh lock
-            // and then refetches the hotspots of mCurrentIdSpace, so the dictionary gets the ids
-            // the server assigned.
+            // NEXT_STEP is set before LoadHotspot starts. LoadHotspot waits until no refresh or
+            // other step is under way and then refetches the hotspots of mCurrentIdSpace, so the
+            // dictionary gets the ids the server assigned.
             case DbManager.ErrorDB.NO_ERROR:
                 CurrentStatus = eStatusData.NEXT_STEP;
                 StartCoroutine(LoadHotspot());
