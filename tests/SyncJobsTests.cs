@@ -221,8 +221,8 @@ public class SyncJobsTests
         SignInToNewProject("Projet A");
         ProjectJobsTests.Sql("create trigger slow_category before insert on category for each row set @wait = sleep(2)");
         Category slow = new Category("Lente", 0);
-        float since = Time.time;
         EditorHarness.WhenIdle(() => DataManager.Get.SaveNewCategory(slow));
+        float since = Time.time;
         Assert.True(UserActions.Until(() => DataManager.Get.CurrentUser.Categories.Contains(slow)));
         Assert.True(Time.time - since > DataManager.Get.TimeToRefresh);
     }
