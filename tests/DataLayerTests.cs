@@ -51,6 +51,55 @@ public class DataLayerTests : System.IDisposable
     }
 
     [Fact]
+    public void InsertWritesNullBareAtTheStartAndEndOfEveryRow()
+    {
+        mPhp.Body = "1";
+        int answers = 0;
+        mHandler.SaveData(new List<string> { "a", "b", "c" }, new List<string> { null, "1", null, null, "2", "3" }, "t", (r, e) => answers++);
+        Pump(() => answers == 1);
+        Assert.Equal("(null,\"1\",null),(null,\"2\",\"3\")", mPhp.Form["Values"]);
+
+        mHandler.SaveData(new List<string> { "a" }, new List<string> { null, "x", null }, "t", (r, e) => answers++);
+        Pump(() => answers == 2);
+        Assert.Equal("(null),(\"x\"),(null)", mPhp.Form["Values"]);
+    }
+
+    [Fact]
+    public void CreateTableSaysItSentTheRequest()
+    {
+        mPhp.Body = "ok";
+        string answer = null;
+        Assert.True(mHandler.CreateTable(new List<string> { "id", "name" }, new List<string> { "INT", "TEXT" }, "t", (r, e) => answer = r));
+        Pump(() => answer != null);
+        Assert.Equal("Create", mPhp.Form["Request"]);
+        Assert.Equal("id INT,name TEXT", mPhp.Form["Columns"]);
+    }
+
+    [Fact]
+    public void TheDebugConnectionIsSentUnlessTheCustomOneIsChosen()
+    {
+        mHandler.UsePHPInternalConnectionInfo = false;
+        MySqlConnection Connection(string name)
+        {
+            MySqlConnection connection = ScriptableObject.CreateInstance<MySqlConnection>();
+            connection.DatabaseName = connection.User = connection.Pwd = name;
+            return connection;
+        }
+        mHandler.DebugConnectionInfo = Connection("debug");
+        mHandler.CustomConnectionInfo = Connection("custom");
+        string answer = null;
+        foreach (bool custom in new[] { false, true })
+        {
+            mHandler.UseCustomConnectionInfo = custom;
+            answer = null;
+            mHandler.DeleteData("t", "t.id = 1", (r, e) => answer = r);
+            Pump(() => answer != null);
+            Assert.Contains(custom ? "dbname=custom" : "dbname=debug", mPhp.Form["CustomConnection"]);
+            Assert.Equal(custom ? "custom" : "debug", mPhp.Form["User"]);
+        }
+    }
+
+    [Fact]
     public void UpdateWritesTheSetListAndCondition()
     {
         mPhp.Body = "ok";
@@ -105,6 +154,19 @@ public class DataLayerTests : System.IDisposable
         Assert.Equal(new[] { "1|a", "2|b" }, responses[0].GetListResult());
         Assert.Empty(responses[1].GetListResult());
         Assert.True(responses[2].Error);
+    }
+
+    [Fact]
+    public void MultiReportsAnHttpErrorAsAnError()
+    {
+        mPhp.Status = 500;
+        mPhp.Body = "Internal error";
+        List<Response> responses = null;
+        bool error = false;
+        mHandler.MultiRequest(new List<Request> { new Request(MySqlData.eFctParameters.SELECT, null, new List<string> { "t" }) }, (r, e) => { responses = r; error = e; });
+        Pump(() => responses != null);
+        Assert.True(error);
+        Assert.True(responses[0].Error);
     }
 
     [Fact]

@@ -338,7 +338,7 @@ namespace MySql
 
             // send request
             StartCoroutine(CreateTable(table, columnsFormatted, callback));
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -688,12 +688,19 @@ namespace MySql
         #region ConnectionDatasToForm
 
         /// <summary>
-        /// add custom connection to the form
+        /// add the custom connection to the form, or the debug one when the custom one is not used
         /// </summary>
         /// <param name="form">form</param>
         void AddCustomConnection(WWWForm form)
         {
-            SetCustomConnection(form);
+            if (UseCustomConnectionInfo)
+            {
+                SetCustomConnection(form);
+            }
+            else
+            {
+                SetDebugConection(form);
+            }
         }
 
         /// <summary>
@@ -837,6 +844,16 @@ namespace MySql
                     callback(fctResultats, true);
                 }
             }
+            // if the server answered an error status
+            else if (www.isHttpError)
+            {
+                Log(response, eLog.ERROR);
+                fctResultats.Add(new Response(response, true));
+                if (callback != null)
+                {
+                    callback(fctResultats, true);
+                }
+            }
             // else, split results
             else
             {
@@ -973,21 +990,23 @@ namespace MySql
 
             for (int i = 0; i < values.Count - 1; i++)
             {
+                // a row that ended on null has no closing quote
+                string rowSeparator = i != 0 && values[i - 1] == null ? "),(" : "\"),(";
                 //if (not first) and (index 1 )
                 if (i != 0 && index == 1)
                 {
-                    valuesFormatted += "\"),(\"" + EscapeValue(values[i]);
+                    valuesFormatted += rowSeparator + (values[i] == null ? "null" : "\"" + EscapeValue(values[i]));
                 }
                 //else if (not first) and (index non-null)
                 else if (i != 0 && index != 0 && i % index == 0)
                 {
-                    valuesFormatted += "\"),(\"" + EscapeValue(values[i]) + "\",\"";
+                    valuesFormatted += rowSeparator + (values[i] == null ? "null,\"" : "\"" + EscapeValue(values[i]) + "\",\"");
                 }
                 // else if (index non null) and (not index last)
                 else if (index != 0 && i % index == index - 1)
                 {
-                    //no quotes
-                    valuesFormatted += EscapeValue(values[i]);
+                    //no closing quote; a null drops the opening one
+                    valuesFormatted = values[i] == null ? valuesFormatted.Substring(0, valuesFormatted.Length - 1) + "null" : valuesFormatted + EscapeValue(values[i]);
                 }
                 // else if values null
                 else if (values[i] == null)
@@ -1005,7 +1024,7 @@ namespace MySql
             // one value per row: open the last row
             if (index == 1 && values.Count > 1)
             {
-                valuesFormatted += "\"),(\"";
+                valuesFormatted += values[values.Count - 2] == null ? "),(\"" : "\"),(\"";
             }
 
             // if last null
@@ -1168,7 +1187,7 @@ namespace MySql
                     Log("Error: columns is empty for " + request.ToString(), eLog.ERROR);
                     return false;
                 }
-                if (toVerifColumn.Count != request.Values.Count)
+                if (request.Values != null && toVerifColumn.Count != request.Values.Count)
                 {
                     Log("Error: columns and values not the same size for " + request.ToString(), eLog.ERROR);
                     return false;
@@ -1200,7 +1219,7 @@ namespace MySql
             if (request.FctParameter == MySqlData.eFctParameters.INSERT)
             {
                 // check size
-                if (request.Values.Count % toVerifColumn.Count != 0)
+                if (request.Values != null && request.Values.Count % toVerifColumn.Count != 0)
                 {
                     Log("Error: number of value not correspond to number of columns for " + request.ToString(), eLog.ERROR);
                     return false;
