@@ -285,6 +285,7 @@ public class DataManager : MonoBehaviour
         OnChangeQuizzsDictionary = new UnityEvent();
         OnChangeQuizzResponsesDictionary = new UnityEvent();
         OnChangeProjects = new UnityEvent();
+        OnChangeCategories = new UnityEvent();
         OnChangeLibrary = new UnityEvent();
     }
 
@@ -341,11 +342,13 @@ public class DataManager : MonoBehaviour
 
         CurrentUser = new UserData();
 
-        // A refresh stopped midway leaves the synchro panel visible, so the panel is hidden here.
+        // A refresh stopped midway leaves the synchro panel visible and the refresh lock taken, so
+        // the panel is hidden and the lock released here.
         if (mRefreshCoroutine != null)
         {
             this.StopCoroutine(mRefreshCoroutine);
             mRefreshCoroutine = null;
+            mRefreshCompleted = true;
             MainManager.Get.SynchroPanel.SetActive(false);
         }
     }
@@ -1109,6 +1112,8 @@ public class DataManager : MonoBehaviour
 
     private IEnumerator SaveNewProjectGaleryArchi_coroutine(Project project, List<Space> spaces, UnityAction<int, string> callback)
     {
+        yield return new WaitUntil(() => IsIdle());
+
         for (int i = 0; i < spaces.Count; i++)
         {
             spaces[i].IdProject = project.Id;
@@ -1591,7 +1596,7 @@ public class DataManager : MonoBehaviour
             {
                 Debug.LogError("Error in Step: " + mCurrentStatus);
                 CurrentStatus = eStatusData.ERROR;
-                callback.Invoke(-1, "Erreur lors de la création de l'espace");
+                callback?.Invoke(-1, "Erreur lors de la création de l'espace");
                 yield break;
             }
         }
@@ -3982,8 +3987,9 @@ public class DataManager : MonoBehaviour
 
         if (CurrentUser.Projects == null || CurrentUser.Projects.Count == 0)
         {
-            // On first sync the fetched list is adopted as it is, with no merge.
-            CurrentUser.Projects = mProjectsData;
+            // On first sync a copy of the fetched list is adopted, with no merge: the next refresh
+            // clears the fetched list.
+            CurrentUser.Projects = new List<Project>(mProjectsData);
         }
         else
         {
@@ -4039,7 +4045,7 @@ public class DataManager : MonoBehaviour
         Dictionary<int, Category> newCategories = ConvertToCategoryDico(mCategoriesData);
         if (CurrentUser.Categories == null || CurrentUser.Categories.Count == 0)
         {
-            CurrentUser.Categories = mCategoriesData;
+            CurrentUser.Categories = new List<Category>(mCategoriesData);
         }
         else
         {

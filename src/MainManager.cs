@@ -309,7 +309,6 @@ public class MainManager : MonoBehaviour
         }
 
         downloadManager.ClearLocalFiles(mediaToDownload);
-        mediaToDownload.Clear();
 
         if (mediaToDownload.Count == 0)
         {
@@ -417,7 +416,7 @@ public class MainManager : MonoBehaviour
         if (mCoroutineLaunch)
             return;
 
-        if (mConfig == null || string.IsNullOrEmpty(mConfig.URLMainServer) || mConfig.URLMainServer != SERVER_ADDR)
+        if (mConfig == null || string.IsNullOrEmpty(mConfig.URLMainServer))
         {
             CreateDefaultSetting();
         }
@@ -487,7 +486,7 @@ public class MainManager : MonoBehaviour
 
         mConfig = Utils.FromJsonString<ConfigData>(data);
 
-        if (mConfig == null || string.IsNullOrEmpty(mConfig.URLMainServer) || mConfig.URLMainServer != SERVER_ADDR)
+        if (mConfig == null || string.IsNullOrEmpty(mConfig.URLMainServer))
         {
             CreateDefaultSetting();
         }

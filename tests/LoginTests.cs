@@ -31,6 +31,16 @@ public class LoginTests
     }
 
     [Fact]
+    public void SignInKeepsHereTheMediaNotYetOnThisMachine()
+    {
+        EditorHarness.Start();
+        ProjectJobsTests.Sql("insert into media (name, description, URL, URLThumb, options, id_TypeMedia, id_Library) values ('Marker', '', 'Info.png', '', '', 1, 1)");
+        EditorHarness.SignIn();
+        EditorHarness.WaitFor("[NewProject]");
+        Assert.True(File.Exists(DownloadManager.Get.GetLocalUrlFiles("Info.png")));
+    }
+
+    [Fact]
     public void WrongPasswordAndRefusedLicenceShowTheirMessagesAndFreeTheButton()
     {
         EditorHarness.Start();
@@ -85,6 +95,11 @@ public class LoginTests
 
         EditorHarness.SignIn();
         EditorHarness.WaitFor("Error: \"Erreur de connexion au serveur\"");
+
+        EditorHarness.Restart();
+        EditorHarness.Do("click OptionsBtn");
+        EditorHarness.Do("click ServerBtn");
+        Assert.Contains("Server: field \"http://127.0.0.1:9/\"", EditorHarness.Show());
     }
 
     /// <summary>
