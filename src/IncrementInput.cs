@@ -18,8 +18,8 @@ public class IncrementInput : MonoBehaviour
     {
         if (InputField == null) return;
         // The input field's character limit is cached once; a new value longer than it is dropped
-        // rather than truncated.
-        mMaxChar = InputField.characterLimit;
+        // rather than truncated. A limit of zero means none.
+        mMaxChar = InputField.characterLimit > 0 ? InputField.characterLimit : int.MaxValue;
         Incr.onClick.AddListener(Increment);
         Decr.onClick.AddListener(Decrement);
         InputField.onValueChanged.AddListener(UpdateBtn);
@@ -29,7 +29,8 @@ public class IncrementInput : MonoBehaviour
     {
         if(InputField != null)
         {
-            // Polled every frame so the buttons follow the field's interactable state.
+            // Polled every frame so the buttons follow the field's interactable state, and with
+            // LockButton the limits too.
             Interactable(InputField.interactable);
         }
     }
@@ -59,8 +60,9 @@ public class IncrementInput : MonoBehaviour
 
     private void Interactable(bool value)
     {
-        Incr.interactable = value;
-        Decr.interactable = value;
+        Convert.StringToFloat(InputField.text, out float result);
+        Incr.interactable = value && !(LockButton && result >= MaxValue);
+        Decr.interactable = value && !(LockButton && result <= MinValue);
     }
 
     private void UpdateValue(float newValue)
@@ -88,8 +90,8 @@ public class IncrementInput : MonoBehaviour
 
     private void UpdateBtn(string newValue)
     {
-        Convert.StringToFloat(newValue, out float result);
-        if (LockButton)
+        // Text that does not parse yet (an empty field, a lone minus) is left as typed.
+        if (Convert.StringToFloat(newValue, out float result) && LockButton)
             UpdateBtn(result);
     }
 
@@ -97,6 +99,7 @@ public class IncrementInput : MonoBehaviour
     {
         // Clamping happens before the comparisons, so a value beyond MaxValue disables Incr
         // exactly as reaching it does.
+        float typed = newValue;
         newValue = Mathf.Clamp(newValue, MinValue, MaxValue);
 
         if (newValue >= MaxValue)
@@ -116,8 +119,9 @@ public class IncrementInput : MonoBehaviour
         {
             Decr.interactable = true;
         }
-        // Setting text here raises onValueChanged again; the second pass sees an already clamped
-        // value and writes the same text.
-        InputField.text = newValue.ToString(CultureInfo.InvariantCulture);
+        // Only a value past a limit is written back, so a value being typed ("1.") keeps its text;
+        // the write raises onValueChanged again, whose pass sees a value within the limits.
+        if (newValue != typed)
+            InputField.text = newValue.ToString(CultureInfo.InvariantCulture);
     }
 }

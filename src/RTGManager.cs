@@ -100,6 +100,7 @@ public class RTGManager : MonoBehaviour
         {
             mWorkGizmo = mObjectMoveGizmo;
             mWorkGizmoId = GizmoId.Move;
+            if (null != mTargetObject) this.EnableFeature(mTargetObject.transform, false);
             mTargetObject = null;
             SetMoveTool();
         }

@@ -268,7 +268,7 @@ public class UIActionPanel : MonoBehaviour
                 mCurrentAction.TimerAfer = int.Parse(UrlTimerInput.text);
             }
 
-            if(!UrlText.text.Contains("http"))
+            if(!UrlText.text.StartsWith("http", System.StringComparison.OrdinalIgnoreCase))
             {
                 UrlText.text = "http://" + UrlText.text;
             }

@@ -257,8 +257,9 @@ public class UIGeneralProperties : MonoBehaviour {
     public void IsRa_OnValueChanged(bool value) {
         DisplayRaGroup(value);
         if (value == true && mCurrentLine.Hotspot.IdMediaAr != 0) {
+            // A marker media gone from the library shows "Error", as a missing main media does.
             Media mediaRa = DataManager.Get.GetMedia(mCurrentLine.Hotspot.IdMediaAr);
-            RaName.text = mediaRa.Name;
+            RaName.text = mediaRa == null ? "Error" : mediaRa.Name;
         }
         else {
             RaName.text = "Veuillez sélectionner un marqueur";

@@ -42,8 +42,15 @@ public class UIHotspotDisplayMedia : MonoBehaviour
     {
         ResetBtns();
         mMediaToDisplay = media;
-        // In VR preview the media starts hidden, to be toggled by the buttons.
-        if (PreviewVR.Get.enabled) mMediaToDisplay.SetActive(false);
+        // In VR preview the media starts hidden, and the centre button, named after the hotspot,
+        // shows it.
+        if (PreviewVR.Get.enabled)
+        {
+            mMediaToDisplay.SetActive(false);
+            Center.Text.text = name;
+            Center.SetActive(true);
+            Center.Btn.onClick.AddListener(DisplayMediaWithCenterBtn);
+        }
     }
 
     public void HideMedia()

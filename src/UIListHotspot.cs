@@ -142,6 +142,7 @@ public class UIListHotspot : MonoBehaviour
 
     public void DeleteHotspot(UILineHotspot line, DataSql.Hotspot hotspot)
     {
+        mListLineHotspot.Remove(line);
         SpacePanel.DeleteHotspot(hotspot);
         // Only clears the selection and properties when the deleted row was the selected one.
         if (CurrentSelected != null && CurrentSelected == line)

@@ -72,8 +72,9 @@ public class UIMediaVideo : MonoBehaviour
     private void Player_prepareCompleted(VideoPlayer source)
     {
         // Player.width and height are valid only after preparation, hence the texture is built
-        // here.
-        if (Player.targetTexture == null) GenerateTexture();
+        // here, again for a video of another size; Init showed the thumbnail meanwhile.
+        if (Player.targetTexture == null || Player.targetTexture.width != Player.width || Player.targetTexture.height != Player.height) GenerateTexture();
+        else Image.texture = Player.targetTexture;
     }
 
     public void PlayPause()
@@ -110,6 +111,7 @@ public class UIMediaVideo : MonoBehaviour
 
     private void GenerateTexture()
     {
+        if (mTexture != null) Destroy(mTexture);
         mTexture = new RenderTexture((int)Player.width, (int)Player.height, 24, RenderTextureFormat.ARGB32);
 
         Player.targetTexture = mTexture;

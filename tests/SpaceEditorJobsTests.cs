@@ -246,6 +246,9 @@ public class SpaceEditorJobsTests
         EditorHarness.WaitFor("media clip loop at");
         Do("tick Autoplay off",
             "tick Loop off");
+        // Each change sets the marker up again: its overlay shows the video again, not the thumbnail.
+        UIMediaVideo video = UnityEngine.Object.FindObjectOfType<UIMediaVideo>();
+        Assert.True(UserActions.Until(() => video.Image.texture != null && video.Image.texture == video.Player.targetTexture, 10f));
         string screen = EditorHarness.Show();
         Assert.Contains("marker Spot: \"Spot\" media Info at", screen);
         Assert.Contains("marker clip: \"clip\" media clip at", screen);
@@ -332,6 +335,12 @@ public class SpaceEditorJobsTests
         Idle();
         int marker = DataManager.Get.Medias.Values.First(m => m.Name == "Marker").Id;
         Assert.Equal(new[] { "Spot|" + marker }, Rows("hotspot", "name,id_Media_Ar"));
+
+        // The marker deleted from the library: the hotspot still opens, its marker reads "Error".
+        Do("click MediasBtn", "click ArBtn", "click MediaItem(Clone)/DeleteBtn", "click YesBtn");
+        Idle();
+        Do("click ListProjectBtn", "click OpenBtn", "click UpdateBtn", "click SelectBtn");
+        EditorHarness.WaitFor("RaName: \"Error\"");
 
         Do("click SelectBtn", "tick GeneralPanel/IsRa off", "click SaveBtn");
         Idle();
