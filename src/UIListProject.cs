@@ -57,13 +57,16 @@ public class UIListProject : UIPanel
         base.RefreshPanel();
 
         // Unlike Refresh, this path does not call ClearPanel or hide the settings panel, and it
-        // keeps the current tab because switchPanel is false.
+        // keeps the current tab because switchPanel is false; it still hides the panel that no
+        // longer applies.
         if(DataManager.Get.CurrentUser.Projects == null || DataManager.Get.CurrentUser.Projects.Count == 0)
         {
             NoProject.SetActive(true);
+            ProjectsPanel.SetActive(false);
             return;
         }
             
+        NoProject.SetActive(false);
         ProjectsPanel.SetActive(true);
 
         GenerateListProjects(DataManager.Get.CurrentUser.Projects, false);

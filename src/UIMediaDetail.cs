@@ -394,11 +394,15 @@ public class UIMediaDetail : MonoBehaviour
 
         UploadManager.Get.UploadFtp(data, mMediaSelectedPath, Path.GetFileName(media.Url));
 
-        // Polls every frame until the upload stops being busy. No upload result is checked before
-        // the media is loaded and saved.
+        // Polls every frame until the upload stops being busy. A failed upload saves no media.
         while (UploadManager.Get.IsBusy)
         {
             yield return null;
+        }
+        if (UploadManager.Get.Error)
+        {
+            PopupCanvas.Get.ShowInfo("[SAVE_MEDIA_ERROR]");
+            yield break;
         }
 
         yield return StartCoroutine(DownloadManager.Get.LoadLocalAsset(data, mMediaSelectedPath, media.Name, media.Url, mCurrentType));

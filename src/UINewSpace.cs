@@ -235,8 +235,7 @@ public class UINewSpace : UIPanel
         else
         {
             mMediaSelected = media;
-            // Only media type 2 is treated as an image here, while GetType also accepts type 1.
-            if (media.IdMediaType == 2) // IMAGE
+            if (GetType(media) == TypeMedia.IMAGE)
             {
                 mTypeMediaSelected = TypeMedia.IMAGE;
                 ShowImage(false);

@@ -120,9 +120,7 @@ public class UINodeTree : MonoBehaviour
         {
             var project_id = user.CurrentProject.Id;
 
-            string path = $"{MainManager.SERVER_ADDR}" + "Player/index.php?projectId=" + project_id + "&userId=" + userId + "&spaceName=" + LabelTMP.text;
-            // Uri.AbsoluteUri escapes characters such as spaces in the space name before the
-            // browser opens it.
+            string path = $"{MainManager.SERVER_ADDR}" + "Player/index.php?projectId=" + project_id + "&userId=" + userId + "&spaceName=" + System.Uri.EscapeDataString(LabelTMP.text);
             Application.OpenURL(new System.Uri(path).AbsoluteUri);
             return;
         }
@@ -130,7 +128,7 @@ public class UINodeTree : MonoBehaviour
         string url = "projectId=" + user.CurrentProject.Id + "&userId=" + userId + "&spaceName=" + LabelTMP.text;
         url = Utils.Base64Encode(url);
 
-        string webVrPath = $"{MainManager.SERVER_ADDR}" + "Player/index.php?draft=" + url;
+        string webVrPath = $"{MainManager.SERVER_ADDR}" + "Player/index.php?draft=" + System.Uri.EscapeDataString(url);
         Application.OpenURL(new System.Uri(webVrPath).AbsoluteUri);
 
 

@@ -160,14 +160,14 @@ public class UIProjectSetting : MonoBehaviour
         }
 
         mProject.IsAr = IsRa.isOn;
-        if(!mProject.IsAr)
+        // With no AR media in the list there is no marker to keep, as when AR is off.
+        if(!mProject.IsAr || mListIdMediaRa.Count == 0)
         {
             mProject.IdMediaAr = 0;
         }
         else
         {
-            // Relies on mListIdMediaRa matching the dropdown options. An empty AR media list would
-            // make this index fail.
+            // Relies on mListIdMediaRa matching the dropdown options.
             mProject.IdMediaAr = mListIdMediaRa[RaDropdown.value];
         }
 

@@ -260,12 +260,17 @@ public class UISpacePanel:UIPanel
     }
 
     /// <summary>
-    /// Adding or deleting saves the hotspots straight away instead of waiting for the save button.
+    /// Adding or deleting saves the hotspots straight away instead of waiting for the save button;
+    /// unsaved edits of the space are saved first, as the save button does, since the reload after
+    /// the hotspots clears NeedSave.
     /// </summary>
     public void AddHotspot(DataSql.Hotspot hotspot)
     {
         Hotspots.Add(hotspot);
-        SaveHotspot();
+        if (NeedSave)
+            Save_Click();
+        else
+            SaveHotspot();
     }
 
     public void DeleteHotspot(DataSql.Hotspot hotspot)
@@ -274,7 +279,10 @@ public class UISpacePanel:UIPanel
         // Removed hotspots are kept in a separate list so SaveAllHotspot can delete them from
         // storage.
         mHotspotsToDelete.Add(hotspot);
-        SaveHotspot();
+        if (NeedSave)
+            Save_Click();
+        else
+            SaveHotspot();
     }
 
     /// <summary>
@@ -381,12 +389,12 @@ public class UISpacePanel:UIPanel
         // encoded in a single draft parameter.
         if (user.CurrentProject.IsPublish)
         {
-            Application.OpenURL(new Uri($"{MainManager.SERVER_ADDR}Player/index.php?projectId={user.CurrentProject.Id}&userId={userId}&spaceName={Space.Name}").AbsoluteUri);
+            Application.OpenURL(new Uri($"{MainManager.SERVER_ADDR}Player/index.php?projectId={user.CurrentProject.Id}&userId={userId}&spaceName={Uri.EscapeDataString(Space.Name)}").AbsoluteUri);
             return;
         }
         string text = $"projectId={user.CurrentProject.Id}&userId={userId}&spaceName={Space.Name}";
         text = Utils.Base64Encode(text);
-        Application.OpenURL(new Uri($"{MainManager.SERVER_ADDR}Player/index.php?draft={text}").AbsoluteUri);
+        Application.OpenURL(new Uri($"{MainManager.SERVER_ADDR}Player/index.php?draft={Uri.EscapeDataString(text)}").AbsoluteUri);
     }
     /// <summary>
     /// Yes saves and then shows nextPanel when saving ends; No discards the unsaved state and

@@ -120,6 +120,15 @@ public class MediaJobsTests
         Do("click ImageBtn");
         Assert.Contains("ValidateImageBtn: button (off)", EditorHarness.WaitFor("[MediaPicker]"));
 
+        // A file the FTP server refuses is not recorded.
+        string password = UploadManager.Get.FTPPassword;
+        UploadManager.Get.FTPPassword = "wrong";
+        Import(Png("perdue.png", 64, 32));
+        EditorHarness.WaitFor("Msg: \"Erreur lors de l'enregistrement du média\"");
+        Do("click Info/Btn");
+        Assert.DoesNotContain(DbMedias(), m => m.Name == "perdue");
+        UploadManager.Get.FTPPassword = password;
+
         Import(Png("vue.png", 5000, 1000));
         EditorHarness.WaitFor("button \"vue\" image 4096x819");
         Media media = DataManager.Get.Medias.Values.Single(m => m.Name == "vue");

@@ -255,6 +255,19 @@ public class ProjectJobsTests
     }
 
     [Fact]
+    public void J9_ArTurnedOnWithNoArMediaIsSaved()
+    {
+        SignInWithProject("Visite");
+        ToList();
+        EditorHarness.Do("click SettingBtn");
+        EditorHarness.Do("click ArBtn");
+        EditorHarness.Do("tick IsRa on");
+        EditorHarness.Do("click ValidateArBtn");
+        Assert.True(UserActions.Until(() => !EditorHarness.Show().Contains("[ProjectSetting]")));
+        Assert.Equal("1\t0", Sql("select isAr, id_Media_Ar from project"));
+    }
+
+    [Fact]
     public void RoleLimitsPublishingPrivacyAndTheSyncButton()
     {
         SignInWithProject("Visite");

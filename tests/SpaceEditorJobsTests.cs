@@ -164,6 +164,15 @@ public class SpaceEditorJobsTests
     }
 
     [Fact]
+    public void J15_AHotspotAddedAfterAStartViewEditSavesTheEditToo()
+    {
+        OpenSpace();
+        Do("type StartView/RotX 15");
+        AddHotspot("TextBtn");
+        Assert.Equal(new[] { "15" }, Rows("space", "rotX"));
+    }
+
+    [Fact]
     public void J16_HotspotsOfEachKindAreAddedWhereTheCameraLooksAndSavedAtOnce()
     {
         OpenSpace();

@@ -197,7 +197,7 @@ public class SpaceJobsTests
         EditorHarness.WaitFor("WebPreviewBtn");
         Act("click WebPreviewBtn");
         string draft = player + "draft=" + Utils.Base64Encode("projectId=1&userId=0");
-        string spaceDraft = player + "draft=" + Utils.Base64Encode("projectId=1&userId=0&spaceName=Scene 1");
+        string spaceDraft = player + "draft=" + System.Uri.EscapeDataString(Utils.Base64Encode("projectId=1&userId=0&spaceName=Scene 1"));
         EditorHarness.WaitFor("URLs opened: " + draft + " " + spaceDraft + " " + spaceDraft);
 
         Application.OpenedUrls.Clear();
