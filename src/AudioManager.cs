@@ -14,6 +14,7 @@ public class AudioManager : MonoBehaviour
     private AudioSource mAudioSrc = null;
 
     private string mFullPath;
+    private Coroutine mPlayCoroutine;
 
     public AudioSource AudioSrc
     {
@@ -100,6 +101,8 @@ public class AudioManager : MonoBehaviour
         {
             urlTmp = MainManager.Get.URLUserServer + "/" + url;
         }
+        // A download still in progress is dropped, so its clip does not play over this choice.
+        if (mPlayCoroutine != null) StopCoroutine(mPlayCoroutine);
         // The same resolved path as the last successful load only toggles play and stop, without
         // fetching again.
         if (mFullPath == urlTmp)
@@ -110,7 +113,7 @@ public class AudioManager : MonoBehaviour
 
         // Stop the current sound first so it does not keep playing while the new clip downloads.
         AudioSrc.Stop();
-        StartCoroutine(PlayMedia_coroutine(urlTmp));
+        mPlayCoroutine = StartCoroutine(PlayMedia_coroutine(urlTmp));
     }
 
     public void PlayMedia(string url)
@@ -125,7 +128,8 @@ public class AudioManager : MonoBehaviour
         {
             AudioSrc.Stop();
         }
-        StartCoroutine(PlayMedia_coroutine(urlTmp));
+        if (mPlayCoroutine != null) StopCoroutine(mPlayCoroutine);
+        mPlayCoroutine = StartCoroutine(PlayMedia_coroutine(urlTmp));
     }
     /// <summary>
     /// 载入音频
@@ -157,7 +161,7 @@ public class AudioManager : MonoBehaviour
     {
         UnityWebRequest AudioFiles = UnityWebRequestMultimedia.GetAudioClip(url, GetType(url));
         yield return AudioFiles.SendWebRequest();
-        if (AudioFiles.isNetworkError)
+        if (AudioFiles.isNetworkError || AudioFiles.isHttpError)
         {
             // On failure, audioBtn and mFullPath keep their previous values.
             Debug.Log(AudioFiles.error);
@@ -172,7 +176,7 @@ public class AudioManager : MonoBehaviour
             audioBtn = myClip;
             PlayOneTime(myClip);
         }
-
+        AudioFiles.Dispose();
     }
 
     /// <summary>
@@ -184,7 +188,7 @@ public class AudioManager : MonoBehaviour
     {
         UnityWebRequest AudioFiles = UnityWebRequestMultimedia.GetAudioClip(url, GetType(url));
         yield return AudioFiles.SendWebRequest();
-        if (AudioFiles.isNetworkError)
+        if (AudioFiles.isNetworkError || AudioFiles.isHttpError)
         {
             Debug.Log(AudioFiles.error);
             Debug.Log(url);
@@ -195,7 +199,7 @@ public class AudioManager : MonoBehaviour
             AudioClip myClip = DownloadHandlerAudioClip.GetContent(AudioFiles);
             audioBtn = myClip;
         }
-
+        AudioFiles.Dispose();
     }
 
     private AudioType GetType(string path)

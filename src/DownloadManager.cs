@@ -66,16 +66,17 @@ public class DownloadManager : MonoBehaviour
         }
     }
 
-    public bool IsBusy { get; private set; }
+    public bool IsBusy { get { return mBusyCount > 0; } }
 
     private string PATH_FILE;
     private const string LIBRARY_FILE = "Library.json";
 
     private bool mCoroutineLaunch;
-    private bool mErrorVideo;
+    private HashSet<VideoPlayer> mErrorVideo = new HashSet<VideoPlayer>();
     private Dictionary<KeyFile, List<UnityAction<File>>> mCurrentDataDownload;
     private Queue<UnityAction> mDownloadQueue;
     private int mCurrentDownloadCount;
+    private int mBusyCount;
     
     #region Unity Callbacks
 
@@ -460,15 +461,14 @@ public class DownloadManager : MonoBehaviour
             VideoController = gameObject.AddComponent<VideoPlayer>();
             VideoController.audioOutputMode = VideoAudioOutputMode.None;
             VideoController.url = Path.Combine(PATH_FILE, localPath);
-            mErrorVideo = false;
             VideoController.errorReceived += Player_errorReceived;
             VideoController.Prepare();
-            while (VideoController.isPrepared == false && mErrorVideo == false)
+            while (VideoController.isPrepared == false && !mErrorVideo.Contains(VideoController))
             {
                 yield return null;
             }
 
-            if (!mErrorVideo)
+            if (!mErrorVideo.Remove(VideoController))
             {
                 int width = (int) VideoController.width;
                 int height = (int) VideoController.height;
@@ -493,6 +493,9 @@ public class DownloadManager : MonoBehaviour
             Destroy(VideoController);
         }
 
+        int indexOld = Library.Contains(tmpFile);
+        if (indexOld != -1)
+            Library.Delete(indexOld, false);
         Library.Add(tmpFile);
         SaveLibrary();
     }
@@ -552,7 +555,7 @@ public class DownloadManager : MonoBehaviour
 
     public void LoadMat_callback(UnityAction callback, File file, Material mat, bool skybox)
     {
-        if (mat != null)
+        if (mat != null && file != null)
         {
             if (skybox)
                 mat.mainTexture = file.SkyTexture;
@@ -688,7 +691,7 @@ public class DownloadManager : MonoBehaviour
 
     public IEnumerator LoadAsset_Coroutine(File file, UnityAction<File> callback)
     {
-        IsBusy = true;
+        mBusyCount++;
         int indexFile = Library.Contains(file);
 
         if (indexFile == -1)
@@ -699,7 +702,7 @@ public class DownloadManager : MonoBehaviour
         if (indexFile == -1)
         {
             Debug.LogError("Error on loading file " + file.Url);
-            IsBusy = false;
+            mBusyCount--;
             if (callback != null)
                 callback(file);
             yield break;
@@ -726,7 +729,7 @@ public class DownloadManager : MonoBehaviour
             catch (Exception e)
             {
                 Debug.LogError(e.Message);
-                rawData = file.Data;
+                rawData = file.Data ?? new byte[0];
             }
 
 
@@ -736,14 +739,14 @@ public class DownloadManager : MonoBehaviour
             file.Texture = tex;
         }
 
-        IsBusy = false;
+        mBusyCount--;
         if (callback != null)
             callback(file);
     }
 
     public IEnumerator LoadAssetVideo_Coroutine(File file, UnityAction<File> callback)
     {
-        IsBusy = true;
+        mBusyCount++;
         int indexFile = Library.Contains(file);
 
         if (indexFile == -1)
@@ -754,7 +757,7 @@ public class DownloadManager : MonoBehaviour
         if (indexFile == -1)
         {
             Debug.LogError("Error on loading file " + file.Url);
-            IsBusy = false;
+            mBusyCount--;
             if (callback != null)
                 callback(file);
             yield break;
@@ -769,15 +772,14 @@ public class DownloadManager : MonoBehaviour
             VideoController = gameObject.AddComponent<VideoPlayer>();
             VideoController.audioOutputMode = VideoAudioOutputMode.None;
             VideoController.url = Path.Combine(PATH_FILE, file.Url);
-            mErrorVideo = false;
             VideoController.errorReceived += Player_errorReceived;
             VideoController.Prepare();
-            while (VideoController.isPrepared == false && mErrorVideo == false)
+            while (VideoController.isPrepared == false && !mErrorVideo.Contains(VideoController))
             {
                 yield return null;
             }
 
-            if (!mErrorVideo)
+            if (!mErrorVideo.Remove(VideoController))
             {
                 int width = (int) VideoController.width;
                 int height = (int) VideoController.height;
@@ -802,14 +804,14 @@ public class DownloadManager : MonoBehaviour
             Destroy(VideoController);
         }
 
-        IsBusy = false;
+        mBusyCount--;
         if (callback != null)
             callback(file);
     }
 
     public IEnumerator LoadAssetAudio_Coroutine(File file, UnityAction<File> callback)
     {
-        IsBusy = true;
+        mBusyCount++;
         int indexFile = Library.Contains(file);
 
         if (indexFile == -1)
@@ -819,13 +821,13 @@ public class DownloadManager : MonoBehaviour
         if (indexFile == -1)
         {
             Debug.LogError("Error on loading file " + file.Url);
-            IsBusy = false;
+            mBusyCount--;
             if (callback != null)
                 callback(file);
             yield break;
         }
 
-        IsBusy = false;
+        mBusyCount--;
         if (callback != null)
             callback(file);
     }
@@ -1070,6 +1072,7 @@ public class DownloadManager : MonoBehaviour
             Library.Add(file);
             SaveLibrary((int) DataManager.Get.CurrentUser.Data.Id);
         }
+        uwr.Dispose();
     }
     #endregion
     private void ClearCacheLibrary()
@@ -1084,7 +1087,7 @@ public class DownloadManager : MonoBehaviour
     
     private void Player_errorReceived(VideoPlayer source, string message)
     {
-        mErrorVideo = true;
+        mErrorVideo.Add(source);
         Debug.LogError(message, this);
     }
 

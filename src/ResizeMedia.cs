@@ -96,7 +96,8 @@ public class ResizeMedia : MonoBehaviour
     }
 
     /// <summary>
-    /// Calls back with (valid, is 2:1 wide); the check runs only after Prepare completes.
+    /// Calls back with (valid, is 2:1 wide); the check runs only after Prepare completes, and a
+    /// video that fails to prepare is not valid.
     /// </summary>
     public void IsCorrectVideo(string path, UnityAction<bool, bool> callback)
     {
@@ -127,6 +128,13 @@ public class ResizeMedia : MonoBehaviour
                 // A 4096x2048 video counts as 2:1, as an equirectangular panorama would be.
                 callback(true, source.texture.height * 2 == source.texture.width);
             }
+            Destroy(source.targetTexture);
+            Destroy(tempVideo);
+        };
+        player.errorReceived += (VideoPlayer source, string message) =>
+        {
+            callback(false, false);
+            Destroy(source.targetTexture);
             Destroy(tempVideo);
         };
 

@@ -75,6 +75,9 @@ public class UploadManager : MonoBehaviour
         catch (Exception ex)
         {
             Debug.Log("Error : " + ex.Message);
+            client.Dispose();
+            Error = true;
+            IsBusy = false;
         }
     }
 
@@ -94,7 +97,7 @@ public class UploadManager : MonoBehaviour
         string url = MySql.MySqlHandler.Get.Data.GetUrlPhpFolder() + MySql.MySqlHandler.Get.Data.UploadFile;
         UnityWebRequest www = UnityWebRequest.Post(url, formData);
         yield return www.SendWebRequest();
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.LogError(www.error);
             IsBusy = false;
@@ -106,6 +109,7 @@ public class UploadManager : MonoBehaviour
             IsBusy = false;
             Error = false;
         }
+        www.Dispose();
     }
 
     public IEnumerator DeleteFile(string path)
@@ -155,6 +159,7 @@ public class UploadManager : MonoBehaviour
             Debug.LogError(e.Error.Message);
             Error = true;
         }
+        ((WebClient)sender).Dispose();
         IsBusy = false;
     }
 }

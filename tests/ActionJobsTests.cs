@@ -157,6 +157,34 @@ public class ActionJobsTests
         EditorHarness.WaitFor("[ListSpacesPanel]");
     }
 
+    /// <summary>
+    /// An audio hotspot clicked twice before its sound came plays it once; a sound missing on the
+    /// server is fetched again on the next click, once it is there.
+    /// </summary>
+    [Fact]
+    public void J13_AnAudioHotspotPlaysOnceAndAMissingSoundIsFetchedAgain()
+    {
+        OpenSpace();
+        AddImported("AudioBtn", "AudioPanel", "beep.wav", "ValidateAudioBtn");
+        SpaceJobsTests.SeedMedia("vent", "vent.wav", DataSql.eMediaType.AUDIO);
+        AddHotspot("AudioBtn", "vent", "ValidateAudioBtn");
+        Do("click SaveBtn");
+        Idle();
+        EditorHarness.Do("click PreviewBtn");
+        EditorHarness.WaitFor("marker vent: ");
+
+        UserActions.Do("click beep");
+        UserActions.Do("click beep");
+        WaitFor("Sounds playing: (beep (AudioSource), ");
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(EditorHarness.Show(), "beep.wav"));
+
+        EditorHarness.Do("click vent");
+        Assert.True(UserActions.Until(() => UnityEngine.Object.FindObjectsOfType<AudioManager>().All(a => !UnityEngine.Engine.Runs(a))));
+        System.IO.File.Copy(System.IO.Path.Combine(Data, "beep.wav"), System.IO.Path.Combine(EditorHarness.FilesRoot, DataManager.Get.CurrentUser.Library.Path, "vent.wav"));
+        EditorHarness.Do("click vent");
+        EditorHarness.WaitFor("Sounds playing: (vent (AudioSource), vent.wav)");
+    }
+
     [Fact]
     public void J13_ASpaceWithADurationOrAnEndedVideoGoesOnToItsSpace()
     {

@@ -166,6 +166,11 @@ public class MediaJobsTests
         Import(Mp4("large.mp4", 4096, 2048, 2, 1000));
         EditorHarness.WaitFor("Msg: \"La vidéo « large » est trop grande, elle ne sera pas importée\"");
         Do("click Info/Btn");
+        // A file that cannot be read as a video is refused too, not waited on.
+        File.WriteAllText(Path.Combine(Dir, "illisible.mp4"), "pas une vidéo");
+        Import(Path.Combine(Dir, "illisible.mp4"));
+        EditorHarness.WaitFor("Msg: \"La vidéo « illisible » est trop grande, elle ne sera pas importée\"");
+        Do("click Info/Btn");
         Assert.DoesNotContain(DbMedias(), m => m.Name == "lourde" || m.Name == "large");
         Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(UserFile("x"))));
 
@@ -183,6 +188,39 @@ public class MediaJobsTests
         Do("click ValidateAudioBtn");
         EditorHarness.WaitFor("media vent at");
         Assert.True(File.Exists(UserFile(DataManager.Get.Medias.Values.Single(m => m.Name == "vent").Url)));
+    }
+
+    /// <summary>
+    /// Files damaged on the server: the picker rows of the readable video and of the damaged image
+    /// still get their picture, though the damaged video, listed first and kept here since the
+    /// last start, fails to load at the same time.
+    /// </summary>
+    [Fact]
+    public void PickerRowsGetTheirPictureBesideDamagedFiles()
+    {
+        EditorHarness.Start();
+        EditorHarness.SignIn();
+        EditorHarness.WaitFor("[NewProject]");
+        File.WriteAllText(UserFile("abime.mp4"), "pas une vidéo");
+        SpaceJobsTests.SeedMedia("abime", "abime.mp4", eMediaType.VIDEO);
+        File.Copy(Mp4("visite.mp4", 640, 320, 2, 1000), UserFile("visite.mp4"));
+        SpaceJobsTests.SeedMedia("visite", "visite.mp4", eMediaType.VIDEO);
+        File.WriteAllText(UserFile("abime.png"), "pas une image");
+        SpaceJobsTests.SeedMedia("abime", "abime.png", eMediaType.IMAGE);
+        Do("click MediasBtn");
+        Do("click VideosBtn");
+        Do("hover MediaItem(Clone)#1");
+        Do("hover MediaItem(Clone)#2");
+        Assert.True(UserActions.Until(() => DownloadManager.Get.FileExist("abime", "abime.mp4") != -1 && DownloadManager.Get.FileExist("visite", "visite.mp4") != -1));
+
+        EditorHarness.Restart();
+        OpenSpaceEditor();
+        Do("click AddAssetBtn");
+        Do("click VideoBtn");
+        EditorHarness.WaitFor("MediaItemHotspot(Clone)#2: button \"visite\" image 640x320");
+        Do("click CancelBtn");
+        Do("click ImageBtn");
+        EditorHarness.WaitFor("MediaItemHotspot(Clone)#1: button \"abime\" image 8x8");
     }
 
     [Fact]
