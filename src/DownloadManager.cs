@@ -493,9 +493,8 @@ public class DownloadManager : MonoBehaviour
             Destroy(VideoController);
         }
 
-        int indexOld = Library.Contains(tmpFile);
-        if (indexOld != -1)
-            Library.Delete(indexOld, false);
+        // An entry already listed under this name and url is replaced (Delete ignores -1).
+        Library.Delete(Library.Contains(tmpFile), false);
         Library.Add(tmpFile);
         SaveLibrary();
     }
