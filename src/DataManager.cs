@@ -1470,7 +1470,7 @@ public class DataManager : MonoBehaviour
         PopupCanvas.Get.ShowWaiting("[SAVE_PROJECT_HOTSPOTS]");
         for (int i = 0; i < hotspots.Count; i++)
         {
-            int oldIdSpace = hotspots[i].Id;
+            int oldIdHotspot = hotspots[i].Id;
             hotspots[i].SetIdHotspot(-1);
             // Moves the hotspot to the copied space. It throws KeyNotFoundException if the
             // hotspot's space was not among the loaded Spaces.
@@ -1488,7 +1488,7 @@ public class DataManager : MonoBehaviour
                 yield break;
             }
 
-            hotspotsId.Add(oldIdSpace, hotspots[i].Id);
+            hotspotsId.Add(oldIdHotspot, hotspots[i].Id);
         }
 
         //Modify GOTO actions
