@@ -397,10 +397,9 @@ public class MainManager : MonoBehaviour
     void CreateDefaultSetting()
     {
         Debug.Log("new default setting");
-        string url = SERVER_ADDR;
         mConfig = new ConfigData
         {
-            URLMainServer = url,
+            URLMainServer = SERVER_ADDR,
             URLUserServer = "",
             LastLogin = "",
             LastPwd = "",
