@@ -982,9 +982,9 @@ namespace MySql
         /// generate inset values format
         /// </summary>
         /// <param name="values">values</param>
-        /// <param name="index">where "," are deleted</param>
+        /// <param name="columnCount">where "," are deleted</param>
         /// <returns>(value,value,value1,value1)</returns>
-        string GenerateValuesFormatted(List<string> values, int index)
+        string GenerateValuesFormatted(List<string> values, int columnCount)
         {
             string valuesFormatted = "(\"";
 
@@ -992,18 +992,18 @@ namespace MySql
             {
                 // a row that ended on null has no closing quote
                 string rowSeparator = i != 0 && values[i - 1] == null ? "),(" : "\"),(";
-                //if (not first) and (index 1 )
-                if (i != 0 && index == 1)
+                //if (not first) and (columnCount 1 )
+                if (i != 0 && columnCount == 1)
                 {
                     valuesFormatted += rowSeparator + (values[i] == null ? "null" : "\"" + EscapeValue(values[i]));
                 }
-                //else if (not first) and (index non-null)
-                else if (i != 0 && index != 0 && i % index == 0)
+                //else if (not first) and (columnCount non-null)
+                else if (i != 0 && columnCount != 0 && i % columnCount == 0)
                 {
                     valuesFormatted += rowSeparator + (values[i] == null ? "null,\"" : "\"" + EscapeValue(values[i]) + "\",\"");
                 }
-                // else if (index non null) and (not index last)
-                else if (index != 0 && i % index == index - 1)
+                // else if (columnCount non null) and (last column of a row)
+                else if (columnCount != 0 && i % columnCount == columnCount - 1)
                 {
                     //no closing quote; a null drops the opening one
                     valuesFormatted = values[i] == null ? valuesFormatted.Substring(0, valuesFormatted.Length - 1) + "null" : valuesFormatted + EscapeValue(values[i]);
@@ -1022,7 +1022,7 @@ namespace MySql
             }
 
             // one value per row: open the last row
-            if (index == 1 && values.Count > 1)
+            if (columnCount == 1 && values.Count > 1)
             {
                 valuesFormatted += values[values.Count - 2] == null ? "),(\"" : "\"),(\"";
             }
