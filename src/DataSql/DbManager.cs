@@ -380,9 +380,9 @@ namespace DataSql {
             // 1. Format attribute
             List<string> values = new List<string>();
 
-            foreach (MediaType MediaType in MediaTypes)
+            foreach (MediaType mediaType in MediaTypes)
             {
-                values.AddRange(MediaType.GetValues(false));
+                values.AddRange(mediaType.GetValues(false));
             }
 
             // 2. Sql request
@@ -609,9 +609,9 @@ namespace DataSql {
             // 1. Format attribute
             List<string> values = new List<string>();
 
-            foreach (User User in Users)
+            foreach (User user in Users)
             {
-                values.AddRange(User.GetValues(false));
+                values.AddRange(user.GetValues(false));
             }
 
             // 2. Sql request
