@@ -292,12 +292,10 @@ namespace DataSql
             Convert.StringToInt(listArg[11], out FontSize);
             FontColor = listArg[12];
             FontName = listArg[13];
-            eFontAlignement fontAlignement = eFontAlignement.CENTER;
 
-            // The alignment text is upper-cased before the enum is parsed; the local variable
-            // starts at CENTER.
-            Convert.StringToEnum<eFontAlignement>(listArg[14].ToUpper(), out fontAlignement);
-            FontAlignement = fontAlignement;
+            // The alignment text is upper-cased before the enum is parsed; a name that does not
+            // parse gives CENTER, the enum's first value.
+            Convert.StringToEnum<eFontAlignement>(listArg[14].ToUpper(), out FontAlignement);
             Convert.StringToInt(listArg[15], out Layer);
             Convert.StringToBool(listArg[16], out Autoplay);
             Convert.StringToBool(listArg[17], out Loop);
