@@ -1069,7 +1069,7 @@ public class DownloadManager : MonoBehaviour
         else
         {
             Library.Add(file);
-            SaveLibrary((int) DataManager.Get.CurrentUser.Data.Id);
+            SaveLibrary(DataManager.Get.CurrentUser.Data.Id);
         }
         uwr.Dispose();
     }
