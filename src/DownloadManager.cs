@@ -110,9 +110,9 @@ public class DownloadManager : MonoBehaviour
         {
             while (mDownloadQueue.Count > 0 && mCurrentDownloadCount < MaxDownload)
             {
-                UnityAction dqMask = mDownloadQueue.Dequeue();
+                UnityAction download = mDownloadQueue.Dequeue();
                 mCurrentDownloadCount++;
-                dqMask();
+                download();
             }
         }
     }
@@ -543,13 +543,13 @@ public class DownloadManager : MonoBehaviour
             LoadMat_callback(callback, retFile, mat, skybox);
             ;
         });
-        var dlMask = new UnityAction(() =>
+        var download = new UnityAction(() =>
         {
             StartCoroutine(
                 LoadAsset_Coroutine(file,
                     (retFile) => { DownloadCompleted(retFile); }));
         });
-        mDownloadQueue.Enqueue(dlMask);
+        mDownloadQueue.Enqueue(download);
     }
 
     public void LoadMat_callback(UnityAction callback, File file, Material mat, bool skybox)
@@ -648,7 +648,7 @@ public class DownloadManager : MonoBehaviour
 
         if (isVideo)
         {
-            var dlMask = new UnityAction(() =>
+            var download = new UnityAction(() =>
             {
                 StartCoroutine(LoadAssetVideo_Coroutine(file,
                     (retFile) =>
@@ -657,11 +657,11 @@ public class DownloadManager : MonoBehaviour
                         ;
                     }));
             });
-            mDownloadQueue.Enqueue(dlMask);
+            mDownloadQueue.Enqueue(download);
         }
         else
         {
-            var dlMask = new UnityAction(() =>
+            var download = new UnityAction(() =>
             {
                 StartCoroutine(LoadAsset_Coroutine(file,
                     (retFile) =>
@@ -670,7 +670,7 @@ public class DownloadManager : MonoBehaviour
                         ;
                     }));
             });
-            mDownloadQueue.Enqueue(dlMask);
+            mDownloadQueue.Enqueue(download);
         }
     }
 
