@@ -154,8 +154,7 @@ public class DownloadManager : MonoBehaviour
             {
                 if (IsCorrectType(fi.Name) &&  DefaultLibrary.Contains(Path.GetFileNameWithoutExtension(fi.Name), fi.Name) == -1)
                 {
-                    File inputMedia = new File(Path.GetFileNameWithoutExtension(fi.Name), fi.Name);
-                    DefaultLibrary.Add(inputMedia);
+                    DefaultLibrary.Add(new File(Path.GetFileNameWithoutExtension(fi.Name), fi.Name));
                 }
             }
 
@@ -716,8 +715,7 @@ public class DownloadManager : MonoBehaviour
             {
                 using (var image = new MagickImage(Path.Combine(PATH_FILE, file.Url)))
                 {
-                    var coatingResult = image.TransformColorSpace(ColorProfile.USWebCoatedSWOP, ColorProfile.SRGB);
-                    if (coatingResult)
+                    if (image.TransformColorSpace(ColorProfile.USWebCoatedSWOP, ColorProfile.SRGB))
                     {
                         Debug.Log(file.Name + " is transformed ");
                     }
