@@ -17,7 +17,7 @@ public class ResizeMedia : MonoBehaviour
     /// VideoSizeMax is in megabytes per minute; 60 gives 60 / 60 * 1000000 = 1000000 bytes per
     /// second.
     /// </summary>
-    private float mVideoBytesPerSecondsMax { get { return (float)VideoSizeMax / 60f * 1000000f; } }
+    private float mVideoBytesPerSecondsMax { get { return VideoSizeMax / 60f * 1000000f; } }
     public static ResizeMedia Get
     {
         get
@@ -169,12 +169,12 @@ public class ResizeMedia : MonoBehaviour
 
         if (texture.width > ImageResolutionMax.x)
         {
-            AttributionLargeur = (float)texture.width / (float)ImageResolutionMax.x;
+            AttributionLargeur = (float)texture.width / ImageResolutionMax.x;
             // 1000 / 512.0f 
         }
         if (texture.height > ImageResolutionMax.y)
         {
-            AttributionHauteur = (float)texture.height / (float)ImageResolutionMax.y;
+            AttributionHauteur = (float)texture.height / ImageResolutionMax.y;
             // 650 / 256.0f
         }
         //est-ce que la largeur demande une trop grande attribution
@@ -213,11 +213,11 @@ public class ResizeMedia : MonoBehaviour
     {
         Texture2D result = new Texture2D(targetWidth, targetHeight, source.format, true);
         Color[] rpixels = result.GetPixels(0);
-        float incX = (1.0f / ((float)source.width)) * ((float)source.width / (float)targetWidth);
-        float incY = (1.0f / ((float)source.height)) * ((float)source.height / (float)targetHeight);
+        float incX = (1.0f / source.width) * ((float)source.width / targetWidth);
+        float incY = (1.0f / source.height) * ((float)source.height / targetHeight);
         for (int px = 0; px < rpixels.Length; px++)
         {
-            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();
