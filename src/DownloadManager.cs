@@ -110,9 +110,9 @@ public class DownloadManager : MonoBehaviour
         {
             while (mDownloadQueue.Count > 0 && mCurrentDownloadCount < MaxDownload)
             {
-                UnityAction dqMask = mDownloadQueue.Dequeue();
+                UnityAction download = mDownloadQueue.Dequeue();
                 mCurrentDownloadCount++;
-                dqMask();
+                download();
             }
         }
     }
@@ -154,8 +154,7 @@ public class DownloadManager : MonoBehaviour
             {
                 if (IsCorrectType(fi.Name) &&  DefaultLibrary.Contains(Path.GetFileNameWithoutExtension(fi.Name), fi.Name) == -1)
                 {
-                    File inputMedia = new File(Path.GetFileNameWithoutExtension(fi.Name), fi.Name);
-                    DefaultLibrary.Add(inputMedia);
+                    DefaultLibrary.Add(new File(Path.GetFileNameWithoutExtension(fi.Name), fi.Name));
                 }
             }
 
@@ -543,13 +542,13 @@ public class DownloadManager : MonoBehaviour
             LoadMat_callback(callback, retFile, mat, skybox);
             ;
         });
-        var dlMask = new UnityAction(() =>
+        var download = new UnityAction(() =>
         {
             StartCoroutine(
                 LoadAsset_Coroutine(file,
                     (retFile) => { DownloadCompleted(retFile); }));
         });
-        mDownloadQueue.Enqueue(dlMask);
+        mDownloadQueue.Enqueue(download);
     }
 
     public void LoadMat_callback(UnityAction callback, File file, Material mat, bool skybox)
@@ -648,7 +647,7 @@ public class DownloadManager : MonoBehaviour
 
         if (isVideo)
         {
-            var dlMask = new UnityAction(() =>
+            var download = new UnityAction(() =>
             {
                 StartCoroutine(LoadAssetVideo_Coroutine(file,
                     (retFile) =>
@@ -657,11 +656,11 @@ public class DownloadManager : MonoBehaviour
                         ;
                     }));
             });
-            mDownloadQueue.Enqueue(dlMask);
+            mDownloadQueue.Enqueue(download);
         }
         else
         {
-            var dlMask = new UnityAction(() =>
+            var download = new UnityAction(() =>
             {
                 StartCoroutine(LoadAsset_Coroutine(file,
                     (retFile) =>
@@ -670,7 +669,7 @@ public class DownloadManager : MonoBehaviour
                         ;
                     }));
             });
-            mDownloadQueue.Enqueue(dlMask);
+            mDownloadQueue.Enqueue(download);
         }
     }
 
@@ -716,8 +715,7 @@ public class DownloadManager : MonoBehaviour
             {
                 using (var image = new MagickImage(Path.Combine(PATH_FILE, file.Url)))
                 {
-                    var coatingResult = image.TransformColorSpace(ColorProfile.USWebCoatedSWOP, ColorProfile.SRGB);
-                    if (coatingResult)
+                    if (image.TransformColorSpace(ColorProfile.USWebCoatedSWOP, ColorProfile.SRGB))
                     {
                         Debug.Log(file.Name + " is transformed ");
                     }
@@ -1069,7 +1067,7 @@ public class DownloadManager : MonoBehaviour
         else
         {
             Library.Add(file);
-            SaveLibrary((int) DataManager.Get.CurrentUser.Data.Id);
+            SaveLibrary(DataManager.Get.CurrentUser.Data.Id);
         }
         uwr.Dispose();
     }
