@@ -19,11 +19,11 @@ public class MediaItemBis : MonoBehaviour
 
     private UnityAction<MediaItemBis> mAction;
 
-    public void Init(string path, UnityAction<MediaItemBis> panel)
+    public void Init(string path, UnityAction<MediaItemBis> deleteAction)
     {
         Text.text = Path.GetFileNameWithoutExtension(path);
         PathFile = path;
-        mAction = panel;
+        mAction = deleteAction;
 
         // Defaults hold until VideoInfo runs, so reading IsValid before the video check returns
         // gives true.
