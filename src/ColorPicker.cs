@@ -36,7 +36,6 @@ public class ColorPicker : MonoBehaviour
     public void ShowPicker()
     {
         Panel.SetActive(true);
-        Color colorBtn = ColorBtn.image.color;
-        DefaultPicker.CurrentColor = colorBtn;
+        DefaultPicker.CurrentColor = ColorBtn.image.color;
     }
 }
