@@ -138,10 +138,10 @@ public class SpaceSphere : MonoBehaviour
     public void SetRotation()
     {
         Vector3 rotationParameters = Space.GetRotation();
-        Quaternion vector = new Quaternion();
-        vector.eulerAngles = rotationParameters;
+        Quaternion rotation = new Quaternion();
+        rotation.eulerAngles = rotationParameters;
 
-        Camera.main.transform.rotation = vector;
+        Camera.main.transform.rotation = rotation;
     }
 
     /// <summary>
