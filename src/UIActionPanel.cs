@@ -193,11 +193,8 @@ public class UIActionPanel : MonoBehaviour
             mCurrentAction = new Action();
         }
 
-        var t1 = ActionToggleGroup.ActiveToggles();
-        var t2 = EventToggleGroup.ActiveToggles();
-
-        var tAction = t1.FirstOrDefault();
-        var tEvent = t2.FirstOrDefault();
+        var tAction = ActionToggleGroup.ActiveToggles().FirstOrDefault();
+        var tEvent = EventToggleGroup.ActiveToggles().FirstOrDefault();
 
         if (tAction == null || tEvent == null)
         {
@@ -600,8 +597,7 @@ public class UIActionPanel : MonoBehaviour
         AudioTimer.SetActive(false);
         UrlTimer.SetActive(false);
 
-        var t1 = ActionToggleGroup.ActiveToggles();
-        var tAction = t1.FirstOrDefault();
+        var tAction = ActionToggleGroup.ActiveToggles().FirstOrDefault();
 
         // With no action chosen, the default shows every event toggle.
         var typeAction = eActionHotspot.SHOW_HIDE_HOTSPOT;
