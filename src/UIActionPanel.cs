@@ -420,11 +420,11 @@ public class UIActionPanel : MonoBehaviour
     /// </summary>
     private void DisplayTimerInput()
     {
-        var t1 = EventToggleGroup.ActiveToggles().FirstOrDefault();
+        var tEvent = EventToggleGroup.ActiveToggles().FirstOrDefault();
         var type = eEventAction.ON_CLICK;
-        if(t1 != null)
+        if(tEvent != null)
         {
-            type = t1.GetComponent<EventToggle>().Type;
+            type = tEvent.GetComponent<EventToggle>().Type;
         }
 
         DisplayTimerInput(type == eEventAction.TIMER);
