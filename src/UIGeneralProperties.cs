@@ -572,14 +572,14 @@ public class UIGeneralProperties : MonoBehaviour {
         Properties.SpacePanel.Refresh(mCurrentLine.Hotspot);
     }
 
-    private void SetMediaSelected(string type, int idMedia) {
+    private void SetMediaSelected(string title, int idMedia) {
         Media media = DataManager.Get.GetMedia(idMedia);
         mCurrentLine.Hotspot.IdMedia = idMedia;
         MediaName.text = media.Name;
         Properties.SpacePanel.Refresh(mCurrentLine.Hotspot);
     }
 
-    private void SetArMediaSelected(string type, int idMedia) {
+    private void SetArMediaSelected(string title, int idMedia) {
         Media media = DataManager.Get.GetMedia(idMedia);
         mCurrentLine.Hotspot.IdMediaAr = idMedia;
         RaName.text = media.Name;
