@@ -116,7 +116,6 @@ public class ProjectItem : MonoBehaviour
             media = DataManager.Get.GetMedia(idMedia);
             if (media != null)
             {
-                MediaType mediaType = DataManager.Get.GetMediaType(media.IdMediaType);
                 DownloadManager.Get.GetSprite(media, media.Url, Img, SpriteReady);
             }
         }
