@@ -70,7 +70,7 @@ public class UIListHotspot : MonoBehaviour
             mListLineHotspot.Add(line);
         }
         // Starts a new scene with nothing selected and the property and action panels empty.
-        ShowProperties((UILineHotspot)null);
+        ShowProperties(null);
     }
 
     public void LockControl(bool value)
