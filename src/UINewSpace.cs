@@ -285,10 +285,10 @@ public class UINewSpace : UIPanel
     }
 
     /// <summary>
-    /// Called by the media picker; the type string is ignored and the kind is derived from the
-    /// media record.
+    /// Called by the media picker; the title is ignored and the kind is derived from the media
+    /// record.
     /// </summary>
-    private void SetMediaSelected(string type, int idMedia)
+    private void SetMediaSelected(string title, int idMedia)
     {
         Media media = DataManager.Get.GetMedia(idMedia);
         mMediaSelected = media;
