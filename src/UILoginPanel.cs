@@ -48,10 +48,10 @@ public class UILoginPanel : UIPanel
         ResetValue();
     }
 
-    public void DebugConnection(string value, string value2)
+    public void DebugConnection(string login, string pwd)
     {
-        Login.text = value;
-        Pwd.text = value2;
+        Login.text = login;
+        Pwd.text = pwd;
 
         Connection();
     }
