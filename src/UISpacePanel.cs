@@ -56,8 +56,8 @@ public class UISpacePanel:UIPanel
             if (mNeedSave == value)
                 return;
             mNeedSave = value;
-            if (NeedSpace_Listener != null)
-                NeedSpace_Listener.Invoke(mNeedSave);
+            if (mNeedSaveListener != null)
+                mNeedSaveListener.Invoke(mNeedSave);
         }
     }
 
@@ -82,7 +82,7 @@ public class UISpacePanel:UIPanel
     public bool Master { get; private set; }
 
     private bool mNeedSave;
-    private Event_OnChange NeedSpace_Listener;
+    private Event_OnChange mNeedSaveListener;
     private PopupCanvas mPopup;
     private List<Hotspot> mHotspotsToDelete;
     private UIPanel mNextPanel;
@@ -101,8 +101,8 @@ public class UISpacePanel:UIPanel
         ListHotspot.HotspotDetail = HotspotDetail;
         ListHotspot.SpacePanel = this;
         Properties.SpacePanel = this;
-        NeedSpace_Listener = new Event_OnChange();
-        NeedSpace_Listener.AddListener(AnimSaveBtn.SetStateAnim);
+        mNeedSaveListener = new Event_OnChange();
+        mNeedSaveListener.AddListener(AnimSaveBtn.SetStateAnim);
     }
 
     // Start is called before the first frame update
