@@ -118,9 +118,7 @@ public class UINodeTree : MonoBehaviour
         // Base64-encoded as one draft parameter.
         if (user.CurrentProject.IsPublish)
         {
-            var project_id = user.CurrentProject.Id;
-
-            string path = $"{MainManager.SERVER_ADDR}" + "Player/index.php?projectId=" + project_id + "&userId=" + userId + "&spaceName=" + System.Uri.EscapeDataString(LabelTMP.text);
+            string path = $"{MainManager.SERVER_ADDR}" + "Player/index.php?projectId=" + user.CurrentProject.Id + "&userId=" + userId + "&spaceName=" + System.Uri.EscapeDataString(LabelTMP.text);
             Application.OpenURL(new System.Uri(path).AbsoluteUri);
             return;
         }
