@@ -269,7 +269,6 @@ public class UINodeTree : MonoBehaviour
             media = DataManager.Get.GetMedia(idMedia);
             if (media != null)
             {
-                DataSql.MediaType mediatype = DataManager.Get.GetMediaType(media.IdMediaType);
                 DownloadManager.Get.GetSprite(media, media.Url, Img, SpriteReady);
             }
         }
