@@ -64,23 +64,23 @@ public class MediaItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHandle
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        // Type 5 gets no hover preview; enter and exit share this test so a preview is never left
+        // Audio gets no hover preview; enter and exit share this test so a preview is never left
         // open.
-        if(Media.IdMediaType != 5)
+        if(Media.IdMediaType != (int)DataSql.eMediaType.AUDIO)
             MediaPanel.ShowPreview(Media);
     }
 
     public bool Is360Files()
     {
-        // Types 2 and 4 are the ones treated as 360 media.
-        if (Media.IdMediaType == 2 || Media.IdMediaType == 4)
+        // IMAGE360 and VIDEO360 are the ones treated as 360 media.
+        if (Media.IdMediaType == (int)DataSql.eMediaType.IMAGE360 || Media.IdMediaType == (int)DataSql.eMediaType.VIDEO360)
             return true;
         return false;
     }
 
     public void OnPointerExit(PointerEventData eventData)
     {
-        if(Media.IdMediaType != 5)
+        if(Media.IdMediaType != (int)DataSql.eMediaType.AUDIO)
             MediaPanel.HidePreview();
     }
 
