@@ -371,9 +371,9 @@ public class UINewSpace : UIPanel
 
     private TypeMedia GetType(Media media)
     {
-        // Types 1 and 2 count as image; every other type, including unknown ones, is treated as
-        // video.
-        if (media.IdMediaType == 2 || media.IdMediaType == 1) return TypeMedia.IMAGE;  // IMAGE
+        // IMAGE360 and IMAGE count as image; every other type, including unknown ones, is treated
+        // as video.
+        if (media.IdMediaType == (int)eMediaType.IMAGE360 || media.IdMediaType == (int)eMediaType.IMAGE) return TypeMedia.IMAGE;  // IMAGE
         else return TypeMedia.VIDEO;   //VIDEO
     }
 
