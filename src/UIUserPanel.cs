@@ -63,9 +63,9 @@ public class UIUserPanel : UIPanel
 
     private void Clear()
     {
-        foreach (Transform i in Content)
+        foreach (Transform child in Content)
         {
-            Destroy(i.gameObject);
+            Destroy(child.gameObject);
         }
     }
 
