@@ -285,10 +285,10 @@ public class UINewSpace : UIPanel
     }
 
     /// <summary>
-    /// Called by the media picker; the type string is ignored and the kind is derived from the
-    /// media record.
+    /// Called by the media picker; the title is ignored and the kind is derived from the media
+    /// record.
     /// </summary>
-    private void SetMediaSelected(string type, int idMedia)
+    private void SetMediaSelected(string title, int idMedia)
     {
         Media media = DataManager.Get.GetMedia(idMedia);
         mMediaSelected = media;
@@ -371,9 +371,9 @@ public class UINewSpace : UIPanel
 
     private TypeMedia GetType(Media media)
     {
-        // Types 1 and 2 count as image; every other type, including unknown ones, is treated as
-        // video.
-        if (media.IdMediaType == 2 || media.IdMediaType == 1) return TypeMedia.IMAGE;  // IMAGE
+        // IMAGE360 and IMAGE count as image; every other type, including unknown ones, is treated
+        // as video.
+        if (media.IdMediaType == (int)eMediaType.IMAGE360 || media.IdMediaType == (int)eMediaType.IMAGE) return TypeMedia.IMAGE;  // IMAGE
         else return TypeMedia.VIDEO;   //VIDEO
     }
 
